@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace BeldeMex
+{
+    /// <summary>
+    /// Has no behaviour; the constructor is empty.
+    /// </summary>
+    public class LevelCtrl : MonoBehaviour
+    {
+        public LevelCtrl()
+        {
+        }
+    }
+}

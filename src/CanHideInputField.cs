@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CanHideInputField : InputField
+{
+    public void MyUpdateLabel()
+    {
+        this.UpdateLabel();
+    }
+}

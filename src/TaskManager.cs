@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TaskManager : UnityUISingleton<TaskManager>
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
