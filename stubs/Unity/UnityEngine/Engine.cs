@@ -202,6 +202,7 @@ namespace UnityEngine
             endOfFrame.Clear();
             foreach (var co in eof) if (!co.done) { co.waiting = null; Step(co); }
             foreach (var d in destroyQueue.Where(d => d.due <= Time.time).ToList()) { destroyQueue.Remove(d); DestroyNow(d.obj); }
+            Input.EndFrame();
             if (pendingScene != null)
             {
                 var scene = pendingScene;
