@@ -1,0 +1,89 @@
+// Stand-in for DevionGames.UIWidgets (UI Widgets): UIWidget shows and hides by switching its
+// GameObject, DialogBox keeps its texts and button names and lets the host pick a button,
+// TooltipTrigger keeps its tooltip texts. Only the members the game calls.
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace DevionGames.UIWidgets
+{
+    public class UIWidget : MonoBehaviour
+    {
+        protected bool m_IsShowing;
+
+        public bool IsVisible => gameObject.activeInHierarchy;
+
+        private void Awake() { m_IsShowing = true; OnAwake(); }
+        protected virtual void OnAwake() { }
+        private void Start() => OnStart();
+        protected virtual void OnStart() { }
+
+        public virtual void Show()
+        {
+            m_IsShowing = true;
+            gameObject.SetActive(true);
+            Focus();
+        }
+
+        public virtual void Close()
+        {
+            m_IsShowing = false;
+            gameObject.SetActive(false);
+        }
+
+        /// <summary>Brings the widget to the front (last sibling).</summary>
+        public virtual void Focus() => transform.SetAsLastSibling();
+    }
+
+    public class DialogBox : UIWidget
+    {
+        public Text title;
+        public Text text;
+        public Sprite icon;
+        /// <summary>The button names of the dialog shown last.</summary>
+        public string[] Buttons { get; private set; } = new string[0];
+        UnityAction<int> result;
+
+        public virtual void Show(string title, string text, params string[] buttons) => Show(title, text, null, null, buttons);
+        public virtual void Show(string title, string text, UnityAction<int> result, params string[] buttons) => Show(title, text, null, result, buttons);
+
+        public virtual void Show(string title, string text, Sprite icon, UnityAction<int> result, params string[] buttons)
+        {
+            if (this.title != null) this.title.text = title;
+            if (this.text != null) this.text.text = text;
+            this.icon = icon;
+            this.result = result;
+            Buttons = buttons ?? new string[0];
+            Show();
+        }
+
+        /// <summary>What a click on button <paramref name="index"/> does: closes the dialog and reports the index.</summary>
+        public void Choose(int index)
+        {
+            var r = result;
+            result = null;
+            Close();
+            r?.Invoke(index);
+        }
+    }
+
+    public class TooltipTrigger : MonoBehaviour
+    {
+        public string tooltipTitle;
+        public string tooltip;
+        public Sprite icon;
+        public string ID { get; private set; }
+
+        public void SetID(string id) => ID = id;
+
+        public void SetContent(string title, string text, string id)
+        {
+            tooltipTitle = title;
+            tooltip = text;
+            ID = id;
+        }
+
+        /// <summary>Closes the shown tooltip of this id; no tooltip is drawn here, so there is nothing to close.</summary>
+        public void CloseToolTip(string id) { }
+    }
+}
