@@ -5,6 +5,7 @@ using ChivoxMedia;
 using LitJson;
 using UnityEngine.UI;
 using AILayer;
+using AiEngine = AILayer.AiEngine;
 using ChivoxAIEngine;
 using System.Text.RegularExpressions;
 

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using LitJson;
 using AILayer;
+using AiEngine = AILayer.AiEngine;
 using GameLink;
 
 /// <summary>
