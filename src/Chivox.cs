@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using WordBankData;
+using static WordBankData;
 using AILayer;
 using AILayer.AiEngine;
 

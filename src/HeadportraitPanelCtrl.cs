@@ -92,7 +92,7 @@ public class HeadportraitPanelCtrl : MonoBehaviour
             WebCamDevice[] devices = WebCamTexture.devices;
             if (devices.Length == 0)
             {
-                PKHint.Get.SetHint("检测到没有摄像头，请检查设备。", () => { gameObject.SetActive(false); });
+                PKHint.Get.SetHint("检测到没有摄像头，请检查设备。", () => { gameObject.SetActive(false); }, null, null);
             }
             else
             {

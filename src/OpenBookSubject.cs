@@ -3,7 +3,6 @@ using System.Linq;
 using BeldeMex;
 using UnityEngine;
 using UnityEngine.UI;
-using Gradient = BeldeMex.Gradient;
 
 /// <summary>
 /// One subject row: picks stage, edition and grade, and locks itself once that subject is unlocked.

@@ -85,7 +85,7 @@ public class PKAiEngineManager : MonoBehaviour
             JsonData _data = JsonMapper.ToObject(result);
 
             // Any errId sets the score to 0.
-            if (_data.Contains("errId"))
+            if (_data.ContainsKey("errId"))
             {
                 Overall = 0;
             }

@@ -430,9 +430,9 @@ public class QuestionManager : UnityUISingleton<QuestionManager>
                 // only after this, e.g. 120 - 100 = 20.
                 UnityUISingleton<AttackResultCtrl>.Instance.SetReward(chunkData.PresentHP, GemCount - UnityUISingleton<SelfDataManager>.Instance.GetGemCount());
                 Debug.Log("chunkid: " + ChunkID + "    userid: " + Data.loginData.data.account);
-                BeldeMexManager.Get.AttackArea(ChunkID, Data.loginData.data.account);
+                BeldeMexManager.Get.AttackArea(ChunkID, Data.loginData.data.account, false);
 
-                SHPhotonGameManager.Instance.SendMyAttackAction(ChunkID);
+                SHPhotonGameManager.Instance.SendMyAttackAction(ChunkID, false);
                 SHPhotonGameManager.Instance.SendChunkOwner(ChunkID);
 
                 if (UnityUISingleton<SelfDataManager>.Instance.IsNovice)

@@ -40,7 +40,7 @@ public class SHTipManager : UnityUISingleton<SHTipManager>
     /// <param name="closeAct"></param>
     /// <param name="isOk"></param>
     /// <param name="okAct"></param>
-    public void SetTipButtons(bool isClose, Action closeAct, bool isOk, Action okAct)
+    public void SetTipButtons(bool isClose, Action closeAct, bool isOk = false, Action okAct = null)
     {
         //设置关闭按钮的状态和内容
         closeButton.gameObject.SetActive(isClose);

@@ -56,7 +56,7 @@ public class UnityUISingleton<T> : MonoBehaviour {
         isShow = true;
         if (showEvent != null)
         {
-            showEvent();
+            showEvent.Invoke();
         }
         
     }
@@ -71,7 +71,7 @@ public class UnityUISingleton<T> : MonoBehaviour {
         canvasGroup.blocksRaycasts = false;
         if (closeEvent != null)
         {
-            closeEvent();
+            closeEvent.Invoke();
         }
         
     }
