@@ -67,7 +67,7 @@ namespace Photon.Pun
             Changed(r);
         }
 
-        /// <summary>Forgets the rooms, the connection and pending callbacks (call with Engine.Reset).</summary>
+        /// <summary>Forgets the rooms, the connection and pending callbacks (call with EngineHost.Reset).</summary>
         public static void Reset()
         {
             rooms.Clear(); queue.Clear(); targets.Clear(); views.Clear();
@@ -188,7 +188,7 @@ namespace Photon.Pun
         /// <summary>Queues a server reply; it runs in the next frame's Update.</summary>
         internal static void Post(Action reply)
         {
-            if (runner == null || !Engine.Roots().Contains(runner))
+            if (runner == null || !EngineHost.Roots().Contains(runner))
             {
                 runner = new GameObject("PhotonMono");
                 UnityEngine.Object.DontDestroyOnLoad(runner);

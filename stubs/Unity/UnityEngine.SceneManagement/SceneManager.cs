@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.SceneManagement: LoadScene takes effect at the end of the frame and the
-// host (the Player, Engine.SceneBuilder) builds the named scene. Part of the Unity stand-in.
+// host (the Player, EngineHost.SceneBuilder) builds the named scene. Part of the Unity stand-in.
 using System;
 using UnityEngine.Events;
 
@@ -11,19 +11,19 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static int sceneCount => 1;
-        public static int sceneCountInBuildSettings => Engine.SceneIndexes.Count;
-        public static Scene GetActiveScene() => Engine.ActiveSceneValue;
-        public static void LoadScene(string sceneName) => Engine.RequestSceneLoad(sceneName);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.RequestSceneLoad(sceneName);
+        public static int sceneCountInBuildSettings => EngineHost.SceneIndexes.Count;
+        public static Scene GetActiveScene() => EngineHost.ActiveSceneValue;
+        public static void LoadScene(string sceneName) => EngineHost.RequestSceneLoad(sceneName);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => EngineHost.RequestSceneLoad(sceneName);
         public static void LoadScene(int sceneBuildIndex)
         {
-            foreach (var pair in Engine.SceneIndexes) if (pair.Value == sceneBuildIndex) { Engine.RequestSceneLoad(pair.Key); return; }
+            foreach (var pair in EngineHost.SceneIndexes) if (pair.Value == sceneBuildIndex) { EngineHost.RequestSceneLoad(pair.Key); return; }
             throw new ArgumentException("Scene with build index " + sceneBuildIndex + " is not known");
         }
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
-            Engine.RequestSceneLoad(sceneName);
+            EngineHost.RequestSceneLoad(sceneName);
             loadedOps.Add(op);
             return op;
         }
@@ -48,7 +48,7 @@ namespace UnityEngine
         public int buildIndex => index;
         public bool isLoaded => sceneName != null;
         public bool IsValid() => sceneName != null;
-        public GameObject[] GetRootGameObjects() => Engine.RootObjects();
+        public GameObject[] GetRootGameObjects() => EngineHost.RootObjects();
         public static bool operator ==(Scene a, Scene b) => a.sceneName == b.sceneName;
         public static bool operator !=(Scene a, Scene b) => a.sceneName != b.sceneName;
         public override bool Equals(object o) => o is Scene s && s == this;

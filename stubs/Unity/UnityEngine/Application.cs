@@ -26,7 +26,7 @@ namespace UnityEngine
                 foreach (Func<bool> f in wantsToQuit.GetInvocationList())
                     if (!f()) return;
             quitting?.Invoke();
-            Engine.Quit();
+            EngineHost.Quit();
         }
         public static void CancelQuit() => cancelQuit = true;
         internal static void ResetEvents() { logMessageReceived = null; logMessageReceivedThreaded = null; wantsToQuit = null; quitting = null; }

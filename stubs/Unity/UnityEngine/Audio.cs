@@ -6,7 +6,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN = 0, MPEG = 13, WAV = 20 }
 
     public class AudioClip : Object
     {

@@ -20,7 +20,7 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             Init(name, components.Any(t => typeof(RectTransform).IsAssignableFrom(t)));
-            Engine.Register(this);
+            EngineHost.Register(this);
             foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
         }
         GameObject(bool blank) { }
@@ -38,7 +38,7 @@ namespace UnityEngine
             transformField = rect ? new RectTransform() : new Transform();
             transformField.gameObjectField = this;
             components.Add(transformField);
-            sceneField = Engine.ActiveSceneValue;
+            sceneField = EngineHost.ActiveSceneValue;
         }
 
         internal void ReplaceTransform(Transform t)
@@ -65,7 +65,7 @@ namespace UnityEngine
             bool before = activeInHierarchy;
             activeSelfField = value;
             bool after = activeInHierarchy;
-            if (before != after) Engine.ActivationChanged(this, after);
+            if (before != after) EngineHost.ActivationChanged(this, after);
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -82,7 +82,7 @@ namespace UnityEngine
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (rt != null && GetComponentStrict(rt) == null) AddComponent(rt);
-            Engine.ComponentAdded(c);
+            EngineHost.ComponentAdded(c);
             return c;
         }
 
@@ -92,7 +92,7 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             var c = GetComponentStrict(type);
-            if (c == null && Engine.CanCreateBlank(type)) c = AddComponent(type);
+            if (c == null && EngineHost.CanCreateBlank(type)) c = AddComponent(type);
             return c;
         }
         public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
@@ -106,10 +106,10 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             var found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-            if (found == null && Engine.CanCreateBlank(typeof(T))) found = (T)(object)AddComponent(typeof(T));
+            if (found == null && EngineHost.CanCreateBlank(typeof(T))) found = (T)(object)AddComponent(typeof(T));
             return found;
         }
-        public Component GetComponentInChildren(Type type) => (Component)GetComponentsInChildren<Component>(false).FirstOrDefault(type.IsInstanceOfType) ?? (Engine.CanCreateBlank(type) ? AddComponent(type) : null);
+        public Component GetComponentInChildren(Type type) => (Component)GetComponentsInChildren<Component>(false).FirstOrDefault(type.IsInstanceOfType) ?? (EngineHost.CanCreateBlank(type) ? AddComponent(type) : null);
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -141,14 +141,14 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
-            foreach (var c in components.ToList()) Engine.Invoke(c, methodName, value);
+            foreach (var c in components.ToList()) EngineHost.Invoke(c, methodName, value);
         }
 
         public static GameObject Find(string name)
         {
             if (string.IsNullOrEmpty(name)) return null;
             var parts = name.TrimStart('/').Split('/');
-            foreach (var root in Engine.Roots().Where(r => r.activeInHierarchy))
+            foreach (var root in EngineHost.Roots().Where(r => r.activeInHierarchy))
             {
                 if (root.name != parts[0]) continue;
                 if (parts.Length == 1) return root;
@@ -156,12 +156,12 @@ namespace UnityEngine
                 if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
             }
             if (parts.Length == 1)
-                return Engine.AllObjects(false).FirstOrDefault(g => g.name == name);
+                return EngineHost.AllObjects(false).FirstOrDefault(g => g.name == name);
             return null;
         }
-        public static GameObject FindWithTag(string tag) => Engine.AllObjects(false).FirstOrDefault(g => g.tag == tag);
+        public static GameObject FindWithTag(string tag) => EngineHost.AllObjects(false).FirstOrDefault(g => g.tag == tag);
         public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllObjects(false).Where(g => g.tag == tag).ToArray();
+        public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.AllObjects(false).Where(g => g.tag == tag).ToArray();
         public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
     }
 
@@ -203,7 +203,7 @@ namespace UnityEngine
             {
                 if (enabledField == value) return;
                 enabledField = value;
-                if (gameObject != null && gameObject.activeInHierarchy) Engine.EnabledChanged(this, value);
+                if (gameObject != null && gameObject.activeInHierarchy) EngineHost.EnabledChanged(this, value);
             }
         }
         public bool isActiveAndEnabled => enabledField && gameObject != null && gameObject.activeInHierarchy;

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.MonoBehaviour: coroutines (stepped once per frame by Engine), Invoke and
-// the life-cycle messages, which Engine calls by name as Unity does. Part of the Unity stand-in.
+// Stand-in for UnityEngine.MonoBehaviour: coroutines (stepped once per frame by EngineHost), Invoke and
+// the life-cycle messages, which EngineHost calls by name as Unity does. Part of the Unity stand-in.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,14 +10,14 @@ namespace UnityEngine
     {
         internal bool awoken, started, startQueued;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal readonly List<Engine.Invocation> invocations = new List<Engine.Invocation>();
+        internal readonly List<EngineHost.Invocation> invocations = new List<EngineHost.Invocation>();
         public bool useGUILayout { get; set; } = true;
 
         internal override void ResetRuntimeState()
         {
             awoken = started = startQueued = false;
             typeof(MonoBehaviour).GetField(nameof(coroutines), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, new List<Coroutine>());
-            typeof(MonoBehaviour).GetField(nameof(invocations), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, new List<Engine.Invocation>());
+            typeof(MonoBehaviour).GetField(nameof(invocations), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, new List<EngineHost.Invocation>());
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -30,13 +30,13 @@ namespace UnityEngine
             }
             var c = new Coroutine(this, routine);
             coroutines.Add(c);
-            Engine.Step(c);
+            EngineHost.Step(c);
             return c;
         }
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            var m = Engine.FindMethod(GetType(), methodName);
+            var m = EngineHost.FindMethod(GetType(), methodName);
             var r = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
             var c = StartCoroutine(r);
             if (c != null) c.methodName = methodName;
@@ -47,8 +47,8 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { foreach (var c in coroutines.ToArray()) if (c.methodName == methodName) c.Stop(); }
         public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
 
-        public void Invoke(string methodName, float time) => invocations.Add(new Engine.Invocation { method = methodName, due = Time.time + time, repeat = -1 });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => invocations.Add(new Engine.Invocation { method = methodName, due = Time.time + time, repeat = repeatRate });
+        public void Invoke(string methodName, float time) => invocations.Add(new EngineHost.Invocation { method = methodName, due = Time.time + time, repeat = -1 });
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => invocations.Add(new EngineHost.Invocation { method = methodName, due = Time.time + time, repeat = repeatRate });
         public void CancelInvoke() => invocations.Clear();
         public void CancelInvoke(string methodName) => invocations.RemoveAll(i => i.method == methodName);
         public bool IsInvoking() => invocations.Count > 0;

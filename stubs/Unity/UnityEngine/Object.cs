@@ -35,13 +35,13 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             if (IsNull(obj)) return;
-            Engine.ScheduleDestroy(obj, t);
+            EngineHost.ScheduleDestroy(obj, t);
         }
         public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             if (IsNull(obj)) return;
-            Engine.DestroyNow(obj);
+            EngineHost.DestroyNow(obj);
         }
         public static void DontDestroyOnLoad(Object target)
         {
@@ -54,10 +54,10 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
-            => Engine.AllObjects(includeInactive).SelectMany(g => g.components).OfType<T>()
-                .Concat(Engine.AllObjects(includeInactive).OfType<T>()).Distinct().ToArray();
+            => EngineHost.AllObjects(includeInactive).SelectMany(g => g.components).OfType<T>()
+                .Concat(EngineHost.AllObjects(includeInactive).OfType<T>()).Distinct().ToArray();
         public static Object[] FindObjectsOfType(Type type)
-            => Engine.AllObjects(false).Cast<Object>().Concat(Engine.AllObjects(false).SelectMany(g => g.components))
+            => EngineHost.AllObjects(false).Cast<Object>().Concat(EngineHost.AllObjects(false).SelectMany(g => g.components))
                 .Where(type.IsInstanceOfType).ToArray();
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false);
@@ -96,7 +96,7 @@ namespace UnityEngine
             clone.name = srcGo.name + "(Clone)";
             foreach (var pair in map.ToList())
                 if (pair.Value is Component c) RemapFields(c, map);
-            Engine.OnCloned(clone, parent);
+            EngineHost.OnCloned(clone, parent);
             if (original is Component oc) return (Object)map[oc];
             return clone;
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Time: the frame loop (Engine.Frame) advances it; timeScale applies.
+// Stand-in for UnityEngine.Time: the frame loop (EngineHost.Frame) advances it; timeScale applies.
 // Part of the Unity stand-in (stubs/Unity).
 using System;
 

@@ -72,9 +72,9 @@ namespace UnityEngine
             bool wasRoot = parentField == null;
             SetParentRaw(p);
             if (worldPositionStays) position = world;
-            Engine.ParentChanged(gameObject, wasRoot);
+            EngineHost.ParentChanged(gameObject, wasRoot);
             bool after = gameObject.activeInHierarchy;
-            if (before != after) Engine.ActivationChanged(gameObject, after);
+            if (before != after) EngineHost.ActivationChanged(gameObject, after);
         }
 
         public Transform GetChild(int index)
@@ -82,8 +82,8 @@ namespace UnityEngine
             if (index < 0) throw new UnityException("Transform child out of bounds");
             while (index >= children.Count)
             {
-                if (!Engine.SceneStandIn) throw new UnityException("Transform child out of bounds");
-                Engine.CreateBlankChild(this, "Child" + children.Count);
+                if (!EngineHost.SceneStandIn) throw new UnityException("Transform child out of bounds");
+                EngineHost.CreateBlankChild(this, "Child" + children.Count);
             }
             return children[index];
         }
@@ -104,19 +104,19 @@ namespace UnityEngine
         public Transform Find(string path)
         {
             var t = FindStrict(path);
-            if (t != null || !Engine.SceneStandIn) return t;
+            if (t != null || !EngineHost.SceneStandIn) return t;
             Transform cur = this;
             foreach (var part in path.Split('/'))
             {
                 if (part == "") continue;
                 var next = cur.children.FirstOrDefault(c => c.name == part);
-                cur = next ?? Engine.CreateBlankChild(cur, part);
+                cur = next ?? EngineHost.CreateBlankChild(cur, part);
             }
             return cur;
         }
         public Transform FindChild(string path) => Find(path);
 
-        public int GetSiblingIndex() => parentField == null ? Engine.RootIndex(gameObject) : parentField.children.IndexOf(this);
+        public int GetSiblingIndex() => parentField == null ? EngineHost.RootIndex(gameObject) : parentField.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentField == null) return;

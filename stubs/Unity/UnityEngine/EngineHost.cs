@@ -9,7 +9,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public static class Engine
+    public static class EngineHost
     {
         internal class Invocation { public string method; public float due; public float repeat; }
 
