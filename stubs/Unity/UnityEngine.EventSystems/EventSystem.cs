@@ -20,12 +20,12 @@ namespace UnityEngine.EventSystems
         static readonly List<EventSystem> systems = new List<EventSystem>();
         GameObject selected;
 
-        // The first enabled one still in the live scene (Engine.Reset forgets objects without disabling them).
+        // The first enabled one still in the live scene (EngineHost.Reset forgets objects without disabling them).
         public static EventSystem current
         {
             get
             {
-                var roots = Engine.Roots();
+                var roots = EngineHost.Roots();
                 systems.RemoveAll(s => !roots.Contains(s.transform.root.gameObject));
                 return systems.Count > 0 ? systems[0] : null;
             }

@@ -40,23 +40,9 @@ namespace UnityEngine.UI
         public bool showMaskGraphic { get; set; } = true;
     }
 
-    public interface ICanvasRaycastFilter
-    {
-        bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
-    }
-
     public abstract class BaseMeshEffect : UIBehaviour
     {
         public abstract void ModifyMesh(VertexHelper vh);
-    }
-
-    public struct UIVertex
-    {
-        public Vector3 position;
-        public Vector3 normal;
-        public Vector4 tangent;
-        public Color32 color;
-        public Vector2 uv0;
     }
 
     // The vertices and triangle indices of a graphic's mesh, as plain lists.
@@ -86,9 +72,4 @@ namespace UnityEngine.UI
             foreach (int i in indices) stream.Add(verts[i]);
         }
     }
-}
-
-namespace UnityEngine
-{
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 }
