@@ -295,6 +295,7 @@ public class Data
 
 		Debug.Log(pDataStr);
 		loginData = JsonUtility.FromJson<LoginData>(pDataStr);
+		cardObj = loginData.data.Card("AI_DEMO");
 		WebTools.SetPortrait();
 
 		// The HIGHVIP card grants the AI layer only while its end time is in the future.

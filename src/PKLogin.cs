@@ -77,7 +77,6 @@ public class PKLogin : MonoBehaviour
     /// <param name="isOn"></param>
     public void ChangeObj(bool isOn)
     {
-        if (isOn == isPassWord) return;
         isPassWord = isOn;
         if (isPassWord)
         {

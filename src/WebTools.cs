@@ -285,6 +285,7 @@ public class WebTools
                 else
                 {
                     LogManager.WebLog(wwwImage.url, null, wwwImage.error);
+                    break;
                 }
             }
         }

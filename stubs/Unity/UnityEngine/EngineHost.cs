@@ -55,6 +55,11 @@ namespace UnityEngine
         {
             foreach (var g in Walk(clone)) { Register(g); g.sceneField = ActiveSceneValue; }
             if (parent != null) clone.transform.SetParentRaw(parent);
+            var outer = building;
+            var fill = building = new List<Component>(Walk(clone).SelectMany(g => g.components));
+            try { for (int i = 0; i < fill.Count; i++) FillReferences(fill[i]); }
+            finally { building = outer; }
+            if (outer != null) { outer.AddRange(fill); return; }
             foreach (var g in Walk(clone))
                 foreach (var c in g.components.ToList()) ComponentAdded(c);
         }
@@ -67,9 +72,79 @@ namespace UnityEngine
 
         internal static void ParentChanged(GameObject go, bool wasRoot) { }
 
-        internal static void ComponentAdded(Component c)
+        /// <summary>
+        /// The scene stand-in: serialized fields a scene or prefab would have set and that are null are
+        /// filled. A game component type is the scene's object of that type if there is one; any other
+        /// object reference is a blank child named after the field; art is a blank placeholder; strings,
+        /// lists, arrays and [Serializable] classes are empty, as Unity deserializes them.
+        /// </summary>
+        internal static void FillReferences(Component c)
+        {
+            if (!SceneStandIn || c.destroyed || c.GetType().Assembly == typeof(EngineHost).Assembly) return;
+            for (Type t = c.GetType(); t != null && t.Assembly != typeof(EngineHost).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                    if (f.GetValue(c) is object v && !(v is Object o && o.destroyed)) continue;
+                    var value = BlankValue(c, f.Name, f.FieldType);
+                    if (value != null) f.SetValue(c, value);
+                }
+        }
+
+        /// <summary>The nearest descendant with this name (a scene names an object after the field that holds it).</summary>
+        static Transform Named(Transform root, string name)
+        {
+            var queue = new Queue<Transform>(root.children);
+            while (queue.Count > 0)
+            {
+                var t = queue.Dequeue();
+                if (t.name == name) return t;
+                foreach (var c in t.children) queue.Enqueue(c);
+            }
+            return null;
+        }
+
+        static object BlankValue(Component owner, string name, Type type)
+        {
+            if (type == typeof(string)) return "";
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            var named = Named(owner.transform, name);
+            if (type == typeof(GameObject)) return (named ?? CreateBlankChild(owner.transform, name)).gameObject;
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                var child = named ?? CreateBlankChild(owner.transform, name);
+                if (type == typeof(RectTransform) && !(child is RectTransform)) { child.ConvertToRect(); child = child.gameObject.transform; }
+                return child;
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (!CanCreateBlank(type)) return null;
+                if (type.Assembly != typeof(EngineHost).Assembly)
+                {
+                    var existing = AllObjects(true).Where(g => g.scene == owner.gameObject.scene)
+                        .SelectMany(g => g.components).FirstOrDefault(x => x != owner && !x.destroyed && type.IsInstanceOfType(x));
+                    if (existing != null) return existing;
+                }
+                if (named != null) return named.gameObject.GetComponentStrict(type) ?? named.gameObject.AddComponent(type, true);
+                return CreateBlankChild(owner.transform, name).gameObject.AddComponent(type, true);
+            }
+            if (type == typeof(TextAsset) || type.IsAbstract) return null;
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                var art = (Object)Activator.CreateInstance(type, true);
+                art.name = name;
+                return art;
+            }
+            if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
+                return Activator.CreateInstance(type);
+            return null;
+        }
+
+        internal static void ComponentAdded(Component c, bool blank = false)
         {
             if (building != null) { building.Add(c); return; }
+            if (blank) FillReferences(c);
             if (c is MonoBehaviour mb && c.gameObject.activeInHierarchy) Wake(mb);
         }
 
@@ -126,7 +201,11 @@ namespace UnityEngine
             ActiveSceneValue = new Scene(name, SceneBuildIndex(name));
             building = new List<Component>();
             var list = building;
-            try { build(); }
+            try
+            {
+                build();
+                for (int i = 0; i < list.Count; i++) FillReferences(list[i]);
+            }
             finally { building = null; }
             foreach (var c in list.OfType<MonoBehaviour>())
                 if (c.gameObject.activeInHierarchy && !c.awoken) Wake(c);
@@ -291,6 +370,8 @@ namespace UnityEngine
         /// <summary>Forgets every object and pending work (tests start each case from nothing).</summary>
         public static void Reset()
         {
+            foreach (var go in all) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
+            Application.ResetEvents();
             all.Clear(); destroyQueue.Clear(); startQueue.Clear(); endOfFrame.Clear();
             pendingScene = null; building = null; HasQuit = false; SceneBuilder = null;
             Time.ResetClock();

@@ -69,7 +69,8 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type)
+        public Component AddComponent(Type type) => AddComponent(type, false);
+        internal Component AddComponent(Type type, bool blank)
         {
             if (typeof(Transform).IsAssignableFrom(type))
             {
@@ -82,7 +83,7 @@ namespace UnityEngine
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (rt != null && GetComponentStrict(rt) == null) AddComponent(rt);
-            EngineHost.ComponentAdded(c);
+            EngineHost.ComponentAdded(c, blank);
             return c;
         }
 
@@ -92,7 +93,7 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             var c = GetComponentStrict(type);
-            if (c == null && EngineHost.CanCreateBlank(type)) c = AddComponent(type);
+            if (c == null && EngineHost.CanCreateBlank(type)) c = AddComponent(type, true);
             return c;
         }
         public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
@@ -106,10 +107,10 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             var found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-            if (found == null && EngineHost.CanCreateBlank(typeof(T))) found = (T)(object)AddComponent(typeof(T));
+            if (found == null && EngineHost.CanCreateBlank(typeof(T))) found = (T)(object)AddComponent(typeof(T), true);
             return found;
         }
-        public Component GetComponentInChildren(Type type) => (Component)GetComponentsInChildren<Component>(false).FirstOrDefault(type.IsInstanceOfType) ?? (EngineHost.CanCreateBlank(type) ? AddComponent(type) : null);
+        public Component GetComponentInChildren(Type type) => (Component)GetComponentsInChildren<Component>(false).FirstOrDefault(type.IsInstanceOfType) ?? (EngineHost.CanCreateBlank(type) ? AddComponent(type, true) : null);
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {

@@ -1,0 +1,199 @@
+// The Player's user input: each line is a click, a call, typing, a choice or a wait, acting only on
+// objects that are active in the hierarchy and not behind a hidden CanvasGroup, as a click on the
+// screen would. Tests drive scenes through the same commands.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace ProgramPlayer
+{
+    public static class Commands
+    {
+        public const string Help = "commands: click <path> | call <path> <Component>.<Method> [args] | type <path> <text> | select <path> <index> | wait <seconds> | show [path] | quit";
+
+        /// <summary>Runs one command line; returns what it prints. Waiting is left to the caller (Player.Wait).</summary>
+        public static string Run(string line, Action<float> wait)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return "";
+            string verb = Word(ref line);
+            switch (verb)
+            {
+                case "click": return Click(Find(Word(ref line)));
+                case "call":
+                {
+                    var go = Find(Word(ref line));
+                    return Call(go, Word(ref line), Args(line));
+                }
+                case "type":
+                {
+                    var go = Find(Word(ref line));
+                    return Type(go, line);
+                }
+                case "select":
+                {
+                    var go = Find(Word(ref line));
+                    return Select(go, int.Parse(line.Trim(), CultureInfo.InvariantCulture));
+                }
+                case "wait": wait(float.Parse(line.Trim(), CultureInfo.InvariantCulture)); return "";
+                case "show": return Show(line.Trim());
+                case "quit": Application.Quit(); return "";
+                default: return Help;
+            }
+        }
+
+        static string Word(ref string line)
+        {
+            line = line.TrimStart();
+            if (line.StartsWith("\""))
+            {
+                int end = line.IndexOf('"', 1);
+                string quoted = end < 0 ? line.Substring(1) : line.Substring(1, end - 1);
+                line = end < 0 ? "" : line.Substring(end + 1);
+                return quoted;
+            }
+            int sp = line.IndexOf(' ');
+            string w = sp < 0 ? line : line.Substring(0, sp);
+            line = sp < 0 ? "" : line.Substring(sp + 1);
+            return w;
+        }
+
+        static List<string> Args(string line)
+        {
+            var list = new List<string>();
+            while (line.Trim().Length > 0) list.Add(Word(ref line));
+            return list;
+        }
+
+        /// <summary>Finds an object by its path from a root ("Canvas/PKLogin/userName"); never creates one.</summary>
+        public static GameObject Find(string path)
+        {
+            var parts = path.Split('/');
+            foreach (var root in EngineHost.RootObjects().Where(r => r.name == parts[0]))
+            {
+                var t = root.transform;
+                foreach (var p in parts.Skip(1))
+                {
+                    t = t.Cast<Transform>().FirstOrDefault(c => c.name == p);
+                    if (t == null) break;
+                }
+                if (t != null) return t.gameObject;
+            }
+            throw new InvalidOperationException("no object " + path);
+        }
+
+        static void Reachable(GameObject go)
+        {
+            if (!go.activeInHierarchy) throw new InvalidOperationException(go.name + " is not active");
+            for (var t = go.transform; t != null; t = t.parent)
+                foreach (var cg in t.GetComponents<CanvasGroup>())
+                    if (!cg.interactable || !cg.blocksRaycasts) throw new InvalidOperationException(go.name + " is behind a hidden panel");
+        }
+
+        static string Click(GameObject go)
+        {
+            Reachable(go);
+            var toggle = go.GetComponents<Toggle>().FirstOrDefault();
+            if (toggle != null) { toggle.isOn = !toggle.isOn; return ""; }
+            var button = go.GetComponents<Button>().FirstOrDefault();
+            if (button == null) throw new InvalidOperationException(go.name + " has no Button or Toggle");
+            if (button.interactable) button.onClick.Invoke();
+            return "";
+        }
+
+        static string Call(GameObject go, string target, List<string> args)
+        {
+            Reachable(go);
+            int dot = target.LastIndexOf('.');
+            string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+            var component = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == typeName || c.GetType().FullName == typeName)
+                ?? throw new InvalidOperationException(go.name + " has no " + typeName);
+            var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Count && m.GetParameters().Length >= args.Count)
+                ?? throw new InvalidOperationException(typeName + " has no public method " + methodName + " taking " + args.Count + " arguments");
+            var ps = method.GetParameters();
+            var values = ps.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+            var result = method.Invoke(component, values);
+            if (result is System.Collections.IEnumerator routine && component is MonoBehaviour mb) mb.StartCoroutine(routine);
+            return "";
+        }
+
+        static object Convert(string text, System.Type type)
+        {
+            if (type == typeof(string)) return text;
+            if (type.IsEnum) return Enum.Parse(type, text, true);
+            if (type == typeof(DateTime)) return DateTime.Parse(text, CultureInfo.InvariantCulture);
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        static string Type(GameObject go, string text)
+        {
+            Reachable(go);
+            var input = go.GetComponents<InputField>().FirstOrDefault();
+            if (input != null) { input.text = text; input.onEndEdit.Invoke(text); return ""; }
+            var tmp = go.GetComponents<TMP_InputField>().FirstOrDefault() ?? throw new InvalidOperationException(go.name + " has no input field");
+            tmp.text = text;
+            tmp.onEndEdit.Invoke(text);
+            return "";
+        }
+
+        static string Select(GameObject go, int index)
+        {
+            Reachable(go);
+            var dd = go.GetComponents<Dropdown>().FirstOrDefault();
+            if (dd != null) { dd.value = index; return ""; }
+            var tmp = go.GetComponents<TMP_Dropdown>().FirstOrDefault() ?? throw new InvalidOperationException(go.name + " has no dropdown");
+            tmp.value = index;
+            return "";
+        }
+
+        /// <summary>The tree below a path (or every root): names, inactive marks, and what each control shows.</summary>
+        public static string Show(string path)
+        {
+            var sb = new StringBuilder();
+            var roots = path.Length > 0 ? new[] { Find(path) } : EngineHost.RootObjects();
+            foreach (var r in roots) Describe(r, 0, sb);
+            return sb.ToString();
+        }
+
+        static void Describe(GameObject go, int depth, StringBuilder sb)
+        {
+            sb.Append(' ', depth * 2).Append(go.name);
+            if (!go.activeSelf) sb.Append(" (inactive)");
+            foreach (var c in go.GetComponents<Component>())
+            {
+                string state = State(c);
+                if (state != null) sb.Append("  [").Append(state).Append(']');
+            }
+            sb.AppendLine();
+            foreach (Transform child in go.transform) Describe(child.gameObject, depth + 1, sb);
+        }
+
+        static string State(Component c)
+        {
+            switch (c)
+            {
+                case Text t: return "Text \"" + t.text + "\"";
+                case TMP_Text t: return "Text \"" + t.text + "\"";
+                case InputField f: return "InputField \"" + f.text + "\"";
+                case TMP_InputField f: return "InputField \"" + f.text + "\"";
+                case Toggle t: return "Toggle " + (t.isOn ? "on" : "off");
+                case Dropdown d: return "Dropdown " + d.value + " of [" + string.Join(", ", d.options.Select(o => o.text)) + "]";
+                case TMP_Dropdown d: return "Dropdown " + d.value + " of [" + string.Join(", ", d.options.Select(o => o.text)) + "]";
+                case Slider s: return "Slider " + s.value;
+                case Button b: return b.interactable ? "Button" : "Button (not interactable)";
+                case Image i when i.fillAmount < 1: return "Image fill " + i.fillAmount.ToString("0.00", CultureInfo.InvariantCulture);
+                case CanvasGroup g: return "CanvasGroup alpha " + g.alpha.ToString("0.##", CultureInfo.InvariantCulture) + (g.interactable ? "" : " (no input)");
+                case Transform _: return null;
+                case Behaviour b when !b.enabled: return b.GetType().Name + " (disabled)";
+                default: return c.GetType().Assembly == typeof(Commands).Assembly || c.GetType().Assembly == typeof(EngineHost).Assembly ? null : c.GetType().Name;
+            }
+        }
+    }
+}
