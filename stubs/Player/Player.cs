@@ -18,18 +18,6 @@ namespace ProgramPlayer
             EngineHost.BuildScene(scene, () => Scenes.Build(scene));
         }
 
-        /// <summary>Runs frames of <paramref name="dt"/> seconds until <paramref name="done"/> holds or the time is up.</summary>
-        public static bool RunUntil(Func<bool> done, float seconds, float dt = 0.05f)
-        {
-            for (float t = 0; t < seconds; t += dt)
-            {
-                if (done()) return true;
-                if (EngineHost.HasQuit) return false;
-                EngineHost.Frame(dt);
-            }
-            return done();
-        }
-
         static int Main(string[] args)
         {
             var lines = new BlockingCollection<string>();
