@@ -74,8 +74,9 @@ public sealed class GameServer : IDisposable
         b.WebHost.UseUrls(args != null ? b.Configuration["urls"] ?? url : url);
         app = b.Build();
         app.Run(Handle);
-        Accounts.Map(this);
-        Homeland.Map(this);
+        // Each area (one file a server: Accounts, Homeland, ...) maps its routes in a static Map(GameServer).
+        foreach (var area in typeof(GameServer).Assembly.GetTypes().OrderBy(t => t.Name))
+            area.GetMethod("Map", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public, new[] { typeof(GameServer) })?.Invoke(null, new object[] { this });
         app.Start();
         BaseUrl = app.Urls.First().TrimEnd('/');
     }

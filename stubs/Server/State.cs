@@ -31,7 +31,8 @@ public sealed class SmsCode
     public bool Used;
 }
 
-public sealed class State
+/// <summary>The servers' memory; each area may add its part in its own file (partial).</summary>
+public sealed partial class State
 {
     /// <summary>The clock in unix seconds; a test may replace it to step past the 120 s SMS rule.</summary>
     public Func<long> Now = () => DateTimeOffset.UtcNow.ToUnixTimeSeconds();

@@ -17,7 +17,7 @@ namespace Program.Tests
     /// Each test starts from nothing: a fresh persistentDataPath, no objects, and the Player's scene
     /// built as the Player builds it. One server stand-in runs in-process for the whole run.
     /// </summary>
-    public abstract class GameTest : IDisposable
+    public abstract partial class GameTest : IDisposable
     {
         protected static readonly GameServer Server = StartServer();
         static int nextPhone = 1000;
