@@ -30,6 +30,7 @@ public class AssetbundleManager
             BookListBundle.Unload(true);
         }
         BookListBundle = AssetBundle.LoadFromFile(Application.persistentDataPath + "/AI/books.ab");
+        LoadWordBundle();
     }
 
     /// <summary>

@@ -33,7 +33,6 @@ public class CoreEngine : MonoBehaviour {
     }
     void Update() {
         if (Director.isLogin) {
-            Data.runTime += Time.deltaTime;
             UpdateTime();
         }
 
@@ -434,7 +433,7 @@ public class CoreEngine : MonoBehaviour {
         }
 
 
-        if (Data.runTime >= Constants.MaxTime && !isQuit) {
+        if (Data.runTime >= Constants.MaxTime) {
             Debug.Log("退出");
             if (!isQuit) {
                 isQuit = true;

@@ -123,7 +123,7 @@ public class HeadportraitPanelCtrl : MonoBehaviour
         var anchor = mRootCanvas.GetComponent<CanvasScaler>();
 
         var x = worldCorners.x - rect.sizeDelta.x * rect.pivot.x * (Screen.width / anchor.referenceResolution.x);
-        var y = worldCorners.y - rect.sizeDelta.y * rect.pivot.x * (Screen.width / anchor.referenceResolution.x);
+        var y = worldCorners.y - rect.sizeDelta.y * rect.pivot.y * (Screen.width / anchor.referenceResolution.x);
 
         targetRect = new Rect(x, y, rect.sizeDelta.x * (Screen.width / anchor.referenceResolution.x),
             rect.sizeDelta.y * (Screen.width / anchor.referenceResolution.x));

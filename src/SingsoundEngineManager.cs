@@ -1,44 +1,25 @@
 using System;
 using System.Collections;
-using LitJson;
 using UnityEngine;
 
 /// <summary>
-/// Readies the SingSound engine before PKMain: GetKey fetches the app key and secret into
-/// SSoundEngine, GetWarrantId gets a warrant (WebTools.GetWarrantId → Chivox.warrantId).
-/// Both always call done, so a failure does not stop the loading.
+/// Readies the SingSound engine before PKMain: GetKey puts the app key and secret into SSoundEngine
+/// (the code names no server that hands them out, so they are kept here as placeholders, the way
+/// Aiengine1 keeps the Chivox keys and Constants the signing secrets); GetWarrantId then asks the
+/// vendor for a warrant with them (WebTools.GetWarrantId → Chivox.warrantId). Both always call
+/// done, so a failure does not stop the loading.
 /// </summary>
 public class SingsoundEngineManager : Singleton<SingsoundEngineManager>
 {
-    const string KeyUrl = "https://api.app.example/aiapp_api.php?action=getSSoundKey";
+    const string AppKey = "YOUR_SSOUND_APP_KEY";
+    const string SecretKey = "YOUR_SSOUND_SECRET_KEY";
 
     public IEnumerator GetKey(Action done)
     {
-        string timeStamp = Tools.GetTimeStamp();
-        WWWForm form = new WWWForm();
-        form.AddField("safekey", Tools.UserMd5(Constants.TKsecretid + timeStamp));
-        form.AddField("timestamp", timeStamp);
-        form.AddField("account", Data.loginData.data.account);
-        WWW www = new WWW(KeyUrl, form);
-        yield return www;
-        if (!string.IsNullOrEmpty(www.error))
-        {
-            Debug.Log(www.error);
-        }
-        else
-        {
-            JsonData json = JsonMapper.ToObject(www.text);
-            if (json["errorinfo"]["errorid"].ToString() == "1")
-            {
-                SSoundEngine.appKey = json["data"]["appKey"].ToString();
-                SSoundEngine.secretKey = json["data"]["secretKey"].ToString();
-            }
-            else
-            {
-                Debug.Log("SingSound key refused: " + www.text);
-            }
-        }
+        SSoundEngine.appKey = AppKey;
+        SSoundEngine.secretKey = SecretKey;
         done?.Invoke();
+        yield break;
     }
 
     public IEnumerator GetWarrantId(Action done)

@@ -45,7 +45,6 @@ public class UpdateUserPassword : MonoBehaviour
             icon = Icon_Default;
         }
         Icon_image.texture = icon;
-        DeleteAccout("13800000000");
     }
 
     private void OnEnable()

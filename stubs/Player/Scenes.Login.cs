@@ -30,6 +30,9 @@ namespace ProgramPlayer
             var noHint = Child(login, "Bar_NoHint");
             noHint.SetActive(false);
             Set(login.GetComponent<PKLogin>(), "loadingPanelObj", Child(canvas, "LoadingPanel", typeof(LoadPanelCtrl)));
+            var progress = Child(Find(canvas, "LoadingPanel"), "Progress");
+            Child(progress, "progressImage", typeof(Image));
+            Child(progress, "progressText", typeof(TMPro.TextMeshProUGUI));
             Find(canvas, "LoadingPanel").SetActive(false);
 
             var signUp = Child(canvas, "SignUpPanel", typeof(SignUpPanelCtrl));

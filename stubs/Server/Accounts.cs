@@ -10,7 +10,7 @@ namespace ProgramServer;
 static class Accounts
 {
     // The same scrubbed placeholders as src (Constants.TKsecretid; PKLogin.LoginCtrl's salt literal).
-    const string TKsecretid = "YOUR_TK_SECRET";
+    internal const string TKsecretid = "YOUR_TK_SECRET";
     const string SignSalt = "YOUR_SIGN_SALT";
 
     const string Api = "https://api.app.example/aiapp_api.php?action=";
