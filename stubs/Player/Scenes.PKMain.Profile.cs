@@ -37,6 +37,7 @@ namespace ProgramPlayer
         {
             var main = Child(canvas, "PKMainManager", typeof(PKMainManager));
             var headMain = Head(main, "Head_Main");
+            Set(main.GetComponent<PKMainManager>(), "Head_Main", headMain.GetComponent<HeadRoot>());
             Child(main, "Glod_text", typeof(Text));
 
             // The profile card, opened from the header.
@@ -46,6 +47,7 @@ namespace ProgramPlayer
 
             var self = Child(profile, "PKSelfDataBar", typeof(PKSelfDataBar));
             var selfHead = Head(self, "_head");
+            Set(self.GetComponent<PKSelfDataBar>(), "_head", selfHead.GetComponent<HeadRoot>());
             foreach (var n in new[] { "data_Name_CN", "data_Name_EN", "data_ID", "data_Bron" }) Child(self, n, typeof(TextMeshProUGUI));
             var changeHead = Child(self, "HeadChangeBar", typeof(Button));
 
@@ -60,8 +62,8 @@ namespace ProgramPlayer
             Child(rename, "inputField", typeof(TMP_InputField));
             Child(rename, "mask", typeof(Mask));
             Child(rename, "Bar_Hint", typeof(TextMeshProUGUI)).SetActive(false);
-            Set(rename.GetComponent<NameChangeBar>(), "names", new[] { headMain, self.transform.Find("data_Name_CN").gameObject, selfHead }
-                .Select(g => g.GetComponentInChildren<TextMeshProUGUI>()).ToArray());
+            Set(rename.GetComponent<NameChangeBar>(), "names", new[] { Find(headMain, "Name"), Find(self, "data_Name_CN"), Find(selfHead, "Name") }
+                .Select(g => g.GetComponent<TextMeshProUGUI>()).ToArray());
 
             // Tabs: personal data, password.
             var tabs = Child(profile, "PKRadioBtn", typeof(PKRadioBtn));
@@ -91,7 +93,7 @@ namespace ProgramPlayer
             Child(photo, "screenShotArea");
             Child(Child(photo, "photoAlbumObj"), "photoAlbumRawImage", typeof(RawImage));
             Find(photo, "photoAlbumObj").SetActive(false);
-            Set(photo.GetComponent<HeadportraitPanelCtrl>(), "userImage1", selfHead.GetComponentInChildren<RawImage>());
+            Set(photo.GetComponent<HeadportraitPanelCtrl>(), "userImage1", Find(selfHead, "Icon").GetComponent<RawImage>());
             photo.SetActive(false);
             Child(canvas, "ImageCropper", typeof(ImageCropper));
 
