@@ -43,15 +43,18 @@ public class CoreEngine : MonoBehaviour {
         // since the handlers touch Unity objects and dialogs. One result is handled per set flag;
         // a second callback before this frame overwrites Chivox.Result.
         if (isResult) {
+            isResult = false;
             Debug.Log("<color=blue><b>[CoreEngine.Update()]</b></color>" + Chivox.Result);
             //将json字符串生产成JsonData
             JsonData result = JsonMapper.ToObject(Chivox.Result);
             List<string> ipaList = new List<string>();
             List<int> wordScoreList = new List<int>();
-            // An error reply is only logged; the flags below are still reset so the voice module
-            // stops waiting.
+            // An error reply is logged and ends the voice module's wait, as SsEngineCallBack does.
             if (((IDictionary)result).Contains("errId")) {
                 LogManager.Log(Chivox.Result);
+                if (voiceModule) {
+                    voiceModule.onReturnSentenceReceived();
+                }
             }
             else {
                 // The two engines report different shapes: this branch keys on result.res and
@@ -159,8 +162,7 @@ public class CoreEngine : MonoBehaviour {
                             }
                             break;
                         default:
-                            // An unknown type throws out of Update, so isResult stays true and the
-                            // same result is parsed again on every frame.
+                            // isResult was cleared above, so the result is not parsed again.
                             throw new Exception("Unsupported RecordType");
 
                     }

@@ -143,8 +143,10 @@ public class Data
 
 	public static WordBankData.WordBankObj GetWordBankObjStruct(string pWord)
 	{
-		WordBankData.WordBankObj wordObj = null;
-		// The check is always true here, so a fresh unlearned entry is built on every call.
+		// One entry per word for the logged-in account, so saidtimes counts every attempt at it.
+		if (studentWordBank == null || studentWordBank.account != loginData.data.account)
+			studentWordBank = new WordBankData { account = loginData.data.account, wordbank = new List<WordBankData.WordBankObj>() };
+		WordBankData.WordBankObj wordObj = studentWordBank.wordbank.Find(w => w.word == pWord);
 		if (wordObj == null)
 		{
 			wordObj = new WordBankData.WordBankObj
@@ -155,6 +157,7 @@ public class Data
 				score = 0,
 				ipaList = new List<WordBankData.WordBankObj.CharaObj>()
 			};
+			studentWordBank.wordbank.Add(wordObj);
 		}
 		return wordObj;
 	}

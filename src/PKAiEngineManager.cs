@@ -69,7 +69,7 @@ public class PKAiEngineManager : MonoBehaviour
     {
         Debug.Log(result);
         // When CoreEngine exists it receives the result, with an empty string sent as an error.
-        // Otherwise the JSON is parsed here.
+        // The JSON is parsed here too, for Overall; an empty string scores 0.
         if (CoreEngine.Get != null)
         {
             if (result == "")
@@ -81,6 +81,8 @@ public class PKAiEngineManager : MonoBehaviour
                 CoreEngine.Get.SsEngineCallBack(result);
             }
         }
+        if (result == "")
+            Overall = 0;
         else
         {
             JsonData _data = JsonMapper.ToObject(result);

@@ -8,6 +8,7 @@ public class UseMicrophone : Singleton<UseMicrophone>
 {
     AudioClip clip;
     bool testing;
+    float startTime;
     AudioSource player;
 
     public bool IsAvailable()
@@ -15,13 +16,20 @@ public class UseMicrophone : Singleton<UseMicrophone>
         return Microphone.devices.Length > 0;
     }
 
-    /// <summary>Starts the test recording (the test stops it after 5 s).</summary>
+    /// <summary>Starts the test recording (the test stops it after 5 s); without a microphone says so.</summary>
     public void Init()
     {
         StopRecord();
-        if (!IsAvailable()) return;
+        if (!IsAvailable())
+        {
+            CoreEngine core = CoreEngine.Get;
+            if (core != null)
+                core.ConfirmDialog("未检测到麦克风，请连接麦克风", () => { core.confirmDialog.SetActive(false); }, () => { }, false);
+            return;
+        }
         clip = Microphone.Start(null, false, 6, 16000);
         testing = clip != null;
+        startTime = Time.unscaledTime;
     }
 
     /// <summary>Follows an evaluation's recording (AiEngineManager records it).</summary>
@@ -31,13 +39,19 @@ public class UseMicrophone : Singleton<UseMicrophone>
         testing = false;
     }
 
+    /// <summary>Ends the test recording and plays back the part recorded.</summary>
     public void StopRecord()
     {
         if (testing)
         {
             Microphone.End(null);
+            int frames = Mathf.Clamp((int)((Time.unscaledTime - startTime) * clip.frequency), 1, clip.samples);
+            float[] data = new float[frames * clip.channels];
+            clip.GetData(data, 0);
+            AudioClip heard = AudioClip.Create("MicrophoneTest", frames, clip.channels, clip.frequency, false);
+            heard.SetData(data, 0);
             if (player == null) player = new GameObject("UseMicrophone").AddComponent<AudioSource>();
-            player.clip = clip;
+            player.clip = heard;
             player.Play();
         }
         testing = false;

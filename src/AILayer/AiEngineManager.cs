@@ -6,9 +6,9 @@ namespace AILayer
 {
     /// <summary>
     /// Records the learner from the microphone (16 kHz mono) and has the recording scored:
-    /// StopRecordInWin by the Chivox engine through Aiengine1 (the result JSON goes to
-    /// CoreEngine.startEngineCallback), StopsSoundEngineRecordInWin by the SingSound engine (the
-    /// result goes to CoreEngine.SsEngineCallBack, "" to ErrorCallBack, on the main thread).
+    /// StopRecordInWin by the Chivox engine through Aiengine1, StopsSoundEngineRecordInWin by the
+    /// SingSound engine. Either result JSON goes to CoreEngine.startEngineCallback (handled in the
+    /// next CoreEngine.Update); a failed SingSound evaluation ("") to CoreEngine.ErrorCallBack.
     /// The recording is kept as ReplayClip and replayed on AudioRecorder.
     /// </summary>
     public class AiEngineManager : Singleton<AiEngineManager>
@@ -88,15 +88,29 @@ namespace AILayer
             chivox = null;
         }
 
-        /// <summary>Stops the microphone; returns how many seconds of clip to score and keeps it for replay.</summary>
+        /// <summary>
+        /// Stops the microphone; the clip to score is clip if given, else what was recorded (cut to
+        /// the time it ran). Keeps it for replay and returns its length in seconds.
+        /// </summary>
         float TakeRecording(ref AudioClip clip)
         {
-            float seconds = recordingNow ? Time.unscaledTime - startTime : 0f;
+            bool wasRecording = recordingNow;
+            float seconds = Time.unscaledTime - startTime;
             StopMicrophone();
-            if (clip != null) seconds = clip.length;
-            else clip = recording;
+            if (clip == null) clip = recording = wasRecording ? Cut(recording, seconds) : recording;
             ReplayClip = clip;
-            return seconds;
+            return clip != null ? clip.length : 0f;
+        }
+
+        static AudioClip Cut(AudioClip clip, float seconds)
+        {
+            if (clip == null || clip.samples == 0) return clip;
+            int frames = Mathf.Clamp((int)(seconds * clip.frequency), 1, clip.samples);
+            float[] data = new float[frames * clip.channels];
+            clip.GetData(data, 0);
+            AudioClip cut = AudioClip.Create("Recording", frames, clip.channels, clip.frequency, false);
+            cut.SetData(data, 0);
+            return cut;
         }
 
         void StopMicrophone()
@@ -106,12 +120,13 @@ namespace AILayer
             Microphone.End(null);
         }
 
+        /// <summary>Results go to CoreEngine.Update like Chivox's; a failed evaluation ("") to the error dialog.</summary>
         void OnSingsoundResult(string json)
         {
             CoreEngine core = CoreEngine.Get;
             if (core == null) return;
             if (json == "") core.ErrorCallBack(json);
-            else core.SsEngineCallBack(json);
+            else core.startEngineCallback(json);
         }
 
         /// <summary>The first seconds of clip as 16 kHz mono 16-bit little-endian PCM.</summary>
