@@ -1,12 +1,10 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace Program.Tests
 {
-    /// <summary>Speech helpers: generated recordings for the microphone and the way into PKMain.</summary>
+    /// <summary>Speech helpers: generated recordings for the microphone.</summary>
     public abstract partial class GameTest
     {
         /// <summary>Points the microphone at a WAV file (null: no microphone).</summary>
@@ -41,31 +39,6 @@ namespace Program.Tests
                 foreach (var s in samples) f.Write(s);
             }
             return path;
-        }
-
-        /// <summary>
-        /// Logs in for real (a granted card opens the loading panel), then enters PKMain as the loading
-        /// panel would: it leaves Director.isLogin set (Data.Init) and the word bundle downloaded; until
-        /// the loading chain runs in this branch the test sets those two and loads the scene.
-        /// </summary>
-        protected void EnterPKMain(params string[] modelWords)
-        {
-            var (account, _) = Register();
-            Server.GrantCard(account, "ENGLISH", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600);
-            Start();
-            Do($"type Canvas/PKLogin/passWordObj/userName {account}");
-            Do("type Canvas/PKLogin/passWordObj/passWord abc12345");
-            Do("call Canvas/PKLogin PKLogin.Click");
-            if (!Until(() => Active("Canvas/LoadingPanel"))) throw new InvalidOperationException("login did not pass the gate");
-            Director.isLogin = true;
-            Directory.CreateDirectory(Path.Combine(DataDir, "AI"));
-            using (var zip = ZipFile.Open(Path.Combine(DataDir, "AI", "word.ab"), ZipArchiveMode.Create))
-                foreach (var w in modelWords) zip.CreateEntryFromFile(Recording(w, false, w), w + ".wav");
-            AssetbundleManager.WordBundle?.Unload(true);
-            AssetbundleManager.WordBundle = null;
-            AssetbundleManager.LoadWordBundle();
-            SceneManager.LoadScene("PKMain");
-            Wait(0.1f);
         }
     }
 }

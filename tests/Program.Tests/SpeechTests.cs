@@ -31,7 +31,7 @@ namespace Program.Tests
         [Fact]
         public void WordPracticeScoresTheWordWithABarPerPhoneme()
         {
-            EnterPKMain();
+            LogInToPKMain();
             Do($"call {Voice} SpeechPractice.Practise apple");
             RecordWord(Recording("apple", false, "apple"));
             Assert.InRange(Score(), 70, 100);
@@ -55,7 +55,7 @@ namespace Program.Tests
         [Fact]
         public void SentenceAndParagraphPracticeScoreEachWordAndSentence()
         {
-            EnterPKMain();
+            LogInToPKMain();
             Mic(Recording("sentence", false, "I", "like", "red", "apples"));
             Do($"call {Voice} SpeechPractice.Practise \"I like red apples.\"");
             Do($"call {Voice} VoiceModule.onRecordButtonClicked SENTENCE \"I like red apples.\"");
@@ -79,7 +79,7 @@ namespace Program.Tests
         [Fact]
         public void ChoosingAmongSentencesPicksTheOneSaid()
         {
-            EnterPKMain();
+            LogInToPKMain();
             foreach (var said in new[] { "Good morning", "I like red apples very much" })
             {
                 Mic(Recording("said", false, said.Split(' ')));
@@ -94,7 +94,7 @@ namespace Program.Tests
         [Fact]
         public void ModelWordAndRecordingPlayBack()
         {
-            EnterPKMain("apple");
+            LogInToPKMain();
             var source = GameObject.Find(Constants.objGameController).GetComponent<AudioSource>();
             Do($"call {Voice} SpeechPractice.Practise apple");
             Do($"click {Voice}/ModelPie/modelButton");
@@ -114,7 +114,7 @@ namespace Program.Tests
         [Fact]
         public void PKSpeakingScoreIsTheWordsScoreAndZeroWithoutAMicrophone()
         {
-            EnterPKMain();
+            LogInToPKMain();
             Mic(Recording("apple", false, "apple"));
             Do("call PKAiEngineManager PKAiEngineManager.StartRecord apple WORD 2");
             Wait(2);
@@ -132,7 +132,7 @@ namespace Program.Tests
         [Fact]
         public void MicrophoneTestPlaysBackFiveSecondsOrSaysThereIsNone()
         {
-            EnterPKMain();
+            LogInToPKMain();
             Do("click Canvas/MicphoneCheckButton");
             Assert.Equal("麦克风测试", Text("Canvas/MicphoneCheck/title"));
             Do("click Canvas/MicphoneCheck/StartButton");
