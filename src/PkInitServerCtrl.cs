@@ -58,8 +58,8 @@ public class PkInitServerCtrl : MonoBehaviour
                 this.selectTf.GetChild(pButton.transform.childCount -1).gameObject.SetActive(this.transform);
             }
             serverObjList.Add(pButton);
-            // The template itself is made visible once the list has any entry.
-            this.serverObj.gameObject.SetActive(true);
+            // Each row is shown; the template stays hidden.
+            pButton.gameObject.SetActive(true);
             pButton.onClick.AddListener(() =>
             {
                 this.wordId = item.id;

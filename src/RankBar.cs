@@ -27,6 +27,7 @@ public class RankBar : MonoBehaviour
         Rank_GameID = gameID;
         Debug.Log("Rank_GameID:" + Rank_GameID);
         IsSH = false;
+        this.gameObject.SetActive(false); // an open bar runs OnEnable again, so the new choice is fetched
         this.gameObject.SetActive(true);
         this.transform.SetAsLastSibling();
     }

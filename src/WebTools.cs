@@ -2334,7 +2334,7 @@ public class WebTools
         }
         else
         {
-            action?.Invoke(false, -1);
+            action?.Invoke(true, code);
         }
 
     }

@@ -33,6 +33,7 @@ namespace Program.Tests
         protected GameTest()
         {
             EngineHost.Reset();
+            Photon.Pun.PhotonStandIn.Reset();
             DataDir = Path.Combine(Path.GetTempPath(), "program-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("UNITY_DATA", DataDir);

@@ -106,11 +106,12 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            var found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+            // The object itself is always searched, as in Unity; its children only while active unless includeInactive.
+            var found = GetComponents<T>().Concat(GetComponentsInChildren<T>(includeInactive)).FirstOrDefault();
             if (found == null && EngineHost.CanCreateBlank(typeof(T))) found = (T)(object)AddComponent(typeof(T), true);
             return found;
         }
-        public Component GetComponentInChildren(Type type) => (Component)GetComponentsInChildren<Component>(false).FirstOrDefault(type.IsInstanceOfType) ?? (EngineHost.CanCreateBlank(type) ? AddComponent(type, true) : null);
+        public Component GetComponentInChildren(Type type) => GetComponents<Component>().Concat(GetComponentsInChildren<Component>(false)).FirstOrDefault(type.IsInstanceOfType) ?? (EngineHost.CanCreateBlank(type) ? AddComponent(type, true) : null);
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {

@@ -103,7 +103,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
         {
-            var go = GameObject.CreateBlank(src.name);
+            var go = GameObject.CreateBlank(src.name, src.transform is RectTransform);   // the clone's transform is the final one
             go.activeSelfField = src.activeSelf;
             go.tag = src.tag;
             go.layer = src.layer;

@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using Photon.Pun;
+using ProgramPlayer;
+using ProgramServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Helpers of the PK tests: a carded user's way into PKMain and the hall, list rows, PK results.</summary>
+    public abstract partial class GameTest
+    {
+        protected const string Menu = "Canvas/PKMenu", Hall = "Canvas/Hall";
+
+        protected static string NewPKUser(params string[] cards)
+        {
+            var (account, _) = Register();
+            foreach (var card in cards) Server.GrantCard(account, card, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600);
+            return account;
+        }
+
+        /// <summary>Logs in for real (the card gate) and goes on to PKMain.</summary>
+        protected void EnterPKMain(string account)
+        {
+            Start();
+            Do($"type Canvas/PKLogin/passWordObj/userName {account}");
+            Do("type Canvas/PKLogin/passWordObj/passWord abc12345");
+            Do("call Canvas/PKLogin PKLogin.Click");
+            Assert.True(Until(() => Active("Canvas/LoadingPanel")));
+            // Until the loading chain lands (issue 4), only what the loading panel leaves is set here:
+            // the PK game properties (Data.Init), the downloaded book bundle (AssetbundleManager.Init),
+            // then its SceneManager.LoadScene("PKMain").
+            Data.PK_LoadPropertiesJson();
+            WriteBookBundle();
+            AssetbundleManager.Init();
+            SceneManager.LoadScene("PKMain");
+            EngineHost.Frame(0.05f);
+            Assert.True(Until(() => Obj(Menu + "/Btn_Begin").GetComponent<Button>().interactable));
+        }
+
+        /// <summary>PKMain, then the PK menu's begin button into the hall, connected and in its lobby.</summary>
+        protected void EnterHall(string account)
+        {
+            EnterPKMain(account);
+            Do($"click {Menu}/Btn_Begin");
+            Assert.True(Until(() => PhotonNetwork.InLobby && Obj(Hall + "/selectGamePanelObj/Games/PKCar").GetComponent<Button>().interactable));
+        }
+
+        /// <summary>books.ab as the server ships it: the catalogue and one book ("1_PEP_3").</summary>
+        void WriteBookBundle()
+        {
+            Directory.CreateDirectory(Path.Combine(DataDir, "AI"));
+            using var zip = ZipFile.Open(Path.Combine(DataDir, "AI", "books.ab"), ZipArchiveMode.Create);
+            void Add(string name, string json) { using var w = new StreamWriter(zip.CreateEntry(name).Open()); w.Write(json); }
+            Add("CourseData.json", "{\"courses\":[{\"courseid\":\"1\",\"coursename\":\"英语\",\"books\":[{\"version\":\"PEP\",\"grades\":[3]}]}]}");
+            Add("1_PEP_3.json", "{\"units\":[{\"unitname\":\"Unit 1\",\"words\":[\"apple\",\"pear\",\"apple\"]}]}");
+        }
+
+        /// <summary>The active rows of a list (its children), in order.</summary>
+        protected static GameObject[] Rows(string list) => Obj(list).transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeSelf).ToArray();
+
+        /// <summary>What the click command does, for a row among copies of the same name.</summary>
+        protected static void Press(GameObject row)
+        {
+            Assert.True(row.activeInHierarchy);
+            var button = row.GetComponent<Button>();
+            if (button.interactable) button.onClick.Invoke();
+        }
+
+        /// <summary>Runs frames until the scene is loaded; a scene the Player does not build yet counts once its load began.</summary>
+        protected static bool Reached(string scene)
+        {
+            try { return Until(() => SceneManager.GetActiveScene().name == scene); }
+            catch (SceneNotBuiltException) { return SceneManager.GetActiveScene().name == scene; }
+        }
+
+        protected static void AddSolo(string account, string game, int score, long time)
+        {
+            lock (Server.State) Server.State.PkSolos.Add(new PkSolo { Account = account, Nickname = "u" + account, GameID = game, Score = score, StartTime = time });
+        }
+
+        protected static void AddTeam(string account, string game, int score, long time)
+        {
+            lock (Server.State) Server.State.PkTeams.Add(new PkTeam { GameID = game, IdRooms = "r" + account, StartTime = time, Member =
+                { new PkMember { Account = account, Nickname = "u" + account, Score = score }, new PkMember { Account = "900003", Nickname = "小丽", Score = 100 } } });
+        }
+
+        protected static void RemovePK(string account)
+        {
+            lock (Server.State)
+            {
+                Server.State.PkSolos.RemoveAll(s => s.Account == account);
+                Server.State.PkTeams.RemoveAll(t => t.Member.Any(m => m.Account == account));
+            }
+        }
+    }
+}
