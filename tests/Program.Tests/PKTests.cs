@@ -79,8 +79,7 @@ namespace Program.Tests
             string me = NewPKUser("HIGHVIP");
             EnterHall(me);
             Do($"click {Hall}/selectGamePanelObj/Games/PKCar");
-            Assert.True(Until(() => Active(Hall + "/joinRoomCtrl/GameName")));
-            Assert.Equal("单词卡丁车", Text(Hall + "/joinRoomCtrl/GameName"));
+            Assert.True(Until(() => Text(Hall + "/joinRoomCtrl/GameName") == "单词卡丁车"));
             Do($"click {Hall}/joinRoomCtrl/Btn_Create");
             Do($"type {Hall}/createRoomCtrl/roomNameInput 快来");
             Do($"select {Hall}/createRoomCtrl/playerNumDropdown 1");

@@ -67,10 +67,21 @@ namespace Photon.Pun
             Changed(r);
         }
 
+        /// <summary>The RPCs this client sent to other players of its room: the target's actor number (0: all
+        /// others), the method and its arguments, as the server passes them on.</summary>
+        public static readonly List<(int target, string method, object[] args)> RpcsToOthers = new List<(int, string, object[])>();
+
+        /// <summary>Another player of this client's room calls RPC <paramref name="method"/> of view
+        /// <paramref name="viewId"/> for this client; it runs on the next frame.</summary>
+        public static void ReceiveRpc(int viewId, string method, params object[] args)
+        {
+            Post(() => { if (PhotonNetwork.InRoom) views.FirstOrDefault(v => v != null && v.ViewID == viewId)?.Execute(method, args); });
+        }
+
         /// <summary>Forgets the rooms, the connection and pending callbacks (call with EngineHost.Reset).</summary>
         public static void Reset()
         {
-            rooms.Clear(); queue.Clear(); targets.Clear(); views.Clear();
+            rooms.Clear(); queue.Clear(); targets.Clear(); views.Clear(); RpcsToOthers.Clear();
             runner = null;
             PhotonNetwork.Reset();
         }

@@ -32,6 +32,7 @@ namespace Photon.Pun
         public void RPC(string methodName, RpcTarget target, params object[] parameters)
         {
             if (!CanSend(methodName)) return;
+            if (target != RpcTarget.MasterClient && PhotonNetwork.CurrentRoom.PlayerCount > 1) PhotonStandIn.RpcsToOthers.Add((0, methodName, parameters));
             if (target == RpcTarget.AllViaServer || target == RpcTarget.AllBufferedViaServer)
                 PhotonStandIn.Post(() => Execute(methodName, parameters));   // comes back from the server
             else if (target == RpcTarget.All || target == RpcTarget.AllBuffered || target == RpcTarget.MasterClient && PhotonNetwork.IsMasterClient)
@@ -42,6 +43,7 @@ namespace Photon.Pun
         {
             if (!CanSend(methodName)) return;
             if (targetPlayer.ActorNumber == PhotonNetwork.LocalPlayer.ActorNumber) Execute(methodName, parameters);
+            else PhotonStandIn.RpcsToOthers.Add((targetPlayer.ActorNumber, methodName, parameters));
         }
 
         bool CanSend(string methodName)
@@ -51,7 +53,7 @@ namespace Photon.Pun
             return false;
         }
 
-        void Execute(string methodName, object[] args)
+        internal void Execute(string methodName, object[] args)
         {
             args = args ?? new object[0];
             bool found = false;
