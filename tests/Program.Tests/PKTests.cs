@@ -155,6 +155,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheHomelandNeedsASubjectCard()
+        {
+            string me = NewPKUser("HIGHVIP");
+            EnterHall(me);
+            Do($"click {Hall}/selectGamePanelObj/Games/BeldeMex");
+            Assert.Equal("未开通相关课程卡，或课程已到期", Text(Hall + "/tipDialogBox/text"));
+            Wait(0.5f);
+            Assert.False(Active(Hall + "/pkServerCtrl"));
+            lock (Server.State) Assert.DoesNotContain(me, Server.State.LoginIds.Values);
+        }
+
+        [Fact]
         public void AFullWorldShowsItsMessageAndTheListReopensWhole()
         {
             EnterHall(NewPKUser("ENGLISH"));
