@@ -34,6 +34,7 @@ namespace Program.Tests
         {
             EngineHost.Reset();
             ResetGameState();
+            Photon.Pun.PhotonStandIn.Reset();
             DataDir = Path.Combine(Path.GetTempPath(), "program-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("UNITY_DATA", DataDir);
