@@ -23,7 +23,7 @@ public class CourseCardExpire : MonoBehaviour
 
     void Start()
     {
-
+        JudgeCards();
     }
 
     void Update() {

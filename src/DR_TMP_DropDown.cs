@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using TMPro;
 
 /// <summary>
-/// TMP drop-down with options that are shown but locked (grades above the user's own).
+/// TMP drop-down with options that are shown but locked (grades above the user's own): a locked
+/// option can't be picked, and picking one leaves the value where it was.
 /// </summary>
 public class DR_TMP_DropDown : TMP_Dropdown
 {
@@ -11,4 +12,13 @@ public class DR_TMP_DropDown : TMP_Dropdown
     public void ClearDisableOptions() => disableOptions.Clear();
 
     public void AddDisableOptions(List<int> indexes) => disableOptions.AddRange(indexes);
+
+    public override int value
+    {
+        get => base.value;
+        set
+        {
+            if (!disableOptions.Contains(value)) base.value = value;
+        }
+    }
 }

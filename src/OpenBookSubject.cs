@@ -84,15 +84,15 @@ public class OpenBookSubject : MonoBehaviour
     }
 
     /// <summary>
-    /// Keeps editions with at least one grade up to maxGradeID; with maxGradeID -1 none are kept,
-    /// hiding the row.
+    /// Keeps editions with at least one grade up to maxGradeID; with maxGradeID -1 (no limit) all
+    /// are kept.
     /// </summary>
     private void SetEnableOpenVersions()
     {
         enableOpenVersion.Clear();
         foreach (var item in pharseData.list)
         {
-            if (UnityUISingleton<OpenBookManager>.Instance.maxGradeID != -1)
+            if (UnityUISingleton<OpenBookManager>.Instance.maxGradeID == -1) enableOpenVersion.Add(item); else
             {
                 if (item.list.Where(grade =>
                     grade.gradeId <= UnityUISingleton<OpenBookManager>.Instance.maxGradeID).ToList().Count > 0)

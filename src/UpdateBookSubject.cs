@@ -156,15 +156,16 @@ public class UpdateBookSubject : MonoBehaviour
     }
 
     /// <summary>
-    /// maxGradeID of -1 means no registered limit. In that case this loop adds nothing, which
-    /// leaves the list empty and hides the row in SetVersionDp.
+    /// maxGradeID of -1 means no registered limit: every edition is kept. A stage the subject lacks
+    /// leaves the list empty.
     /// </summary>
     void SetEnableOpenVersions()
     {
         enableOpenVersion.Clear();
+        if (pharseData == null) return;
         foreach (var item in pharseData.list)
         {
-            if (UnityUISingleton<OpenBookManager>.Instance.maxGradeID != -1)
+            if (UnityUISingleton<OpenBookManager>.Instance.maxGradeID == -1) enableOpenVersion.Add(item); else
             {
                 // An edition is offered if at least one of its grades is at or below the
                 // registered grade, e.g. limit 3 with grades 2..5 keeps it.

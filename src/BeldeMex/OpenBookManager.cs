@@ -270,6 +270,9 @@ namespace BeldeMex
         /// <param name="_gradeid"></param>
         public void SetOpenBook(Constants.Subject subject, Constants.Pharse pharse, int _editionid, int _gradeid)
         {
+            // The book already open stays as it is, with its selected units.
+            if (AllCourseData.SubjectData((int)subject)?.TryGetOpenGrades(out List<GradeData> opened, out EditionData openEdition, out PharseData openPharse) == true && openPharse.pharseId == (int)pharse
+                && openEdition.editionId == _editionid && opened.Exists(g => g.gradeId == _gradeid) && opened.TrueForAll(g => g.gradeId <= _gradeid)) return;
             // Previous grades are closed and the subject's stored selection and cached items are
             // cleared before the new range is opened.
             CloseOpenBook(subject);

@@ -18,7 +18,7 @@ static class Accounts
     const string AvatarBase = "https://assets.game-host.example/avatar/";
 
     /// <summary>A 64×64 transparent PNG: the avatar until one is uploaded (the login waits for a valid image).</summary>
-    static readonly byte[] BlankPng = Convert.FromBase64String(
+    internal static readonly byte[] BlankPng = Convert.FromBase64String(
         "iVBORw0KGgoAAAANSUhEUgAAAEAAAABACAYAAACqaXHeAAAAJ0lEQVR42u3BAQ0AAADCoPdPbQ43oAAAAAAAAAAAAAAAAAAAAIB3A0BAAAGveg7oAAAAAElFTkSuQmCC");
 
     static Reply Info(int errorid, string error) => Reply.Json(new { errorinfo = new { errorid, error } });

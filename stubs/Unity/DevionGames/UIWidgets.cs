@@ -1,6 +1,7 @@
-// Stand-in for DevionGames.UIWidgets (UI Widgets): UIWidget shows and hides by switching its
-// GameObject, DialogBox keeps its texts and button names and lets the host pick a button,
-// TooltipTrigger keeps its tooltip texts. Only the members the game calls.
+// Stand-in for DevionGames.UIWidgets (UI Widgets): UIWidget shows and hides by its CanvasGroup when
+// it has one (as UI Widgets does: a hidden widget stays awake), else by switching its GameObject;
+// DialogBox keeps its texts and button names and lets the host pick a button; TooltipTrigger keeps
+// its tooltip texts. Only the members the game calls.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -11,7 +12,7 @@ namespace DevionGames.UIWidgets
     {
         protected bool m_IsShowing;
 
-        public bool IsVisible => gameObject.activeInHierarchy;
+        public bool IsVisible => gameObject.activeInHierarchy && (!TryGetComponent<CanvasGroup>(out var g) || g.alpha > 0);
 
         private void Awake() { m_IsShowing = true; OnAwake(); }
         protected virtual void OnAwake() { }
@@ -22,13 +23,15 @@ namespace DevionGames.UIWidgets
         {
             m_IsShowing = true;
             gameObject.SetActive(true);
+            if (TryGetComponent<CanvasGroup>(out var g)) { g.alpha = 1; g.interactable = g.blocksRaycasts = true; }
             Focus();
         }
 
         public virtual void Close()
         {
             m_IsShowing = false;
-            gameObject.SetActive(false);
+            if (TryGetComponent<CanvasGroup>(out var g)) { g.alpha = 0; g.interactable = g.blocksRaycasts = false; }
+            else gameObject.SetActive(false);
         }
 
         /// <summary>Brings the widget to the front (last sibling).</summary>

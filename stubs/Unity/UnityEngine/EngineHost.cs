@@ -137,7 +137,7 @@ namespace UnityEngine
                 return art;
             }
             if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
-                return Activator.CreateInstance(type);
+                return JsonUtility.FromJson("{}", type); // its own lists and classes empty too, as Unity deserializes it
             return null;
         }
 

@@ -145,8 +145,9 @@ namespace UnityEngine
                             if (na.GetValue(i) is object e && map.TryGetValue(e, out var ne)) na.SetValue(ne, i);
                         f.SetValue(c, na);
                     }
-                    else if (v is System.Collections.IList list && f.FieldType.IsGenericType && list.GetType().GetGenericArguments().Length == 1
-                             && typeof(Object).IsAssignableFrom(list.GetType().GetGenericArguments()[0]))
+                    // Every list is copied (Unity copies serialized lists and re-runs the initializers of the
+                    // others), so a clone never shares a list with its original.
+                    else if (v is System.Collections.IList list && f.FieldType.IsGenericType && list.GetType().IsGenericType && list.GetType().GetGenericArguments().Length == 1)
                     {
                         var nl = (System.Collections.IList)Activator.CreateInstance(list.GetType());
                         foreach (var e in list) nl.Add(e != null && map.TryGetValue(e, out var ne) ? ne : e);
