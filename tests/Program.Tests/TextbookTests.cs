@@ -97,5 +97,110 @@ namespace Program.Tests
             Assert.True(Shown(Chooser));
             Assert.Equal("人教版PEP\n三年级", Text(Card + "/bookNameText"));
         }
+
+        /// <summary>From "my textbooks" (MyInfo's tab) to the change screen with the subject's row switched on.</summary>
+        void OpenChangeScreen(string bookText)
+        {
+            Assert.True(Until(() => Shows(Chooser + "/Subjects/3")));
+            Do("click Canvas/MyInfoButton");
+            Do("click Canvas/MyInfo/openBookTag");
+            string row = "Canvas/MyInfo/MyOpenBook/prefab(Clone)";
+            Assert.True(Until(() => Shows(row)));
+            Assert.Equal(bookText, Text(row + "/bookText"));
+            Assert.Equal("三年级", Text(row + "/Grades/gradePrefab(Clone)"));
+            Do($"click {row}/changeBtn");
+            Assert.False(Shown("Canvas/MyInfo"));
+            Assert.True(Obj(Change + "/Rows/ENGLISH/isChangeToggle").GetComponent<Toggle>().isOn);
+        }
+
+        string ChangeResult()
+        {
+            Do($"call {Change} UpdateOpenBook.OnOkBtnClicked");
+            Assert.True(Until(() => Active("Canvas/OpenBook/UpdateBookResult/okbtnObj")));
+            return Text("Canvas/OpenBook/UpdateBookResult/tipText");
+        }
+
+        [Fact]
+        public void MyTextbooksListsTheUnlockAndItsChangeButtonChangesTheBook()
+        {
+            var account = Student("ENGLISH");
+            Books(st => st.OpenBook(account, 3, 1, 1, 3));
+            EnterPKMain(account);
+            OpenChangeScreen("【科目·版本】英语·人教版PEP");
+            Do($"select {Change}/Rows/ENGLISH/versionDp 1");
+            Assert.Equal("外研版", Text(Change + "/Rows/ENGLISH/versionDp/Label"));
+            Assert.Contains("【英语】修改成功：【三年级】", ChangeResult());
+            Assert.Equal(2, ShelfOf(account).Opened[3].Edition);
+
+            Do("call Canvas/OpenBook/UpdateBookResult UpdateBookResult.OnOkBtnClicked");
+            Wait(0.1f);
+            Assert.True(Shown(Chooser));
+            Assert.Equal("外研版\n三年级", Text(Card + "/bookNameText"));
+        }
+
+        [Fact]
+        public void CardsNearTheirEndAreListedWithTheVersionRecordsOffers()
+        {
+            var (account, _) = Register();
+            Server.GrantCard(account, "ENGLISH", InDays(10.05));
+            Server.GrantCard(account, "MATH", InDays(100));
+            Server.GrantCard(account, "HIGHVIP", InDays(30));
+            EnterPKMain(account, "[{\"id\":\"ENGLISH\",\"name\":\"英语课程卡·一年\",\"description\":\"续费一年\"},{\"id\":\"MATH\",\"name\":\"数学课程卡\",\"description\":\"\"}]");
+            Wait(0.1f);
+            Assert.True(Shown("Canvas/CardExpire"));
+            var cards = Obj("Canvas/CardExpire").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
+            Assert.Equal(new[] { "expireObj(Clone)", "recommendObj(Clone)" }, cards.Select(t => t.name));
+            Assert.Equal("ENGLISH", cards[0].GetChild(1).GetComponent<Text>().text);
+            Assert.Equal("<size=32>10</size>天", cards[0].GetChild(4).GetComponent<Text>().text);
+            Assert.Equal("英语课程卡·一年", cards[1].GetChild(0).GetComponent<Text>().text);
+
+            Do("call Canvas/CardExpire CourseCardExpire.Close");
+            Wait(0.1f);
+            Assert.False(Shown("Canvas/CardExpire"));
+            Assert.Empty(Obj("Canvas/CardExpire").transform.Cast<Transform>().Where(t => t.name.EndsWith("(Clone)")));
+        }
+
+        [Fact]
+        public void WithoutARegisteredGradeEveryGradeMayBeUnlocked()
+        {
+            var account = Student("ENGLISH");
+            lock (Server.State) Server.State.Users[account].Grade = "";
+            EnterPKMain(account);
+            string en = First + "/Rows/ENGLISH";
+            Assert.True(Until(() => Shows(en)));
+            Assert.Equal("", Text(First + "/gradeTipText"));
+            Do($"select {en}/gradeDp 2");
+            Assert.Equal("五年级", Text(en + "/gradeDp/Label"));
+        }
+
+        [Fact]
+        public void TheChangeScreenHidesSubjectsWithoutTheStageAndKeepsTheChangeLimit()
+        {
+            var account = Student("ENGLISH");
+            Books(st => st.OpenBook(account, 3, 1, 1, 3));
+            Books(st => st.ShelfOf(account).Opened[3].Changes = State.BookChangeLimit);
+            EnterPKMain(account);
+            OpenChangeScreen("【科目·版本】英语·人教版PEP");
+            Do($"select {Change}/levelDp 2"); // 高中: no subject has it
+            Assert.False(Active(Change + "/Rows/ENGLISH"));
+            Do($"select {Change}/levelDp 0");
+            Assert.True(Active(Change + "/Rows/ENGLISH"));
+
+            Do($"select {Change}/Rows/ENGLISH/versionDp 1");
+            Assert.Contains("【英语】修改失败：修改次数用完", ChangeResult());
+            Assert.Equal(1, ShelfOf(account).Opened[3].Edition);
+        }
+
+        [Fact]
+        public void TheFirstUnlockScreenKeepsTheUnitsOfABookAlreadyOpen()
+        {
+            var account = Student("ENGLISH", "MATH");
+            Books(st => st.OpenBook(account, 3, 1, 1, 3));
+            Books(st => st.ShelfOf(account).Units[(3, 1, 1)] = JsonNode.Parse("[{\"gradeId\":3,\"bookid\":\"pep3\",\"unit\":[1032],\"aiwordUnit\":[2]}]").AsArray());
+            EnterPKMain(account);
+            Assert.True(Until(() => Shows(First + "/Rows/MATH")));
+            Assert.True(Active(First + "/Rows/ENGLISH/sureObj")); // English is open: its row is locked
+            Assert.Equal("已选择课本：1", Text(Chooser + "/selectBookCountText"));
+        }
     }
 }
