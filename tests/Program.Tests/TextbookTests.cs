@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Text.Json.Nodes;
 using ProgramServer;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -21,7 +20,7 @@ namespace Program.Tests
         public void ChooserSavesUnitsAndExerciseTypesAndShowsThemAgain()
         {
             var account = Student("ENGLISH");
-            Books(st => st.OpenBook(account, 3, 1, 1, 3));
+            Books(st => st.OpenBook(account, 3, 1, 1, 3)); // unlocked earlier: the server's rule, with the granted card
             EnterPKMain(account);
             Assert.True(Until(() => Shows(Chooser + "/Subjects/3")));
             Do("click Canvas/UIContent/taskBtn");
