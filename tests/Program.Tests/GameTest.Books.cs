@@ -19,22 +19,11 @@ namespace Program.Tests
             return account;
         }
 
-        /// <summary>
-        /// Logs in for real in the Login scene (past the card gate: the loading panel opens), then opens
-        /// PKMain. Loading into PKMain is issue 4's; until it lands the test loads PKMain itself, after
-        /// setting only what the loading panel would have left for these panels: the version record it
-        /// downloads (Data.serverVersionData), here with the given course-card offers.
-        /// </summary>
-        protected void EnterPKMain(string account, string courseCards = "[]")
+        /// <summary>Logs in for real (past the card gate) and the loading panel opens PKMain.</summary>
+        protected void EnterBooks(string account)
         {
             Start();
-            Do("type Canvas/PKLogin/passWordObj/userName " + account);
-            Do("type Canvas/PKLogin/passWordObj/passWord abc12345");
-            Do("call Canvas/PKLogin PKLogin.Click");
-            Assert.True(Until(() => Active("Canvas/LoadingPanel")));
-            Data.serverVersionData = JsonUtility.FromJson<VersionData>("{\"versions\":[],\"courseCards\":" + courseCards + "}");
-            SceneManager.LoadScene("PKMain");
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "PKMain"));
+            EnterPKMain(account, "abc12345");
         }
 
         /// <summary>Active, and false while the object does not exist yet.</summary>
