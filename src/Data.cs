@@ -304,10 +304,9 @@ public class Data
 		// Remaining time counts only when the AI layer is active and timeleft is positive.
 		IsLeftTime = IsAiLayer && tempCardObj.timeleft > 0;
 
+		IsSubject = false;
 		foreach(LoginData.DataObj.CardObj temp in loginData.data.card)
 		{
-			// IsSubject is never reset here, so once set it stays true for later logins in the
-			// same run.
 			if(Constants.SubjectDic.Values.ToList().Contains(temp.id) && !IsSubject)
 			{
 				if(Tools.GetDateTime(temp.endtime) > DateTime.Now)

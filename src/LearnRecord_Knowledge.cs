@@ -35,6 +35,7 @@ public class LearnRecord_Knowledge : MyBase
         if (knowledgeDataDic == null || !knowledgeDataDic.ContainsKey(subjectID))
         {
             //数据未缓存，获取数据
+            int requested = subjectID;
             StartCoroutine(WebTools.GetWeakKnowledge(subjectID, (bool result, ListData<WeakKnowledgeData> info) =>
             {
                 if (result)
@@ -43,6 +44,8 @@ public class LearnRecord_Knowledge : MyBase
                     {
                         knowledgeDataDic = new Dictionary<int, ListData<WeakKnowledgeData>>();
                     }
+                    // A reply for a subject no longer shown, or one already stored, is dropped.
+                    if (requested != subjectID || knowledgeDataDic.ContainsKey(requested)) return;
                     if(info == null || info.data == null || info.data.Count <= 0)
                     {
                         //无数据
@@ -63,6 +66,7 @@ public class LearnRecord_Knowledge : MyBase
         }
         else
         {
+            hasDataEvent?.Invoke();
             if(subKnowledgeObjsDic == null || !subKnowledgeObjsDic.ContainsKey(subjectID))
             {
                 SetData(knowledgeDataDic[subjectID]);

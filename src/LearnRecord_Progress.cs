@@ -26,6 +26,7 @@ public class LearnRecord_Progress : MyBase
         // list is reused.
         if (progressDataDic == null || !progressDataDic.ContainsKey(subjectID))
         {
+            int requested = subjectID;
             StartCoroutine(WebTools.GetLearnProgress(subjectID, delegate (bool result, ListData<LearnProgressData> info)
             {
                 if (result)
@@ -34,6 +35,8 @@ public class LearnRecord_Progress : MyBase
                     {
                         progressDataDic = new Dictionary<int, ListData<LearnProgressData>>();
                     }
+                    // A reply for a subject no longer shown, or one already stored, is dropped.
+                    if (requested != subjectID || progressDataDic.ContainsKey(requested)) return;
 
                     // An empty result is not cached, so the next GetData for this subject requests
                     // it again.
@@ -44,8 +47,6 @@ public class LearnRecord_Progress : MyBase
                     }
 
                     hasDataEvent?.Invoke();
-                    // The key is read when the callback runs, not when the request started. If
-                    // subjectID changed in between, the list is stored under the newer id.
                     progressDataDic.Add(subjectID, info);
                     SetData(info);
                 }

@@ -23,6 +23,7 @@ public class LearnRecord_TopicCount : MyBase
 
         if (topicCountDataDic == null || !topicCountDataDic.ContainsKey(subjectID))
         {
+            int requested = subjectID;
             StartCoroutine(WebTools.GetTopicCount(subjectID, delegate (bool result, ListData<TopicCountData> info)
             {
                 if (result)
@@ -31,6 +32,8 @@ public class LearnRecord_TopicCount : MyBase
                     {
                         topicCountDataDic = new Dictionary<int, ListData<TopicCountData>>();
                     }
+                    // A reply for a subject no longer shown, or one already stored, is dropped.
+                    if (requested != subjectID || topicCountDataDic.ContainsKey(requested)) return;
 
                     // Empty results are not cached, so they are requested again next time.
                     if (info == null || info.data == null || info.data.Count <= 0)
@@ -40,8 +43,6 @@ public class LearnRecord_TopicCount : MyBase
                     }
 
                     hasDataEvent?.Invoke();
-                    // The key is read when the callback runs, so it follows any subject change
-                    // made while the request was in flight.
                     topicCountDataDic.Add(subjectID, info);
                     SetData(info);
                 }
@@ -53,7 +54,7 @@ public class LearnRecord_TopicCount : MyBase
         }
         else
         {
-            // From cache the chart is rebuilt straight away, and hasDataEvent is not raised here.
+            hasDataEvent?.Invoke();
             SetData(topicCountDataDic[subjectID]);
         }
     }

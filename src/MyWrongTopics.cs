@@ -407,9 +407,7 @@ public class MyWrongTopics : MyBase
 
         browserImage.gameObject.SetActive(true);
         browser.LoadURL(url, true);
-        // This logs the Url of a browser reached through BeldeMexManager, which need not be the
-        // one just loaded.
-        Debug.Log("已加载网页：" + BeldeMexManager.Get.Browser.Url);
+        Debug.Log("已加载网页：" + browser.Url);
     }
 
     /// <summary>

@@ -162,6 +162,7 @@ public class MyWrongWords : MyBase
             versionDp.onValueChanged.AddListener((value) =>
             {
                 wordVersionData = wordVersionListData.data[value];
+                level = 1;
                 gradeDp.gameObject.SetActive(false);
                 unitDp.gameObject.SetActive(false);
                 wordGradeData = null;

@@ -113,6 +113,7 @@ public class ScoreStatistics_OneDay : MonoBehaviour
             topic.total.ToString();
         obj.GetChild(3).GetComponentInChildren<TextMeshProUGUI>().text =
             topic.correct_num.ToString();
+        obj.gameObject.SetActive(true);
         if (objs == null)
             objs = new List<GameObject>();
         objs.Add(obj.gameObject);

@@ -108,8 +108,8 @@ namespace UnityEngine
             go.tag = src.tag;
             go.layer = src.layer;
             map[src] = go;
+            go.transform.CopyFrom(src.transform); // may turn it into a RectTransform: map the final one
             map[src.transform] = go.transform;
-            go.transform.CopyFrom(src.transform);
             foreach (var c in src.components)
             {
                 if (c is Transform) continue;
