@@ -13,6 +13,8 @@ static class Records
 
     static Reply Fail(string msg) => Reply.Json(new { code = 400, msg });
     static Reply Ok(object data) => Reply.Json(new { code = 200, data });
+    static Reply Html(string body) => new(200, "text/html; charset=utf-8", System.Text.Encoding.UTF8.GetBytes(
+        "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>错题集</title></head><body>" + body + "</body></html>"));
 
     static DateTime Day(long t) => DateTimeOffset.FromUnixTimeSeconds(t).LocalDateTime.Date;
     static long Unix(DateTime localDay) => new DateTimeOffset(localDay).ToUnixTimeSeconds();
@@ -143,10 +145,10 @@ static class Records
             }
             var h = HtmlEncoder.Default;
             var items = wrong.Select(a => "<li><p>" + h.Encode(a.Title) + "</p><p>你的答案：" + h.Encode(a.Given) + "</p></li>").ToList();
-            string body = items.Count == 0 ? "<p>没有错题</p>" : "<ol>" + string.Concat(items) + "</ol>";
-            return new Reply(200, "text/html; charset=utf-8", System.Text.Encoding.UTF8.GetBytes(
-                "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>错题集</title></head><body>" + body + "</body></html>"));
+            return Html(items.Count == 0 ? "<p>没有错题</p>" : "<ol>" + string.Concat(items) + "</ol>");
         });
+        // The page the wrong-question browser opens with, before any filter (MyWrongTopics.InitWebView).
+        s.Map("https://learning.example/static/game/loading.html", r => Html("<p>加载中…</p>"));
 
         // E4: the books of the words answered wrong in the range: edition > grade > unit.
         s.MapBase("wrong/wordTopics", r =>
