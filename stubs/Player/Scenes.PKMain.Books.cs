@@ -130,12 +130,16 @@ namespace ProgramPlayer
         /// </summary>
         static void MyTextbooks(GameObject canvas)
         {
-            var info = Child(canvas, "MyInfo", typeof(MyInfo));
-            Hide(info.GetComponent<CanvasGroup>());
-            Child(info, "loadingObj").SetActive(false);
-            Child(info, "noDataObj").SetActive(false);
-            var opener = Child(canvas, "MyInfoButton", typeof(Button));
-            opener.GetComponent<Button>().onClick.AddListener(info.GetComponent<MyInfo>().Show);
+            var info = Existing(canvas, "MyInfo");
+            if (info == null)
+            {
+                info = Child(canvas, "MyInfo", typeof(MyInfo));
+                Hide(info.GetComponent<CanvasGroup>());
+                Child(info, "loadingObj").SetActive(false);
+                Child(info, "noDataObj").SetActive(false);
+                var opener = Child(canvas, "MyInfoButton", typeof(Button));
+                opener.GetComponent<Button>().onClick.AddListener(info.GetComponent<MyInfo>().Show);
+            }
 
             var tag = Child(info, "openBookTag", typeof(TagButton));
             Child(tag, "select").SetActive(false);

@@ -13,8 +13,8 @@ namespace ProgramPlayer
             PKMainProfile(canvas);
             PKMainSpeech(canvas);
             PKMainPK(canvas);
-            PKMainBooks(canvas);
             PKMainMyInfo(canvas);
+            PKMainBooks(canvas);
         }
 
         /// <summary>Header, profile card, nickname, password, photo, CoreEngine and PKHint.</summary>
