@@ -50,7 +50,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Kills the tween; with complete, first sends it to its end (not for infinite loops).</summary>
-        public void Kill(bool complete = false)
+        internal void KillTween(bool complete)
         {
             if (killed) return;
             if (complete && loops >= 0 && !Dead) { Goto(duration); onComplete?.Invoke(); }
@@ -157,6 +157,16 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
             => new ValueTweener<int>(null, () => getter(), v => setter(v), endValue, duration, (a, b, t) => Mathf.RoundToInt(a + (b - a) * t));
+    }
+
+    /// <summary>DOTween's TweenExtensions: Kill is an extension, so a null tween is only reported, not thrown on.</summary>
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t == null) { Debug.LogWarning("DOTween: this Tween is null, Kill ignored"); return; }
+            t.KillTween(complete);
+        }
     }
 
     public static class TweenSettingsExtensions

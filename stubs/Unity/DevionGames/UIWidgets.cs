@@ -1,6 +1,7 @@
 // Stand-in for DevionGames.UIWidgets (UI Widgets): UIWidget shows and hides by switching its
 // GameObject, DialogBox keeps its texts and button names and lets the host pick a button,
 // TooltipTrigger keeps its tooltip texts. Only the members the game calls.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -11,9 +12,13 @@ namespace DevionGames.UIWidgets
     {
         protected bool m_IsShowing;
 
-        public bool IsVisible => gameObject.activeInHierarchy;
+        public bool IsVisible => gameObject.activeInHierarchy && (Group == null || Group.alpha > 0);
 
-        private void Awake() { m_IsShowing = true; OnAwake(); }
+        /// <summary>A widget with a CanvasGroup shows and hides by the group (alpha, input) and stays active,
+        /// as UI Widgets does; it starts closed when the group is hidden as it wakes.</summary>
+        CanvasGroup Group => GetComponents<CanvasGroup>().FirstOrDefault();
+
+        private void Awake() { m_IsShowing = IsVisible; OnAwake(); }
         protected virtual void OnAwake() { }
         private void Start() => OnStart();
         protected virtual void OnStart() { }
@@ -22,13 +27,21 @@ namespace DevionGames.UIWidgets
         {
             m_IsShowing = true;
             gameObject.SetActive(true);
+            SetGroup(true);
             Focus();
         }
 
         public virtual void Close()
         {
             m_IsShowing = false;
-            gameObject.SetActive(false);
+            if (Group == null) gameObject.SetActive(false);
+            SetGroup(false);
+        }
+
+        void SetGroup(bool show)
+        {
+            var g = Group;
+            if (g != null) { g.alpha = show ? 1 : 0; g.interactable = show; g.blocksRaycasts = show; }
         }
 
         /// <summary>Brings the widget to the front (last sibling).</summary>

@@ -67,6 +67,14 @@ namespace Photon.Pun
             Changed(r);
         }
 
+        /// <summary>Another client in this client's room calls an RPC with a target that includes this client:
+        /// it runs on the local views with that ViewID in the next frame.</summary>
+        public static void ReceiveRpc(int viewId, string methodName, params object[] parameters)
+        {
+            if (!PhotonNetwork.InRoom) throw new InvalidOperationException("This client is in no room.");
+            Post(() => views.FirstOrDefault(v => v != null && v.ViewID == viewId)?.Execute(methodName, parameters));
+        }
+
         /// <summary>Forgets the rooms, the connection and pending callbacks (call with EngineHost.Reset).</summary>
         public static void Reset()
         {

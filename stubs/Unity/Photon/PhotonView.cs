@@ -51,7 +51,7 @@ namespace Photon.Pun
             return false;
         }
 
-        void Execute(string methodName, object[] args)
+        internal void Execute(string methodName, object[] args)
         {
             args = args ?? new object[0];
             bool found = false;

@@ -264,6 +264,7 @@ namespace UnityEngine
                 var r = Send(mb, "Start");
                 if (r is IEnumerator e && mb.gameObject.activeInHierarchy) mb.StartCoroutine(e);
             }
+            SendMouseEvents();
             var behaviours = AllObjects(false).SelectMany(g => g.components).OfType<MonoBehaviour>().Where(m => m.started && m.enabledField).ToList();
             foreach (var mb in behaviours) if (!mb.destroyed && mb.isActiveAndEnabled) Send(mb, "Update");
             foreach (var mb in AllObjects(true).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList())
@@ -290,6 +291,30 @@ namespace UnityEngine
                 if (SceneBuilder == null) throw new InvalidOperationException("No host builds scene " + scene);
                 BuildScene(scene, () => SceneBuilder(scene));
             }
+        }
+
+        static GameObject mouseOver, mouseDownOn;
+
+        /// <summary>Unity's mouse messages, before Update: Enter/Exit as the object under the pointer
+        /// (Input.SetMouseOver) changes, Down on it with the left button, Up to the object the button went down on.</summary>
+        static void SendMouseEvents()
+        {
+            var over = Input.MouseOver != null && !Input.MouseOver.destroyed && Input.MouseOver.activeInHierarchy ? Input.MouseOver : null;
+            if (over != mouseOver) { SendMouse(mouseOver, "OnMouseExit"); mouseOver = over; SendMouse(over, "OnMouseEnter"); }
+            if (Input.GetMouseButtonDown(0) && over != null) { mouseDownOn = over; SendMouse(over, "OnMouseDown"); }
+            if (Input.GetMouseButtonUp(0) && mouseDownOn != null)
+            {
+                var down = mouseDownOn;
+                mouseDownOn = null;
+                SendMouse(down, "OnMouseUp");
+                if (down == over) SendMouse(down, "OnMouseUpAsButton");
+            }
+        }
+
+        static void SendMouse(GameObject go, string message)
+        {
+            if (go == null || go.destroyed) return;
+            foreach (var mb in go.components.OfType<MonoBehaviour>().ToList()) if (!mb.destroyed && mb.isActiveAndEnabled) Send(mb, message);
         }
 
         /// <summary>Advances a coroutine if what it waits for is over.</summary>
@@ -374,6 +399,7 @@ namespace UnityEngine
             Application.ResetEvents();
             all.Clear(); destroyQueue.Clear(); startQueue.Clear(); endOfFrame.Clear();
             pendingScene = null; building = null; HasQuit = false; SceneBuilder = null;
+            mouseOver = mouseDownOn = null; Input.MouseOver = null;
             Time.ResetClock();
         }
     }

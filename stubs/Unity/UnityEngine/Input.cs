@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input, KeyCode, Touch, Screen, Resolution and Cursor. The host (the Player
-// or a test) sets the input state with Input.SetKey/SetMouseButton/SetMousePosition/SetAxis; the
+// or a test) sets the input state with Input.SetKey/SetMouseButton/SetMousePosition/SetAxis/SetMouseOver; the
 // frame loop clears the per-frame parts (Down, Up, axes) after each frame. Screen keeps its values.
 using System;
 using System.Collections.Generic;
@@ -44,6 +44,10 @@ namespace UnityEngine
         }
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
+        /// <summary>The object under the pointer (what Unity's raycast would hit; there are no colliders here):
+        /// it gets OnMouseEnter/Exit/Down/Up from the frame loop. Null: nothing.</summary>
+        public static void SetMouseOver(GameObject target) => MouseOver = target;
+        internal static GameObject MouseOver;
 
         /// <summary>Called by the frame loop after each frame: key Down, button Down/Up and the axes last one frame.</summary>
         internal static void EndFrame()

@@ -103,7 +103,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
         {
-            var go = GameObject.CreateBlank(src.name);
+            var go = GameObject.CreateBlank(src.name, src.transform is RectTransform);   // the same kind of Transform, so map[src.transform] stays the clone's
             go.activeSelfField = src.activeSelf;
             go.tag = src.tag;
             go.layer = src.layer;

@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BeldeMex;
+using DevionGames.UIWidgets;
+using Photon.Pun;
+using ProgramServer;
+using RenderHeads.Media.AVProVideo;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>The space homeland map (scene BeldeMex), entered as the PK hall enters it, with the server in-process.
+    /// The player's base is plot 15; 星河 (900001) owns 4, 16, 17 and 29 next to it, 小雨 (900002) 49, 50, 61.</summary>
+    public class HomelandTests : GameTest, IDisposable
+    {
+        const string Popup = "Canvas/ChunkClickDialogue";
+
+        /// <summary>Also forgets what a homeland run leaves in the game's statics (a new process would start without it).</summary>
+        public new void Dispose()
+        {
+            PhotonStandIn.Reset();
+            (Data.IsSubject, Data.IsInBeldeMex, Data.BeldeMex_LoginID, Constants.WorldBase_url) = (false, false, -1, null);
+            base.Dispose();
+        }
+
+        static SHPropItem BagItem(int i) => Obj("Canvas/SHBag/list/Content/Box").transform.GetChild(i).GetComponent<SHPropItem>();
+
+        [Fact]
+        public void EnteringDrawsTheMapAroundTheBase()
+        {
+            EnterHomeland();
+
+            foreach (var f in new[] { "ModuleVer.json", "BeldeMex/catalog.ab", "BeldeMex/module.ab", "BeldeMex/props.ab" })
+                Assert.True(File.Exists(Path.Combine(DataDir, f)), f);
+            Assert.Equal(new[] { "2", "15", "30", "43" }, BeldeMexManager.Get.baseList);
+            var own = Tile(15);
+            Assert.StartsWith("castle", own.transform.GetChild(0).GetChild(0).name);
+            Assert.StartsWith("basemark", own.transform.GetChild(8).GetChild(0).name);
+            var other = Tile(16);
+            Assert.Equal("900001", other.UserID);
+            Assert.StartsWith("forest", other.transform.GetChild(0).GetChild(0).name);
+            Assert.StartsWith("flag1", other.transform.GetChild(2).GetChild(0).name);
+            Assert.Equal(new[] { "tree", "shield" }, other.transform.GetChild(3).Cast<Transform>().Select(t => t.name.Split('_')[0]));
+            Assert.True(other.transform.GetChild(7).gameObject.activeSelf);   // injured: 120 of 200
+            Assert.Null(Tile(22));
+            var at = Obj("Player").transform.position;
+            Assert.Equal((2.5f, -0.85f), (at.x, at.z));
+            Assert.True(Active("Canvas/SHReward/RewardPanel"));
+            Assert.True(Until(() => Text("Canvas/SelfData/energyText") == "20/20"));
+            Assert.Equal(1, BeldeMexManager.MyChunkCount);
+        }
+
+        [Fact]
+        public void TheHeartbeatRunsEveryFiveMinutes()
+        {
+            long start = Now;
+            lock (Server.State) Server.State.Now = () => start + (long)Time.time;   // the server's clock follows game time
+            try
+            {
+                EnterHomeland();
+                var seen = Server.State.Homeland.SessionSeen;
+                Assert.True(Until(() => { lock (Server.State) return seen.ContainsKey(Data.BeldeMex_LoginID); }));
+                var beats = new List<long>();
+                for (int t = 0; t < 700; t++)
+                {
+                    WaitLong(1);
+                    lock (Server.State) if (beats.Count == 0 || beats[^1] != seen[Data.BeldeMex_LoginID]) beats.Add(seen[Data.BeldeMex_LoginID]);
+                }
+                Assert.Equal(3, beats.Count);   // the one at entry, then two more
+                Assert.InRange(beats[2] - beats[1], 298, 320);   // 300 s, give or take the replies' real time
+            }
+            finally { lock (Server.State) Server.State.Now = () => DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+        }
+
+        [Fact]
+        public void AnEntryWithoutALiveSessionStopsAtTheLoginExpiredTip()
+        {
+            EnterHomeland(session: false, waitForMap: false);
+            Assert.True(Until(() => Text("Canvas/SHTipManager/contentText") == "登录过期，请重新登录"));
+            Assert.True(Active("Canvas/Load"));
+            Assert.Null(Tile(15));
+        }
+
+        [Fact]
+        public void UnchangedBundlesAreKeptAndANewVersionIsFetched()
+        {
+            EnterHomeland();
+            string module = Path.Combine(DataDir, "BeldeMex/module.ab");
+            File.SetLastWriteTimeUtc(module, new DateTime(2020, 1, 1));
+            SceneManager.LoadScene("BeldeMex");
+            EngineHost.Frame(0.05f);
+            Assert.True(Until(() => !Active("Canvas/Load"), 60));
+            Assert.Equal(new DateTime(2020, 1, 1), File.GetLastWriteTimeUtc(module));
+
+            lock (Server.State) Server.State.Homeland.Versions["module"] = "1.0.1";
+            try
+            {
+                SceneManager.LoadScene("BeldeMex");
+                EngineHost.Frame(0.05f);
+                Assert.True(Until(() => !Active("Canvas/Load"), 60));
+                Assert.NotEqual(new DateTime(2020, 1, 1), File.GetLastWriteTimeUtc(module));
+                Assert.Contains("\"module\":\"1.0.1\"", File.ReadAllText(Path.Combine(DataDir, "ModuleVer.json")));
+            }
+            finally { lock (Server.State) Server.State.Homeland.Versions["module"] = "1.0.0"; }
+        }
+
+        [Fact]
+        public void DraggingTheViewLoadsTheMapAroundIt()
+        {
+            EnterHomeland();
+            Assert.Null(Tile(22));
+            Input.SetMouseButton(1, true);
+            EngineHost.Frame(0.05f);
+            for (int i = 0; i < 2; i++) { Input.SetAxis("Mouse Y", -1); EngineHost.Frame(0.05f); }   // 1.5 to the right
+            Input.SetMouseButton(1, false);
+            EngineHost.Frame(0.05f);
+            Assert.True(Active("Canvas/MapLoad"));
+            Assert.True(Until(() => Tile(22) != null && !Active("Canvas/MapLoad")));
+            Assert.Equal("(-0.85,4.00）", Text("Canvas/TopBar/posText"));
+        }
+
+        [Fact]
+        public void EdgeScrollMovesTheViewWithinTheMapBounds()
+        {
+            EnterHomeland();
+            Do("click Canvas/TopBar/drag_click");
+            Assert.Equal("False", PlayerPrefs.GetString("PlayerMove"));
+            Input.SetMousePosition(new Vector3(1275, 360, 0));   // the right edge moves the view down the map
+            Wait(1);
+            Assert.True(Active("Canvas/MoveTip/right"));
+            Assert.Equal(-1.9f, Obj("Player").transform.position.z, 3);   // held at MinZ: 14 rows × 0.85 − 10
+            Input.SetMousePosition(new Vector3(640, 360, 0));
+            EngineHost.Frame(0.05f);
+            Assert.False(Active("Canvas/MoveTip"));
+            Assert.True(Until(() => Tile(85) != null && !Active("Canvas/MapLoad")));   // row 7 comes into reach
+        }
+
+        [Fact]
+        public void ClickingATileShowsItsOwnerHpAndBuffsAndHighlightsTheTerritory()
+        {
+            EnterHomeland(p => Server.State.Homeland.Map.Plots[16].Buffs = new() { new PlotBuff { Id = "02", Until = Now + 3600 } });
+            Assert.True(Tile(17).transform.GetChild(5).gameObject.activeSelf);   // owned land is masked until shown
+            ClickTile(16);
+
+            Assert.True(ChunkClickDialogue.Instance.IsShow());
+            Assert.True(Until(() => Text(Popup + "/ownerText") == "星河"));
+            Assert.NotNull(Comp<RawImage>(Popup + "/owner/ownerImage").texture);
+            Assert.Equal("120/200", Text(Popup + "/bloodText"));
+            Assert.Equal(0.6f, Comp<Image>(Popup + "/hpRow/hpBar/hpImage").fillAmount, 3);
+            Assert.Equal("茂密的森林，物产丰富", Text(Popup + "/desicText"));
+            Assert.True(Active(Popup + "/buyBtn") && Comp<Button>(Popup + "/buyBtn").interactable);
+            Assert.False(Active(Popup + "/attackBtn"));
+            var tip = Obj(Popup + "/buffArea").transform.GetChild(1).GetComponent<TooltipTrigger>();
+            Assert.Equal("防护罩", tip.tooltipTitle);
+            string first = tip.tooltip;
+            Assert.Matches(@"剩余时间：00 : 5\d : \d\d", first);
+            Wait(2.1f);
+            Assert.NotEqual(first, tip.tooltip);
+            foreach (int sid in new[] { 4, 16, 17, 29 }) Assert.False(Tile(sid).transform.GetChild(5).gameObject.activeSelf);
+            Assert.True(Tile(49).transform.GetChild(5).gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ThePopupOffersWhatOwnerAndContactAllow()
+        {
+            EnterHomeland();
+            ClickTile(14);   // neutral, next to the base: attack
+            Assert.True(Active(Popup + "/attackBtn") && Comp<Button>(Popup + "/attackBtn").interactable);
+            Assert.False(Active(Popup + "/buyBtn"));
+            Assert.Equal("无主之地", Text(Popup + "/ownerText"));
+            ClickTile(49);   // 小雨's, out of reach: buying shown but not allowed
+            Assert.True(Active(Popup + "/buyBtn") && Active(Popup + "/buyBtn/unavailable"));
+            Assert.False(Comp<Button>(Popup + "/buyBtn").interactable);
+            Assert.False(Active(Popup + "/DialogueCtrl"));   // 小雨 is not online
+            ClickTile(2);   // another base: system land, no action
+            Assert.Equal("系统用地", Text(Popup + "/ownerText"));
+            Assert.False(Active(Popup + "/attackBtn") || Active(Popup + "/buyBtn") || Active(Popup + "/upgradeBtn"));
+        }
+
+        [Fact]
+        public void TheDailySignInLightsTheDaysAndTheBagShowsWhatItHolds()
+        {
+            EnterHomeland(p => { p.LastSignIn = HomelandWorld.Day(Now - 86400); p.SignInDays = 2; p.Gems = 5; p.Bag[(1, 3)] = 2; });
+            Assert.True(Active("Canvas/SHReward/RewardPanel/Days/day3"));
+            Assert.False(Active("Canvas/SHReward/RewardPanel/Days/day4"));
+            Assert.Equal("25", Text("Canvas/SelfData/gemText"));   // 5 and the third day's 20
+            Assert.Equal(("转移卡", "x2"), (BagItem(1).ShowName.text, BagItem(1).Number.text));
+            Assert.False(Active("Canvas/SHBag/list/Content/Empty"));
+            Do("click Canvas/SHReward/RewardPanel/closeBtn");
+            Assert.False(Active("Canvas/SHReward/RewardPanel"));
+        }
+
+        [Fact]
+        public void ASecondEntryTheSameDayShowsNoSignInButStillTheBag()
+        {
+            EnterHomeland(p => { p.LastSignIn = HomelandWorld.Day(Now); p.SignInDays = 4; p.Gems = 7; p.Bag[(0, 3)] = 1; });
+            Assert.False(Active("Canvas/SHReward/RewardPanel"));
+            Assert.Equal("7", Text("Canvas/SelfData/gemText"));
+            Assert.Equal(("能量药水", "x1"), (BagItem(1).ShowName.text, BagItem(1).Number.text));
+            lock (Server.State) Assert.Equal(4, Server.State.Homeland.Players[Data.loginData.data.account].SignInDays);
+        }
+
+        [Fact]
+        public void TheTopBarShowsEnergyGemsSelfBuffsAndNoviceProtection()
+        {
+            EnterHomeland(p => { p.Energy = 17; p.EnergyDay = HomelandWorld.Day(Now); p.SelfBuffs["03"] = Now + 3725; });
+            Assert.True(Until(() => Text("Canvas/SelfData/energyText") == "17/20"));
+            Wait(0.2f);
+            Assert.Equal(0.85f, Comp<Image>("Canvas/SelfData/energyImage").fillAmount, 3);
+            Assert.Equal("10", Text("Canvas/SelfData/gemText"));
+            Assert.Equal(1, Comp<Image>("Canvas/SelfData/gemImage").fillAmount);
+            var buff = Comp<TooltipTrigger>("Canvas/SelfData/Buffs/03");
+            Wait(1.1f);
+            Assert.Equal("能量加速", buff.tooltipTitle);
+            Assert.Contains("剩余时间：01 : 02 : ", buff.tooltip);
+            Assert.True(Active("Canvas/SelfData/buffImage"));
+            Assert.Single(Obj("Canvas/SelfData/Buffs").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf));
+            Assert.True(Active("Canvas/NoviceVideo"));
+            Assert.EndsWith("Novice guidance.mp4", Comp<MediaPlayer>("Canvas/NoviceVideo").MediaPath);
+            Assert.True(UnityUISingleton<SelfDataManager>.Instance.IsNovice);
+        }
+
+        [Fact]
+        public void NoviceProtectionEndsAfterItsTime()
+        {
+            EnterHomeland(p => p.NoviceUntil = Now - 1);
+            Assert.True(Until(() => Text("Canvas/SelfData/energyText") == "20/20"));
+            Assert.False(Active("Canvas/NoviceVideo"));
+            Assert.False(UnityUISingleton<SelfDataManager>.Instance.IsNovice);
+        }
+
+        [Fact]
+        public void SystemMessagesTellOfCapturesWhileAwayAndLive()
+        {
+            try
+            {
+                EnterHomeland(p =>
+                {
+                    p.Offline.Add(new OfflineMessage { User = "星河", Blocks = 2, Date = "2024-05-01 10:00" });
+                    Server.State.Homeland.Map.Plots[27].Owner = p.Account;
+                });
+                const string messages = "Canvas/SHSystemMessage";
+                Assert.True(Until(() => Comp<CanvasGroup>(messages).alpha == 1));
+                Assert.Equal("你被星河收购了2块土地，快去看看吧", Obj(messages + "/list").GetComponentInChildren<SHSystemMsgItem>().contentText.text);
+                Assert.False(Active(messages + "/noContentObj"));
+                lock (Server.State) Assert.Empty(Server.State.Homeland.Players[Data.loginData.data.account].Offline);
+                Do($"click {messages}/closeButton");
+                Assert.Equal(0, Comp<CanvasGroup>(messages).alpha);
+
+                OtherPlayerJoins();
+                Assert.Equal(2, BeldeMexManager.MyChunkCount);
+                PhotonStandIn.ReceiveRpc(Comp<PhotonView>("PhotonManager").ViewID, "MyChunkChangeOwner", Cell(27), "900001");
+                Assert.True(Until(() => BeldeMexManager.MyChunkCount == 1));
+                Assert.Equal("你被星河收购了1块土地，快去看看吧", Obj(messages + "/list").GetComponentInChildren<SHSystemMsgItem>().contentText.text);
+                Assert.True(Active("Canvas/UIContentManager/msgRedPointObj"));
+            }
+            finally { lock (Server.State) Server.State.Homeland.Map.Plots[27].Owner = ""; }
+        }
+
+        [Fact]
+        public void PresetPhrasesGoToAnOnlineOwnerAndComeBack()
+        {
+            EnterHomeland();
+            OtherPlayerJoins();
+            EngineHost.Frame(0.05f);
+            ClickTile(16);
+            Assert.True(Active(Popup + "/DialogueCtrl"));
+            Do($"click {Popup}/DialogueCtrl/box/list/diaPrefab(Clone)");
+            Assert.False(ChunkClickDialogue.Instance.IsShow());
+            Assert.Equal("发送成功", Text("Canvas/SHTipManager/contentText"));
+            Assert.True(UnityUISingleton<PlayerDiaMessageManager>.Instance.IsCDTime);
+            Assert.True(Active("Canvas/PointToPlayerDia/cdImage"));
+
+            PhotonStandIn.ReceiveRpc(Comp<PhotonView>("PhotonManager").ViewID, "SendDialogueMessage", "900001", "2");
+            Assert.True(Until(() => Comp<CanvasGroup>("Canvas/PlayerDiaMessageManager").alpha == 1));
+            var row = Obj("Canvas/PlayerDiaMessageManager/MsgBox/scrollRect").transform.GetChild(1);
+            Assert.Equal("星河：加油！", row.GetChild(1).GetComponent<Text>().text);
+            Assert.Equal("星河：加油！", Obj("Canvas/SHSystemMessage/list").GetComponentInChildren<SHSystemMsgItem>().contentText.text);
+            Assert.True(Active("Canvas/UIContentManager/msgRedPointObj"));
+        }
+    }
+}
