@@ -88,11 +88,11 @@ namespace BeldeMex
         /// <param name="par"></param>
         void DataInit(Transform par)
         {
-            // Recycling reparents each child to the pool, which can shrink childCount while the
-            // loop runs.
+            // Recycling reparents each child to the pool, so childCount shrinks as the loop runs:
+            // the loop goes from the last child down.
             if (par.childCount > 0)
             {
-                for (int i = 0; i < par.childCount; i++)
+                for (int i = par.childCount - 1; i >= 0; i--)
                 {
                     SHPoolManager.Get.Recycle(par.GetChild(i).gameObject);
                 }

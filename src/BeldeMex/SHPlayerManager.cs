@@ -145,7 +145,8 @@ namespace BeldeMex
             
             //改变服务器类数据
             int newZInt = transform.position.z >= 0 ? (int)((transform.position.z + 0.425f) / 0.85) : (int)((transform.position.z - 0.425f) / 0.85);
-            int newXInt = (transform.position.x >= 0 ? (int)(transform.position.x + 0.5f) : (int)(transform.position.x - 0.5f)) * 100;
+            float rowX = transform.position.x - (newZInt % 2 != 0 ? 0.5f : 0f); // odd rows sit half a plot to the right
+            int newXInt = (rowX >= 0 ? (int)(rowX + 0.5f) : (int)(rowX - 0.5f)) * 100;
             if (newZInt % 2 != 0)
                 newXInt += 50;
             newZInt = newZInt * 85;

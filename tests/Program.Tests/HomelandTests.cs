@@ -109,19 +109,37 @@ namespace Program.Tests
             finally { lock (Server.State) Server.State.Homeland.Versions["module"] = "1.0.0"; }
         }
 
+        /// <summary>Holds the right button and moves the mouse: each frame of Mouse Y −1 moves the view 0.75 to the right.</summary>
+        static void DragRight(float mouseY, int frames)
+        {
+            Input.SetMouseButton(1, true);
+            EngineHost.Frame(0.05f);
+            for (int i = 0; i < frames; i++) { Input.SetAxis("Mouse Y", mouseY); EngineHost.Frame(0.05f); }
+            Input.SetMouseButton(1, false);
+            EngineHost.Frame(0.05f);
+        }
+
         [Fact]
         public void DraggingTheViewLoadsTheMapAroundIt()
         {
             EnterHomeland();
             Assert.Null(Tile(22));
-            Input.SetMouseButton(1, true);
-            EngineHost.Frame(0.05f);
-            for (int i = 0; i < 2; i++) { Input.SetAxis("Mouse Y", -1); EngineHost.Frame(0.05f); }   // 1.5 to the right
-            Input.SetMouseButton(1, false);
-            EngineHost.Frame(0.05f);
+            DragRight(-1, 2);   // x 2.5 → 4.0
             Assert.True(Active("Canvas/MapLoad"));
             Assert.True(Until(() => Tile(22) != null && !Active("Canvas/MapLoad")));
             Assert.Equal("(-0.85,4.00）", Text("Canvas/TopBar/posText"));
+            // Each tile view is reused for another plot and keeps none of the previous plot's components.
+            foreach (var tile in Enumerable.Range(1, 168).Select(Tile).Where(t => t != null))
+                Assert.Equal(tile.showData.IsNeutral ? 0 : tile.showData.ComponentID?.Count ?? 0, tile.transform.GetChild(3).childCount);
+        }
+
+        [Fact]
+        public void AMoveOnAnOddRowLoadsAroundTheNearestPlot()
+        {
+            EnterHomeland();
+            DragRight(-0.8f, 2);   // x 2.5 → 3.7 on row 1, nearest plot 17 (x 3.5), not 18 (x 4.5)
+            Assert.True(Until(() => Tile(21) != null && !Active("Canvas/MapLoad")));
+            Assert.Null(Tile(22));
         }
 
         [Fact]
