@@ -17,12 +17,10 @@ namespace Program.Tests
         protected static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
         /// <summary>
-        /// Logs a new user in for real with a granted card, then leaves only what the PK hall and the world
-        /// choice would leave (the hall is issue 4's and helper pk's): SaveUserStatus opened a session whose
-        /// login_id the hall kept, InitWord chose world 1 (its host becomes Constants.WorldBase_url), and
-        /// EnterBeldeMex joined the world's Photon room with the player's properties; OnJoinedRoom then
-        /// marks IsInBeldeMex and loads BeldeMex. <paramref name="seed"/> sets the player's world state
-        /// (what earlier sessions left); <paramref name="session"/> false enters without a live session.
+        /// Logs a new user in for real with a granted card, then sets only what the PK hall and the world
+        /// choice would leave: SaveUserStatus's session (login_id), world 1's host as WorldBase_url, the
+        /// world's Photon room joined as EnterBeldeMex joins it; OnJoinedRoom marks IsInBeldeMex and loads
+        /// BeldeMex. <paramref name="seed"/> sets the player's world state (what earlier sessions left).
         /// </summary>
         protected string EnterHomeland(Action<HomelandPlayer> seed = null, bool session = true, bool waitForMap = true)
         {
@@ -63,12 +61,20 @@ namespace Program.Tests
             return account;
         }
 
-        /// <summary>Another player of the world, in the room (星河 owns plots 4, 16, 17, 29).</summary>
+        /// <summary>Enters again from the map (as the rebirth tip's OK does): the scene is loaded anew.</summary>
+        protected static void Reenter()
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene("BeldeMex");
+            EngineHost.Frame(0.05f);
+            Assert.True(Until(() => !Active("Canvas/Load"), 60));
+        }
+
+        /// <summary>Another player of the world joins the room (星河 owns plots 4, 16, 17, 29).</summary>
         protected static Player OtherPlayerJoins(string account = "900001", string username = "星河")
             => PhotonStandIn.AddPlayer(WorldRoom, Guid.NewGuid().ToString(), username + "-" + account,
                 new Hashtable { { Constants.PLAYER_ACCOUNT, account }, { Constants.PLAYER_USERNAME, username } });
 
-        /// <summary>The tile key ("X_Y") of a plot id in Resources/MapData (12 columns; odd rows shifted half a plot).</summary>
+        /// <summary>The tile key ("X_Y") of a plot in Resources/MapData (12 columns, odd rows half a plot right).</summary>
         protected static string Cell(int sid)
         {
             int row = (sid - 1) / 12, col = (sid - 1) % 12;
@@ -91,7 +97,7 @@ namespace Program.Tests
             Input.SetMouseOver(null);
         }
 
-        /// <summary>Runs long spans of game time in one-second frames, a little real time each for web replies.</summary>
+        /// <summary>Game time in one-second frames, a little real time each for web replies.</summary>
         protected static void WaitLong(float seconds)
         {
             for (float t = 0; t < seconds; t += 1) { EngineHost.Frame(1); System.Threading.Thread.Sleep(2); }

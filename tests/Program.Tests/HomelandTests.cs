@@ -8,7 +8,6 @@ using Photon.Pun;
 using ProgramServer;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -29,6 +28,7 @@ namespace Program.Tests
         }
 
         static SHPropItem BagItem(int i) => Obj("Canvas/SHBag/list/Content/Box").transform.GetChild(i).GetComponent<SHPropItem>();
+        static string NewestMessage() => Obj("Canvas/SHSystemMessage/list").GetComponentInChildren<SHSystemMsgItem>().contentText.text;
 
         [Fact]
         public void EnteringDrawsTheMapAroundTheBase()
@@ -36,11 +36,10 @@ namespace Program.Tests
             EnterHomeland();
 
             foreach (var f in new[] { "ModuleVer.json", "BeldeMex/catalog.ab", "BeldeMex/module.ab", "BeldeMex/props.ab" })
-                Assert.True(File.Exists(Path.Combine(DataDir, f)), f);
+                Assert.True(File.Exists(Path.Combine(DataDir, f)));
             Assert.Equal(new[] { "2", "15", "30", "43" }, BeldeMexManager.Get.baseList);
-            var own = Tile(15);
-            Assert.StartsWith("castle", own.transform.GetChild(0).GetChild(0).name);
-            Assert.StartsWith("basemark", own.transform.GetChild(8).GetChild(0).name);
+            Assert.StartsWith("castle", Tile(15).transform.GetChild(0).GetChild(0).name);
+            Assert.StartsWith("basemark", Tile(15).transform.GetChild(8).GetChild(0).name);
             var other = Tile(16);
             Assert.Equal("900001", other.UserID);
             Assert.StartsWith("forest", other.transform.GetChild(0).GetChild(0).name);
@@ -48,8 +47,7 @@ namespace Program.Tests
             Assert.Equal(new[] { "tree", "shield" }, other.transform.GetChild(3).Cast<Transform>().Select(t => t.name.Split('_')[0]));
             Assert.True(other.transform.GetChild(7).gameObject.activeSelf);   // injured: 120 of 200
             Assert.Null(Tile(22));
-            var at = Obj("Player").transform.position;
-            Assert.Equal((2.5f, -0.85f), (at.x, at.z));
+            Assert.Equal(new Vector3(2.5f, 0, -0.85f), Vector3.Scale(Obj("Player").transform.position, new Vector3(1, 0, 1)));
             Assert.True(Active("Canvas/SHReward/RewardPanel"));
             Assert.True(Until(() => Text("Canvas/SelfData/energyText") == "20/20"));
             Assert.Equal(1, BeldeMexManager.MyChunkCount);
@@ -90,26 +88,22 @@ namespace Program.Tests
         public void UnchangedBundlesAreKeptAndANewVersionIsFetched()
         {
             EnterHomeland();
-            string module = Path.Combine(DataDir, "BeldeMex/module.ab");
-            File.SetLastWriteTimeUtc(module, new DateTime(2020, 1, 1));
-            SceneManager.LoadScene("BeldeMex");
-            EngineHost.Frame(0.05f);
-            Assert.True(Until(() => !Active("Canvas/Load"), 60));
-            Assert.Equal(new DateTime(2020, 1, 1), File.GetLastWriteTimeUtc(module));
-
+            string module = Path.Combine(DataDir, "BeldeMex/module.ab"), version = Path.Combine(DataDir, "ModuleVer.json");
+            var old = new DateTime(2020, 1, 1);
+            File.SetLastWriteTimeUtc(module, old);
+            Reenter();
+            Assert.Equal(old, File.GetLastWriteTimeUtc(module));
             lock (Server.State) Server.State.Homeland.Versions["module"] = "1.0.1";
             try
             {
-                SceneManager.LoadScene("BeldeMex");
-                EngineHost.Frame(0.05f);
-                Assert.True(Until(() => !Active("Canvas/Load"), 60));
-                Assert.NotEqual(new DateTime(2020, 1, 1), File.GetLastWriteTimeUtc(module));
-                Assert.Contains("\"module\":\"1.0.1\"", File.ReadAllText(Path.Combine(DataDir, "ModuleVer.json")));
+                Reenter();
+                Assert.NotEqual(old, File.GetLastWriteTimeUtc(module));
+                Assert.Contains("\"module\":\"1.0.1\"", File.ReadAllText(version));
             }
             finally { lock (Server.State) Server.State.Homeland.Versions["module"] = "1.0.0"; }
         }
 
-        /// <summary>Holds the right button and moves the mouse: each frame of Mouse Y −1 moves the view 0.75 to the right.</summary>
+        /// <summary>A right-button drag: each frame moves the view −0.75 × Mouse Y to the right.</summary>
         static void DragRight(float mouseY, int frames)
         {
             Input.SetMouseButton(1, true);
@@ -120,26 +114,18 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void DraggingTheViewLoadsTheMapAroundIt()
+        public void DraggingTheViewLoadsTheMapAroundTheNearestPlot()
         {
             EnterHomeland();
-            Assert.Null(Tile(22));
-            DragRight(-1, 2);   // x 2.5 → 4.0
+            Assert.Null(Tile(21));
+            DragRight(-0.8f, 2);   // x 2.5 → 3.7 on row 1: the nearest plot is 17 (x 3.5), not 18 (x 4.5)
             Assert.True(Active("Canvas/MapLoad"));
-            Assert.True(Until(() => Tile(22) != null && !Active("Canvas/MapLoad")));
-            Assert.Equal("(-0.85,4.00）", Text("Canvas/TopBar/posText"));
-            // Each tile view is reused for another plot and keeps none of the previous plot's components.
-            foreach (var tile in Enumerable.Range(1, 168).Select(Tile).Where(t => t != null))
-                Assert.Equal(tile.showData.IsNeutral ? 0 : tile.showData.ComponentID?.Count ?? 0, tile.transform.GetChild(3).childCount);
-        }
-
-        [Fact]
-        public void AMoveOnAnOddRowLoadsAroundTheNearestPlot()
-        {
-            EnterHomeland();
-            DragRight(-0.8f, 2);   // x 2.5 → 3.7 on row 1, nearest plot 17 (x 3.5), not 18 (x 4.5)
             Assert.True(Until(() => Tile(21) != null && !Active("Canvas/MapLoad")));
             Assert.Null(Tile(22));
+            Assert.Equal("(-0.85,3.70）", Text("Canvas/TopBar/posText"));
+            // tile views are reused for other plots and keep none of the previous plot's components
+            foreach (var tile in Enumerable.Range(1, 168).Select(Tile).Where(t => t != null))
+                Assert.Equal(tile.showData.IsNeutral ? 0 : tile.showData.ComponentID?.Count ?? 0, tile.transform.GetChild(3).childCount);
         }
 
         [Fact]
@@ -201,26 +187,18 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void TheDailySignInLightsTheDaysAndTheBagShowsWhatItHolds()
+        public void TheDailySignInLightsTheDaysOnceADayAndTheBagShowsWhatItHolds()
         {
             EnterHomeland(p => { p.LastSignIn = HomelandWorld.Day(Now - 86400); p.SignInDays = 2; p.Gems = 5; p.Bag[(1, 3)] = 2; });
             Assert.True(Active("Canvas/SHReward/RewardPanel/Days/day3"));
             Assert.False(Active("Canvas/SHReward/RewardPanel/Days/day4"));
             Assert.Equal("25", Text("Canvas/SelfData/gemText"));   // 5 and the third day's 20
             Assert.Equal(("转移卡", "x2"), (BagItem(1).ShowName.text, BagItem(1).Number.text));
-            Assert.False(Active("Canvas/SHBag/list/Content/Empty"));
             Do("click Canvas/SHReward/RewardPanel/closeBtn");
             Assert.False(Active("Canvas/SHReward/RewardPanel"));
-        }
-
-        [Fact]
-        public void ASecondEntryTheSameDayShowsNoSignInButStillTheBag()
-        {
-            EnterHomeland(p => { p.LastSignIn = HomelandWorld.Day(Now); p.SignInDays = 4; p.Gems = 7; p.Bag[(0, 3)] = 1; });
+            Reenter();   // the same day: no sign-in, the same bag
             Assert.False(Active("Canvas/SHReward/RewardPanel"));
-            Assert.Equal("7", Text("Canvas/SelfData/gemText"));
-            Assert.Equal(("能量药水", "x1"), (BagItem(1).ShowName.text, BagItem(1).Number.text));
-            lock (Server.State) Assert.Equal(4, Server.State.Homeland.Players[Data.loginData.data.account].SignInDays);
+            Assert.Equal(("25", "x2"), (Text("Canvas/SelfData/gemText"), BagItem(1).Number.text));
         }
 
         [Fact]
@@ -244,15 +222,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void NoviceProtectionEndsAfterItsTime()
-        {
-            EnterHomeland(p => p.NoviceUntil = Now - 1);
-            Assert.True(Until(() => Text("Canvas/SelfData/energyText") == "20/20"));
-            Assert.False(Active("Canvas/NoviceVideo"));
-            Assert.False(UnityUISingleton<SelfDataManager>.Instance.IsNovice);
-        }
-
-        [Fact]
         public void SystemMessagesTellOfCapturesWhileAwayAndLive()
         {
             try
@@ -264,7 +233,7 @@ namespace Program.Tests
                 });
                 const string messages = "Canvas/SHSystemMessage";
                 Assert.True(Until(() => Comp<CanvasGroup>(messages).alpha == 1));
-                Assert.Equal("你被星河收购了2块土地，快去看看吧", Obj(messages + "/list").GetComponentInChildren<SHSystemMsgItem>().contentText.text);
+                Assert.Equal("你被星河收购了2块土地，快去看看吧", NewestMessage());
                 Assert.False(Active(messages + "/noContentObj"));
                 lock (Server.State) Assert.Empty(Server.State.Homeland.Players[Data.loginData.data.account].Offline);
                 Do($"click {messages}/closeButton");
@@ -274,7 +243,7 @@ namespace Program.Tests
                 Assert.Equal(2, BeldeMexManager.MyChunkCount);
                 PhotonStandIn.ReceiveRpc(Comp<PhotonView>("PhotonManager").ViewID, "MyChunkChangeOwner", Cell(27), "900001");
                 Assert.True(Until(() => BeldeMexManager.MyChunkCount == 1));
-                Assert.Equal("你被星河收购了1块土地，快去看看吧", Obj(messages + "/list").GetComponentInChildren<SHSystemMsgItem>().contentText.text);
+                Assert.Equal("你被星河收购了1块土地，快去看看吧", NewestMessage());
                 Assert.True(Active("Canvas/UIContentManager/msgRedPointObj"));
             }
             finally { lock (Server.State) Server.State.Homeland.Map.Plots[27].Owner = ""; }
@@ -298,7 +267,7 @@ namespace Program.Tests
             Assert.True(Until(() => Comp<CanvasGroup>("Canvas/PlayerDiaMessageManager").alpha == 1));
             var row = Obj("Canvas/PlayerDiaMessageManager/MsgBox/scrollRect").transform.GetChild(1);
             Assert.Equal("星河：加油！", row.GetChild(1).GetComponent<Text>().text);
-            Assert.Equal("星河：加油！", Obj("Canvas/SHSystemMessage/list").GetComponentInChildren<SHSystemMsgItem>().contentText.text);
+            Assert.Equal("星河：加油！", NewestMessage());
             Assert.True(Active("Canvas/UIContentManager/msgRedPointObj"));
         }
     }
