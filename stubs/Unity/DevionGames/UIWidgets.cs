@@ -1,6 +1,6 @@
 // Stand-in for DevionGames.UIWidgets (UI Widgets): UIWidget shows and hides by switching its
-// GameObject, DialogBox keeps its texts and button names and lets the host pick a button,
-// TooltipTrigger keeps its tooltip texts. Only the members the game calls.
+// GameObject (its CanvasGroup if it has one), DialogBox keeps its texts and button names and lets
+// the host pick a button, TooltipTrigger keeps its tooltip texts. Only the members the game calls.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
