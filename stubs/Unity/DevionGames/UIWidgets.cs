@@ -1,7 +1,7 @@
-// Stand-in for DevionGames.UIWidgets (UI Widgets): UIWidget shows and hides by its CanvasGroup when
-// it has one (as UI Widgets does: a hidden widget stays awake), else by switching its GameObject;
-// DialogBox keeps its texts and button names and lets the host pick a button; TooltipTrigger keeps
-// its tooltip texts. Only the members the game calls.
+// Stand-in for DevionGames.UIWidgets (UI Widgets): UIWidget shows and hides by switching its
+// GameObject (its CanvasGroup if it has one), DialogBox keeps its texts and button names and lets
+// the host pick a button, TooltipTrigger keeps its tooltip texts. Only the members the game calls.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -12,9 +12,13 @@ namespace DevionGames.UIWidgets
     {
         protected bool m_IsShowing;
 
-        public bool IsVisible => gameObject.activeInHierarchy && (!TryGetComponent<CanvasGroup>(out var g) || g.alpha > 0);
+        public bool IsVisible => gameObject.activeInHierarchy && (Group == null || Group.alpha > 0);
 
-        private void Awake() { m_IsShowing = true; OnAwake(); }
+        /// <summary>A widget with a CanvasGroup shows and hides by the group (alpha, input) and stays active,
+        /// as UI Widgets does; it starts closed when the group is hidden as it wakes.</summary>
+        CanvasGroup Group => GetComponents<CanvasGroup>().FirstOrDefault();
+
+        private void Awake() { m_IsShowing = IsVisible; OnAwake(); }
         protected virtual void OnAwake() { }
         private void Start() => OnStart();
         protected virtual void OnStart() { }
@@ -23,15 +27,21 @@ namespace DevionGames.UIWidgets
         {
             m_IsShowing = true;
             gameObject.SetActive(true);
-            if (TryGetComponent<CanvasGroup>(out var g)) { g.alpha = 1; g.interactable = g.blocksRaycasts = true; }
+            SetGroup(true);
             Focus();
         }
 
         public virtual void Close()
         {
             m_IsShowing = false;
-            if (TryGetComponent<CanvasGroup>(out var g)) { g.alpha = 0; g.interactable = g.blocksRaycasts = false; }
-            else gameObject.SetActive(false);
+            if (Group == null) gameObject.SetActive(false);
+            SetGroup(false);
+        }
+
+        void SetGroup(bool show)
+        {
+            var g = Group;
+            if (g != null) { g.alpha = show ? 1 : 0; g.interactable = show; g.blocksRaycasts = show; }
         }
 
         /// <summary>Brings the widget to the front (last sibling).</summary>
