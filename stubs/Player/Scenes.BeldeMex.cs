@@ -67,7 +67,20 @@ namespace ProgramPlayer
             BeldeMexBagAndStore(canvas);
             BeldeMexTilePopup(canvas);
             BeldeMexChat(canvas);
+            BeldeMexAttack(canvas);
+            BeldeMexStore(canvas);
+            BeldeMexBooks(canvas);
+            BeldeMexMyInfo(canvas);
         }
+
+        /// <summary>The attack quiz: questions, word drills, results (its own file).</summary>
+        static partial void BeldeMexAttack(GameObject canvas);
+        /// <summary>Store, bag and props beyond what BeldeMexBagAndStore builds (its own file).</summary>
+        static partial void BeldeMexStore(GameObject canvas);
+        /// <summary>The textbook chooser and unlock panels (its own file).</summary>
+        static partial void BeldeMexBooks(GameObject canvas);
+        /// <summary>"My info" (its own file).</summary>
+        static partial void BeldeMexMyInfo(GameObject canvas);
 
         /// <summary>Energy, gems, self buffs, the avatar and the novice guide video.</summary>
         static void BeldeMexSelfData(GameObject canvas)
