@@ -17,46 +17,30 @@ namespace Program.Tests
         protected static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
         /// <summary>
-        /// Logs a new user in for real with a granted card, then sets only what the PK hall and the world
-        /// choice would leave: SaveUserStatus's session (login_id), world 1's host as WorldBase_url, the
-        /// world's Photon room joined as EnterBeldeMex joins it; OnJoinedRoom marks IsInBeldeMex and loads
-        /// BeldeMex. <paramref name="seed"/> sets the player's world state (what earlier sessions left).
+        /// The real way in: a new user with a granted card logs in, PKMain, the PK hall, the homeland's
+        /// game (SaveUserStatus opens the session, the world list), world 1 entered (InitWord,
+        /// WorldBase_url, BeldeMexReset, room "BeldeMex-1"), BeldeMex loaded. <paramref name="seed"/>
+        /// sets the player's world state before (what earlier sessions left); without
+        /// <paramref name="session"/> the hall's session has ended before the map asks for it.
         /// </summary>
         protected string EnterHomeland(Action<HomelandPlayer> seed = null, bool session = true, bool waitForMap = true)
         {
-            PhotonStandIn.Reset();
             Input.SetMousePosition(new Vector3(640, 360, 0));
-            var (account, _) = Register();
-            Server.GrantCard(account, "ENGLISH", Now + 3600);
-            Start();
-            Do($"type Canvas/PKLogin/passWordObj/userName {account}");
-            Do("type Canvas/PKLogin/passWordObj/passWord abc12345");
-            Do("call Canvas/PKLogin PKLogin.Click");
-            Assert.True(Until(() => Active("Canvas/LoadingPanel")));
-
+            string account = NewPKUser("ENGLISH");
             lock (Server.State)
             {
-                Data.BeldeMex_LoginID = session ? Server.State.OpenSession(account) : -1;
                 var player = Server.State.Homeland.Player(account, Server.State.Now());
                 player.BaseId = 15;
                 seed?.Invoke(player);
             }
-            Constants.WorldBase_url = HomelandWorld.Host;
-
-            PhotonNetwork.ConnectUsingSettings(new AppSettings { Server = "203.0.113.10", Port = 5055, UseNameServer = false });
-            Assert.True(Until(() => PhotonNetwork.JoinLobby()));   // accepted once on the master server
-            Assert.True(Until(() => PhotonNetwork.InLobby));
-            PhotonNetwork.LocalPlayer.CustomProperties = new Hashtable
-            {
-                { Constants.PLAYER_ACCOUNT, Data.loginData.data.account },
-                { Constants.PLAYER_USERNAME, Data.loginData.data.username },
-                { Constants.PLAYER_AVATAR, Data.loginData.data.avatar },
-            };
-            PhotonNetwork.JoinOrCreateRoom(WorldRoom, new RoomOptions { MaxPlayers = 0, PublishUserId = true }, PhotonNetwork.CurrentLobby);
-            Assert.True(Until(() => PhotonNetwork.InRoom));
-            Data.IsInBeldeMex = true;
-            PhotonNetwork.LoadLevel("BeldeMex");
-            EngineHost.Frame(0.05f);
+            EnterHall(account);
+            Do($"click {Hall}/selectGamePanelObj/Games/BeldeMex");
+            Assert.True(Until(() => Active(Hall + "/pkServerCtrl")));
+            if (!session) lock (Server.State) Server.State.LoginIds.Remove(Data.BeldeMex_LoginID);
+            Press(Rows(Hall + "/pkServerCtrl/Worlds")[0]);
+            Do($"click {Hall}/pkServerCtrl/Btn_Enter");
+            Assert.True(Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BeldeMex"));
+            Assert.Equal(WorldRoom, PhotonNetwork.CurrentRoom.Name);
             if (waitForMap) Assert.True(Until(() => !Active("Canvas/Load"), 60));
             return account;
         }

@@ -50,12 +50,8 @@ namespace Program.Tests
             if (button.interactable) button.onClick.Invoke();
         }
 
-        /// <summary>Runs frames until the scene is loaded; a scene the Player does not build yet counts once its load began.</summary>
-        protected static bool Reached(string scene)
-        {
-            try { return Until(() => SceneManager.GetActiveScene().name == scene); }
-            catch (SceneNotBuiltException) { return SceneManager.GetActiveScene().name == scene; }
-        }
+        /// <summary>Runs frames until the scene is loaded.</summary>
+        protected static bool Reached(string scene) => Until(() => SceneManager.GetActiveScene().name == scene);
 
         protected static void AddSolo(string account, string game, int score, long time)
         {

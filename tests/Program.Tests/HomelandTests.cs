@@ -63,6 +63,7 @@ namespace Program.Tests
                 EnterHomeland();
                 var seen = Server.State.Homeland.SessionSeen;
                 Assert.True(Until(() => { lock (Server.State) return seen.ContainsKey(Data.BeldeMex_LoginID); }));
+                WaitLong(2);   // the entry's own beat (sent with the map's first requests) has come back
                 var beats = new List<long>();
                 for (int t = 0; t < 700; t++)
                 {

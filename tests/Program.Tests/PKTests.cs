@@ -150,8 +150,10 @@ namespace Program.Tests
                     Assert.Equal(2, Server.State.WorldOf[me]);
                     Assert.Equal(me, Server.State.LoginIds[Data.BeldeMex_LoginID]);
                 }
+                Assert.True(Until(() => !Active("Canvas/Load"), 60));   // the world's host serves the map to that session
+                Assert.Equal(me, Tile(BeldeMex.BeldeMexManager.base_id).UserID);
             }
-            finally { Constants.WorldBase_url = null; Data.IsInBeldeMex = false; }
+            finally { Constants.WorldBase_url = null; Data.IsInBeldeMex = false; Data.BeldeMex_LoginID = -1; }
         }
 
         [Fact]
