@@ -54,6 +54,7 @@ namespace ProgramPlayer
             manager.Show.SetActive(false);
             manager.browserImage = Child(canvas, "Browser", typeof(RawImage), typeof(Browser));
             manager.bgMusic = Child(manager.gameObject, "bgMusic", typeof(AudioSource)).GetComponent<AudioSource>();
+            (manager.bgMusic.clip, manager.bgMusic.loop) = (AudioClip.Create("bgMusic", 44100, 1, 44100, false), true);
             var audioSet = Child(canvas, "AudioSet");
             var levels = Child(audioSet, "audioValue");
             for (int i = 1; i <= 10; i++) Child(Child(levels, "level" + i), "on");
@@ -95,6 +96,7 @@ namespace ProgramPlayer
             Child(Child(self, "Buffs"), "buffPrefab", typeof(Image), typeof(TooltipTrigger)).SetActive(false);
             var video = Child(canvas, "NoviceVideo", typeof(MediaPlayer), typeof(NoviceguidanceVideoCtrl));
             video.GetComponent<NoviceguidanceVideoCtrl>().mediaPlayer = video.GetComponent<MediaPlayer>();
+            Child(video, "closeBtn", typeof(Button)).GetComponent<Button>().onClick.AddListener(() => video.SetActive(false));
             video.SetActive(false);
         }
 
@@ -130,6 +132,10 @@ namespace ProgramPlayer
             var content = Child(canvas, "UIContentManager", typeof(CanvasGroup), typeof(UIContentManager));
             Child(Child(content, "taskBtnTf"), "selected").SetActive(false);
             Child(content, "msgRedPointObj").SetActive(false);
+
+            var androidTest = Child(canvas, "AndroidTest", typeof(AndroidTest));
+            Child(androidTest, "inputField", typeof(TMP_InputField));
+            Child(androidTest, "okBtn", typeof(Button)).GetComponent<Button>().onClick.AddListener(androidTest.GetComponent<AndroidTest>().onOkButtonClicked);
         }
 
         /// <summary>The bag (template item first in Box, the empty-bag sign first in Box's parent) and the store.</summary>

@@ -48,7 +48,7 @@ namespace ProgramPlayer
                 if (board == self) PKHead(board, "MyHead"); else PKHead(Child(board, "MyMembers"), "Member");
                 board.SetActive(false);
             }
-            Child(rankBar, "Rank_SH", typeof(SHRank)).SetActive(false);
+            SHRankBoard(rankBar, menu);
             Child(rankBar, "Btn_Close", typeof(Button)).GetComponent<Button>().onClick.AddListener(() => rankBar.SetActive(false));
             rankBar.SetActive(false);
 

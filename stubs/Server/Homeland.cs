@@ -120,10 +120,16 @@ static class Homeland
             });
         });
 
-        // Fields x, y (map units of the view's plot), account: the plots around that point.
+        // Fields x, y (map units of the view's plot), account: the plots around that point; more than
+        // 20 moves in 10 seconds are refused as too frequent (500).
+        var moves = new Dictionary<string, List<long>>();
         s.MapBase("map/move", r =>
         {
             if (!Alive(r["account"])) return Code(300, "登录过期");
+            var recent = moves.TryGetValue(r["account"], out var l) ? l : moves[r["account"]] = new List<long>();
+            recent.RemoveAll(t => st.Now() - t >= 10);
+            recent.Add(st.Now());
+            if (recent.Count > 20) return Code(500, "频繁访问");
             if (!int.TryParse(r["x"], out int x) || !int.TryParse(r["y"], out int y)) return Code(0, "bad x, y");
             long now = st.Now();
             return Lzma(new { areas = w.Map.Around(w.Map.Nearest(x, y)).Select(p => w.Record(p, now)) });
