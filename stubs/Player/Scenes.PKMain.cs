@@ -1,4 +1,5 @@
-// The main scene the loading panel opens. Each area adds its objects in its own file.
+// The main scene the loading panel opens. Each area adds its objects in its own file (the textbook
+// and "My info" panels are the homeland's: Scenes.BeldeMex.Books.cs, Scenes.BeldeMex.MyInfo.cs).
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -13,8 +14,6 @@ namespace ProgramPlayer
             PKMainProfile(canvas);
             PKMainSpeech(canvas);
             PKMainPK(canvas);
-            PKMainMyInfo(canvas);
-            PKMainBooks(canvas);
         }
 
         /// <summary>Header, profile card, nickname, password, photo, CoreEngine and PKHint.</summary>
@@ -23,9 +22,5 @@ namespace ProgramPlayer
         static partial void PKMainSpeech(GameObject canvas);
         /// <summary>The PK menu and ranking boards.</summary>
         static partial void PKMainPK(GameObject canvas);
-        /// <summary>Textbook choice, unlock and change.</summary>
-        static partial void PKMainBooks(GameObject canvas);
-        /// <summary>"My info": learning report, calendar, wrong words and questions, medals.</summary>
-        static partial void PKMainMyInfo(GameObject canvas);
     }
 }

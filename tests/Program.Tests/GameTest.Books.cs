@@ -19,12 +19,8 @@ namespace Program.Tests
             return account;
         }
 
-        /// <summary>Logs in for real (past the card gate) and the loading panel opens PKMain.</summary>
-        protected void EnterBooks(string account)
-        {
-            Start();
-            EnterPKMain(account, "abc12345");
-        }
+        /// <summary>Logs in for real (past the card gate) and goes into the homeland, where the textbook panels are.</summary>
+        protected void EnterBooks(string account) => EnterHomeland(account: account);
 
         /// <summary>Active, and false while the object does not exist yet.</summary>
         protected static bool Shows(string path)

@@ -20,13 +20,15 @@ namespace Program.Tests
         /// The real way in: a new user with a granted card logs in, PKMain, the PK hall, the homeland's
         /// game (SaveUserStatus opens the session, the world list), world 1 entered (InitWord,
         /// WorldBase_url, BeldeMexReset, room "BeldeMex-1"), BeldeMex loaded. <paramref name="seed"/>
-        /// sets the player's world state before (what earlier sessions left); without
+        /// sets the player's world state before (what earlier sessions left), <paramref name="account"/> a
+        /// user the test registered (else a new one with an English card); without
         /// <paramref name="session"/> the hall's session has ended before the map asks for it.
         /// </summary>
-        protected string EnterHomeland(Action<HomelandPlayer> seed = null, bool session = true, bool waitForMap = true)
+        protected string EnterHomeland(Action<HomelandPlayer> seed = null, bool session = true, bool waitForMap = true, string account = null)
         {
+            PhotonStandIn.Reset();   // a new run of the game (a test may enter twice)
             Input.SetMousePosition(new Vector3(640, 360, 0));
-            string account = NewPKUser("ENGLISH");
+            account ??= NewPKUser("ENGLISH");
             lock (Server.State)
             {
                 var player = Server.State.Homeland.Player(account, Server.State.Now());

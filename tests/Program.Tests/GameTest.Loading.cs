@@ -28,6 +28,7 @@ namespace Program.Tests
             AssetbundleManager.BookListBundle = AssetbundleManager.WordBundle = null;
             SSoundEngine.appKey = SSoundEngine.secretKey = "";
             Chivox.warrantId = "";
+            (Data.IsInBeldeMex, Data.BeldeMex_LoginID, Constants.WorldBase_url) = (false, -1, null);   // a homeland run's
         }
 
         /// <summary>Types the account and password into the login scene's form and clicks login.</summary>

@@ -9,11 +9,11 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>Helpers for PKMain's "My info" screen: a real login into PKMain and the server's answer log.</summary>
+    /// <summary>Helpers for the homeland's "My info" screen: a real way into the homeland and the server's answer log.</summary>
     public abstract partial class GameTest
     {
-        /// <summary>Registers a user with an English card, logs in and the loading panel opens PKMain.</summary>
-        protected string EnterMyInfo() => LogInToPKMain();
+        /// <summary>Registers a user with an English card, logs in and goes into the homeland, where "My info" is.</summary>
+        protected string EnterMyInfo() => EnterHomeland();
 
         /// <summary>Adds answers to the server's answer log for the account.</summary>
         protected static void Seed(string account, params Answer[] answers)

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>PKMain's "My info" jobs, from a real login, with the answer log seeded on the server.</summary>
+    /// <summary>The homeland's "My info" jobs, from a real login, with the answer log seeded on the server.</summary>
     public class MyInfoTests : GameTest
     {
         const string Info = "Canvas/MyInfo";

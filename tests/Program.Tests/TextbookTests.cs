@@ -23,7 +23,7 @@ namespace Program.Tests
             Books(st => st.OpenBook(account, 3, 1, 1, 3)); // unlocked earlier: the server's rule, with the granted card
             EnterBooks(account);
             Assert.True(Until(() => Shows(Chooser + "/Subjects/3")));
-            Do("click Canvas/UIContent/taskBtn");
+            Do("click Canvas/UIContentManager/taskBtnTf");
             Assert.True(Shown(Chooser));
             Assert.Equal("人教版PEP\n三年级", Text(Card + "/bookNameText"));
             Do($"click {Card}");
@@ -41,7 +41,7 @@ namespace Program.Tests
 
             EnterBooks(account); // again: a new chooser reads what was saved
             Assert.True(Until(() => Text(Chooser + "/selectBookCountText") == "已选择课本：1"));
-            Do("click Canvas/UIContent/taskBtn");
+            Do("click Canvas/UIContentManager/taskBtnTf");
             Do($"click {Card}");
             Assert.True(Until(() => Shows(units + "1033")));
             Assert.Equal(new[] { true, false, true }, new[] { "1031", "1032", "1033" }.Select(u => Active(units + u + "/check")));
@@ -57,7 +57,7 @@ namespace Program.Tests
             Books(st => st.ShelfOf(account).Units[(3, 1, 1)] = JsonNode.Parse("[{\"gradeId\":3,\"bookid\":\"pep3\",\"unit\":[1032],\"aiwordUnit\":[2]}]").AsArray());
             EnterBooks(account);
             Assert.True(Until(() => Text(Chooser + "/selectBookCountText") == "已选择课本：1"));
-            Do("click Canvas/UIContent/taskBtn");
+            Do("click Canvas/UIContentManager/taskBtnTf");
             Do($"call {Chooser} OptionalBookManager.ShowSelectBookDetial");
             string card = Chooser + "/SelectBookDetails/selectBookPrefab(Clone)";
             Assert.True(Until(() => Shows(card + "/unitPrefab(Clone)")));

@@ -1,8 +1,8 @@
-// The textbook panels of PKMain (the BeldeMex scene can build the same with TextbookPanels): the task
-// button (UIContentManager) that opens the chooser (OptionalBookManager: subject tabs, book cards,
-// units, English exercise types, the selected-books details), the unlock and change screens
-// (OpenBookManager with FirstOpenBook, UpdateOpenBook and their result panels), the "my textbooks"
-// tab of MyInfo, the tip panel (SHTipManager) and the card-expiry notice (CourseCardExpire).
+// The homeland's textbook panels (BeldeMex scene): the task button (UIContentManager's taskBtnTf)
+// that opens the chooser (OptionalBookManager: subject tabs, book cards, units, English exercise
+// types, the selected-books details), the unlock and change screens (OpenBookManager with
+// FirstOpenBook, UpdateOpenBook and their result panels), the "my textbooks" tab of MyInfo (built
+// with MyInfo) and the card-expiry notice (CourseCardExpire). The tips are the scene's SHTipManager.
 using System.Collections.Generic;
 using BeldeMex;
 using DevionGames.UIWidgets;
@@ -14,27 +14,20 @@ namespace ProgramPlayer
 {
     public static partial class Scenes
     {
-        static partial void PKMainBooks(GameObject canvas) => TextbookPanels(canvas);
+        static partial void BeldeMexBooks(GameObject canvas) => TextbookPanels(canvas);
 
         internal static void TextbookPanels(GameObject canvas)
         {
-            // The homeland's task button: a click opens the chooser; its child 0 marks it as open.
-            var content = Child(canvas, "UIContent", typeof(UIContentManager));
-            var task = Child(content, "taskBtn", typeof(Button));
-            Child(task, "on").SetActive(false);
-            var contentManager = content.GetComponent<UIContentManager>();
-            Set(contentManager, "taskBtnTf", task.transform);
-            task.GetComponent<Button>().onClick.AddListener(contentManager.OpenTask);
+            // The task button: a click opens the chooser; its child 0 marks it as open.
+            var content = canvas.transform.Find("UIContentManager").GetComponent<UIContentManager>();
+            var task = content.transform.Find("taskBtnTf").gameObject;
+            task.AddComponent<Button>().onClick.AddListener(content.OpenTask);
 
-            var tip = Child(canvas, "SHTip", typeof(SHTipManager));
-            Hide(tip.GetComponent<CanvasGroup>());
-            foreach (var name in new[] { "titleText", "contentText" }) Child(tip, name, typeof(Text));
-            foreach (var name in new[] { "closeButton", "okBtnObj" }) Child(tip, name, typeof(Button));
-
-            Child(canvas, "QuestionBank", typeof(OtherQuestionBankManager), typeof(WordQuestionManager));
+            // The English chooser hands its config to the word drills' manager, kept with the question bank.
+            if (Object.FindObjectsOfType<WordQuestionManager>(true).Length == 0)
+                Object.FindObjectOfType<OtherQuestionBankManager>(true).gameObject.AddComponent<WordQuestionManager>();
             Chooser(canvas);
             OpenBookScreens(canvas);
-            MyTextbooks(canvas);
 
             var expire = Child(canvas, "CardExpire", typeof(CourseCardExpire), typeof(CanvasGroup));
             Hide(expire.GetComponent<CanvasGroup>());
@@ -124,23 +117,9 @@ namespace ProgramPlayer
             Child(open, "UpdateBookResult", typeof(UpdateBookResult)).SetActive(false);
         }
 
-        /// <summary>
-        /// MyInfo with its loading and no-data overlays and the "my textbooks" tab (MyOpenBook): a
-        /// button opens MyInfo, the tab's button shows the list.
-        /// </summary>
-        static void MyTextbooks(GameObject canvas)
+        /// <summary>The "my textbooks" tab of MyInfo (MyOpenBook): the tab's button shows the list.</summary>
+        static void MyTextbooks(GameObject info)
         {
-            var info = Existing(canvas, "MyInfo");
-            if (info == null)
-            {
-                info = Child(canvas, "MyInfo", typeof(MyInfo));
-                Hide(info.GetComponent<CanvasGroup>());
-                Child(info, "loadingObj").SetActive(false);
-                Child(info, "noDataObj").SetActive(false);
-                var opener = Child(canvas, "MyInfoButton", typeof(Button));
-                opener.GetComponent<Button>().onClick.AddListener(info.GetComponent<MyInfo>().Show);
-            }
-
             var tag = Child(info, "openBookTag", typeof(TagButton));
             Child(tag, "select").SetActive(false);
             var list = Child(info, "MyOpenBook", typeof(MyOpenBook));

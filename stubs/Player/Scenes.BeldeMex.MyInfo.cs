@@ -1,8 +1,8 @@
-// PKMain's "My info" screen: the button that opens it, its top tabs (learning report, calendar,
+// The homeland's "My info" screen (BeldeMex scene): the button that opens it, its top tabs (learning report, calendar,
 // wrong words, wrong questions, medals) and their panels, and the Inspector wiring the code leaves
 // to the scene: which panel each tab opens, the no-data overlay events, the default tabs, the
 // report's caches cleared on close. MyInfo is active but hidden (CanvasGroup), so it wakes at load;
-// the panels start inactive. Row templates start inactive under their list, with blank cells: the
+// the panels start inactive. Its "my textbooks" tab is the textbook part's (MyTextbooks). Row templates start inactive under their list, with blank cells: the
 // code writes each row's texts as it clones it.
 using System;
 using TMPro;
@@ -16,7 +16,9 @@ namespace ProgramPlayer
 {
     public static partial class Scenes
     {
-        static partial void PKMainMyInfo(GameObject canvas)
+        static partial void BeldeMexMyInfo(GameObject canvas) => MyTextbooks(MyInfoPanels(canvas));
+
+        static GameObject MyInfoPanels(GameObject canvas)
         {
             var root = Child(canvas, "MyInfo", typeof(CanvasGroup), typeof(MyInfo));
             Hide(root.GetComponent<CanvasGroup>());
@@ -104,6 +106,7 @@ namespace ProgramPlayer
             }
             myInfo.showEvent = InfoEvent(() => myInfo.OnTagButtonClicked(learnTag));
             myInfo.closeEvent = InfoEvent(learn.ClearData);
+            return root;
         }
 
         static T InfoPanel<T>(GameObject parent, string name) where T : Component
