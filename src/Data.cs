@@ -70,8 +70,8 @@ public class Data
 
 	public static WordData.WordObj FindMasterWordByMySQL(string pWord)
 	{
-		// Single quotes are doubled so a word like "don't" stays one literal in the query.
-		string newWord = pWord.Replace("'", "''");
+		// The word is bound as a parameter, so it goes as it is (no quote doubling).
+		string newWord = pWord;
 
 		var reader =
 			Singleton<MySqlAcces>.Instance.Select("basicmodule_pep", new[] {"word"}, new[] {"="}, new[] {newWord}).CreateDataReader();

@@ -16,11 +16,11 @@ public class MySqlAcces : Singleton<MySqlAcces>
     /// </summary>
     static MySqlConnection mySqlConnection;
 
-    private readonly string host = "db.example";
-    private readonly string port = "3306";
-    private readonly string userName = "DB_USER";
-    private readonly string password = "DB_PASSWORD";
-    private readonly string databaseName = "DB_NAME";
+    private readonly string host = Environment.GetEnvironmentVariable("MYSQL_HOST") ?? "db.example";
+    private readonly string port = Environment.GetEnvironmentVariable("MYSQL_PORT") ?? "3306";
+    private readonly string userName = Environment.GetEnvironmentVariable("MYSQL_USER") ?? "DB_USER";
+    private readonly string password = Environment.GetEnvironmentVariable("MYSQL_PASSWORD") ?? "DB_PASSWORD";
+    private readonly string databaseName = Environment.GetEnvironmentVariable("MYSQL_DATABASE") ?? "DB_NAME";
 
     public MySqlAcces()
     {

@@ -23,8 +23,8 @@ namespace BeldeMex
             base.Show(word);
             TIMER = 10f;
             timer = TIMER;
-            // Exactly four options are shown, and they are labelled by NumberToChar of 1 to 4.
-            options.SetOptionCount(4);
+            // Exactly four options are shown, named "A" to "D" like the stored answer (NumberToChar of 1 to 4).
+            options.SetOptionCount(4, false);
             wordScore = word;
             // Key "0" holds the question header. In English-to-Chinese mode, key "1" holds the
             // prompt. SetContentText prints both without a label.
