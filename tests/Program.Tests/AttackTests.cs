@@ -1,0 +1,116 @@
+using System;
+using System.Linq;
+using BeldeMex;
+using Photon.Pun;
+using ProgramServer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using ZenFulcrum.EmbeddedBrowser;
+
+namespace Program.Tests
+{
+    /// <summary>Attacking a plot of the homeland with a question or a word drill (the base is plot 15; 14 is
+    /// neutral next to it, 4 and 16 are 星河's). The English words come from MySQL (the MYSQL_* settings).</summary>
+    public class AttackTests : GameTest, IDisposable
+    {
+        public new void Dispose()
+        {
+            PhotonStandIn.Reset();
+            (Data.IsSubject, Data.IsInBeldeMex, Data.BeldeMex_LoginID, Constants.WorldBase_url) = (false, false, -1, null);
+            lock (Server.State)
+            {
+                var plots = Server.State.Homeland.Map.Plots;
+                foreach (int sid in new[] { 4, 14 }) (plots[sid].Owner, plots[sid].PresentHP, plots[sid].Buffs) = (sid == 4 ? "900001" : "", 200, new());
+                plots[16].Buffs = new() { new PlotBuff { Id = "02", Until = Now + 86400 } };
+            }
+            base.Dispose();
+        }
+
+        static Browser Page => BeldeMexManager.Get.browserImage.GetComponent<Browser>();
+
+        /// <summary>Answers the question on screen with the option given, or the right one.</summary>
+        void Answer(string option = null)
+        {
+            Assert.True(Until(() => Shown(OtherMC)));
+            Do($"click {OtherMC}/options/{option ?? PageQuestion().Answer.Split('|')[0]}");
+            Do($"click {OtherMC}/okBtn");
+        }
+
+        [Fact]
+        public void ARightAnswerDamagesThePlotAndTheSecondCapturesIt()
+        {
+            string me = EnterHomeland(p => { MathGrade1(p); Server.State.Homeland.Map.Plots[4].PresentHP = 100; });
+            SelectionLoaded();
+            AttackTile(4);
+            Assert.True(Until(() => Shown(OtherMC)));
+            Assert.True(Until(() => Text("Canvas/SelfData/energyText") == "19/20"));
+            Assert.Matches(@"^https://learning\.example/static/question/200[12]\.html$", Page.Url);
+            Assert.True(Active("Canvas/Browser"));
+            Answer();
+            Assert.True(Until(() => Active(Result + "/closeButton")));
+            Assert.True(Active(Result + "/victoryObj"));
+            Assert.Equal(("×50", "×5"), (Text(Result + "/victoryObj/withRewardVictoryObj/goldText"), Text(Result + "/victoryObj/withRewardVictoryObj/gemText")));
+            Assert.Equal(50, Tile(4).showData.PresentHP);
+            Assert.False(Active("Canvas/Browser"));
+            Do($"click {Result}/closeButton");
+
+            AttackTile(4);
+            Answer();
+            Assert.True(Until(() => Tile(4).showData.UserID == me));
+            Assert.Equal((200, 200), (Tile(4).showData.HP, Tile(4).showData.PresentHP));
+            Assert.Equal("×50", Text(Result + "/victoryObj/withRewardVictoryObj/goldText"));
+            Assert.True(Until(() => Text("Canvas/SelfData/gemText") == "35"));   // 10 signed in, 5 for the hit, 20 for the capture
+            Assert.Equal(1, BeldeMexManager.MyChunkCount);   // the first plot taken replaces the base
+            lock (Server.State)
+            {
+                Assert.Equal((me, 200.0), (Server.State.Homeland.Map.Plots[4].Owner, Server.State.Homeland.Map.Plots[4].PresentHP));
+                Assert.Equal(1, Server.State.Homeland.Players["900001"].Offline.Last().Blocks);   // 星河 is away: told on return
+                Assert.Equal(2, Server.State.Homeland.Answers.Count(a => a.Account == me && a.Right));
+            }
+            var logged = Logged(me);
+            Assert.All(logged, a => Assert.Equal(("人教版", "一年级", 2), (a.EditionName, a.GradeName, a.Subject)));
+            Assert.Equal(new[] { 2001, 2002 }, logged.Select(a => a.TitleId).OrderBy(t => t));
+        }
+
+        [Fact]
+        public void AWrongAnswerFailsAndShowsTheAnswer()
+        {
+            string me = EnterHomeland(MathGrade1);
+            SelectionLoaded();
+            AttackTile(14);
+            Assert.True(Until(() => Shown(OtherMC)));
+            var q = PageQuestion();
+            string wrong = q.Answer == "A" ? "B" : "A";
+            Answer(wrong);
+            Assert.True(Until(() => Text(OtherMC + "/answerText") == "正确答案：" + q.Answer));
+            Assert.Equal($"https://learning.example/static/question/{q.TitleId}-answer.html", Page.Url);
+            Assert.False(Active(OtherMC + "/okBtn") || Active(OtherMC + "/_CloseBtn") || Active(OtherMC + "/closeBtn"));
+            Wait(3.1f);
+            Do($"click {OtherMC}/closeBtn");
+            Assert.False(Shown(OtherMC) || Shown(Quiz) || Shown(Result));
+            Assert.Equal(200, Tile(14).showData.PresentHP);
+            Assert.Equal((false, wrong, 0), (Logged(me).Single().Right, Logged(me).Single().Given, Logged(me).Single().Score));
+        }
+
+        [Fact]
+        public void NoEnergyAndANoviceShieldStopTheAttackWithTheirTips()
+        {
+            EnterHomeland(p =>
+            {
+                MathGrade1(p);
+                (p.Energy, p.EnergyDay) = (0, HomelandWorld.Day(Now));
+                Server.State.Homeland.Map.Plots[4].Buffs.Add(new PlotBuff { Id = "01", Until = Now + 3600 });
+            });
+            SelectionLoaded();
+            AttackTile(14);
+            Assert.True(Until(() => Text("Canvas/SHTipManager/contentText") == "能量值已经耗尽，休息一下，明天再来答题吧"));
+            Do("click Canvas/SHTipManager/okBtnObj");
+            lock (Server.State) Server.State.Homeland.Players[Data.loginData.data.account].Energy = 5;
+            AttackTile(4);
+            Assert.True(Until(() => Text("Canvas/SHTipManager/contentText") == "这块土地有防护罩，不可以收购"));
+            Assert.False(Shown(Quiz));
+            lock (Server.State) Assert.Equal(5, Server.State.Homeland.Players[Data.loginData.data.account].Energy);
+        }
+    }
+}
