@@ -62,10 +62,12 @@ namespace Program.Tests
             Assert.Equal("×50", Text(Result + "/victoryObj/withRewardVictoryObj/goldText"));
             Assert.True(Until(() => Text("Canvas/SelfData/gemText") == "35"));   // 10 signed in, 5 for the hit, 20 for the capture
             Assert.Equal(1, BeldeMexManager.MyChunkCount);   // the first plot taken replaces the base
+            Assert.StartsWith(Constants.noviceBuffID + "&", Tile(4).GetBuff(Constants.noviceBuffID));
             lock (Server.State)
             {
                 Assert.Equal((me, 200.0), (Server.State.Homeland.Map.Plots[4].Owner, Server.State.Homeland.Map.Plots[4].PresentHP));
                 Assert.Equal(1, Server.State.Homeland.Players["900001"].Offline.Last().Blocks);   // 星河 is away: told on return
+                Assert.Equal("01", Server.State.Homeland.Map.Plots[4].Buffs.Single().Id);   // a novice's plot is protected
                 Assert.Equal(2, Server.State.Homeland.Answers.Count(a => a.Account == me && a.Right));
             }
             var logged = Logged(me);
@@ -111,6 +113,77 @@ namespace Program.Tests
             Assert.True(Until(() => Text("Canvas/SHTipManager/contentText") == "这块土地有防护罩，不可以收购"));
             Assert.False(Shown(Quiz));
             lock (Server.State) Assert.Equal(5, Server.State.Homeland.Players[Data.loginData.data.account].Energy);
+        }
+
+        [Fact]
+        public void TimeRunningOutSubmitsAZeroAndSetsTheAnswer()
+        {
+            string me = EnterHomeland(p => Selection(p, 1, 1, 5, 1, "yw1", new[] { 5011 }));
+            SelectionLoaded();
+            AttackTile(14);
+            Assert.True(Until(() => Shown(OtherMC)));
+            Assert.True(Until(() => Text(OtherMC + "/timeText") == "00:00:44"));
+            WaitLong(46);
+            Assert.False(Shown(OtherMC));
+            Assert.True(Active(Result + "/defeatObj"));
+            Assert.True(Until(() => Active(Result + "/closeButton")));
+            Assert.Equal("正确答案：B", Text(OtherMC + "/answerText"));
+            Assert.Equal("https://learning.example/static/question/1001.html", Page.Url);   // no choice: no answer page
+            var a = Logged(me).Single();
+            Assert.Equal((1001, "", 0, false), (a.TitleId, a.Given, a.Score, a.Right));
+            Assert.InRange(a.SpendTime, 45, 47);
+        }
+
+        [Fact]
+        public void AFaultyQuestionIsReportedWhileTheTimerWaits()
+        {
+            string me = EnterHomeland(MathGrade1);
+            SelectionLoaded();
+            AttackTile(14);
+            Assert.True(Until(() => Shown(OtherMC)));
+            int id = PageQuestion().TitleId;
+            Do($"click {OtherMC}/reportBtn");
+            Assert.Equal("正在上传", Text("Canvas/SHTipManager/contentText"));
+            Assert.True(Until(() => Text("Canvas/SHTipManager/contentText") == "报错成功"));
+            lock (Server.State) Assert.Contains((me, id), Server.State.WrongReports);
+            string time = Text(OtherMC + "/timeText");
+            WaitLong(5);
+            Assert.Equal(time, Text(OtherMC + "/timeText"));
+            Do("click Canvas/SHTipManager/okBtnObj");
+            WaitLong(5);
+            Assert.NotEqual(time, Text(OtherMC + "/timeText"));
+            Answer();
+            Assert.True(Until(() => Active(Result + "/victoryObj")));
+        }
+
+        [Fact]
+        public void AShieldTakesTheHitAndGemsDoubleUnderTheGemCard()
+        {
+            string me = EnterHomeland(p => { MathGrade1(p); p.SelfBuffs["04"] = Now + 3600; });
+            SelectionLoaded();
+            Assert.Equal(new[] { "tree", "shield" }, Tile(16).transform.GetChild(3).Cast<Transform>().Select(t => t.name.Split('_')[0]));
+            AttackTile(16);
+            Answer();
+            Assert.True(Until(() => Active(Result + "/closeButton")));
+            Assert.Equal(120, Tile(16).showData.PresentHP);
+            Assert.Equal(new[] { "tree" }, Tile(16).transform.GetChild(3).Cast<Transform>().Select(t => t.name.Split('_')[0]));
+            Assert.Equal("20", Text("Canvas/SelfData/gemText"));   // 10 signed in, 2 × 5 for the hit
+            lock (Server.State) Assert.Empty(Server.State.Homeland.Map.Plots[16].Buffs);
+        }
+
+        [Fact]
+        public void AGradeWithNoQuestionLeftIsDroppedFromTheDraw()
+        {
+            EnterHomeland(p =>
+            {
+                Selection(p, 2, 1, 4, 1, "sx1", new[] { 4011 });
+                Server.State.Answers.Add(new ProgramServer.Answer { Account = p.Account, Subject = 2, TitleId = 2001, Right = true, Score = 100 });
+            });
+            SelectionLoaded();
+            AttackTile(14);
+            Assert.True(Until(() => Text("Canvas/SHTipManager/contentText") == "所选内容已完成，请重新选择"));
+            Assert.Empty(OtherQuestionBankManager.Instance.otherConfigData.other);
+            Assert.False(Shown(Quiz));
         }
     }
 }

@@ -41,13 +41,28 @@ namespace Program.Tests
         /// <summary>English PEP grade 3 (pep3), word unit 1 (ruler, pencil, eraser) with the given exercise types.</summary>
         protected static void Pep3Words(HomelandPlayer p, string learnMode) => Selection(p, 3, 1, 1, 3, "pep3", new[] { 1031 }, new[] { 1 }, learnMode);
 
-        /// <summary>Waits until the chooser has the saved selection (and the English words and exercise types, if any).</summary>
+        /// <summary>Words of pep3 learned in earlier sessions (answered with 95).</summary>
+        protected static void Learned(HomelandPlayer p, params string[] words)
+        {
+            foreach (var word in words)
+            {
+                var a = new Answer { Account = p.Account, Time = Now - 86400, Word = word, Given = word, Score = 95, Right = true };
+                Server.State.Place(a, Server.State.BookOf((_, g) => (string)g["bookid"] == "pep3"), 1);
+                Server.State.Answers.Add(a);
+            }
+        }
+
+        /// <summary>Waits until the chooser has the saved selection (and the English words, the learned ones and the exercise types).</summary>
         protected static void SelectionLoaded(bool words = false)
         {
             Assert.True(Until(() => OtherQuestionBankManager.Instance.otherConfigData?.other?.Count > 0
                 && OptionalBookManager.Instance.questionTypes?.Count > 0
-                && (!words || WordQuestionManager.Instance.needBookWordDataDic.Values.Any(b => b.units.Count > 0))));
+                && (!words || WordQuestionManager.Instance.needBookWordDataDic.Values.Any(b => b.units.Count > 0)
+                    && WordQuestionManager.Instance.wordLearnedList?.data != null)));
         }
+
+        /// <summary>The word drill on screen.</summary>
+        protected static WordScore Drill => Comp<WordQuestionCtrl>(Drills).wordScore;
 
         /// <summary>Clicks the tile, then its attack (neutral land) or buy (another's land) button.</summary>
         protected void AttackTile(int sid)

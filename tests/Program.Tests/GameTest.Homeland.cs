@@ -17,7 +17,7 @@ namespace Program.Tests
         protected static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
         /// <summary>
-        /// Logs a new user in for real with a granted card, then sets only what the PK hall and the world
+        /// Logs a new user in for real with a granted card into PKMain, then sets only what the PK hall and the world
         /// choice would leave: SaveUserStatus's session (login_id), world 1's host as WorldBase_url, the
         /// world's Photon room joined as EnterBeldeMex joins it; OnJoinedRoom marks IsInBeldeMex and loads
         /// BeldeMex. <paramref name="seed"/> sets the player's world state (what earlier sessions left).
@@ -29,10 +29,7 @@ namespace Program.Tests
             var (account, _) = Register();
             Server.GrantCard(account, "ENGLISH", Now + 3600);
             Start();
-            Do($"type Canvas/PKLogin/passWordObj/userName {account}");
-            Do("type Canvas/PKLogin/passWordObj/passWord abc12345");
-            Do("call Canvas/PKLogin PKLogin.Click");
-            Assert.True(Until(() => Active("Canvas/LoadingPanel")));
+            EnterPKMain(account, "abc12345");   // the loading panel's work done (Data.Init: the master word list)
 
             lock (Server.State)
             {
