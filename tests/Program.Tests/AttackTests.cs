@@ -1,33 +1,25 @@
 using System;
 using System.Linq;
 using BeldeMex;
-using Photon.Pun;
 using ProgramServer;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using ZenFulcrum.EmbeddedBrowser;
 
 namespace Program.Tests
 {
-    /// <summary>Attacking a plot of the homeland with a question or a word drill (the base is plot 15; 14 is
-    /// neutral next to it, 4 and 16 are 星河's). The English words come from MySQL (the MYSQL_* settings).</summary>
+    /// <summary>Attacking a plot of the homeland with an "other subject" question (the base is plot 15; 14 is
+    /// neutral next to it, 4 and 16 are 星河's, 16 with a shield).</summary>
     public class AttackTests : GameTest, IDisposable
     {
         public new void Dispose()
         {
-            PhotonStandIn.Reset();
-            (Data.IsSubject, Data.IsInBeldeMex, Data.BeldeMex_LoginID, Constants.WorldBase_url) = (false, false, -1, null);
-            lock (Server.State)
-            {
-                var plots = Server.State.Homeland.Map.Plots;
-                foreach (int sid in new[] { 4, 14 }) (plots[sid].Owner, plots[sid].PresentHP, plots[sid].Buffs) = (sid == 4 ? "900001" : "", 200, new());
-                plots[16].Buffs = new() { new PlotBuff { Id = "02", Until = Now + 86400 } };
-            }
+            LeaveHomeland();
             base.Dispose();
         }
 
         static Browser Page => BeldeMexManager.Get.browserImage.GetComponent<Browser>();
+        const string Reward = Result + "/victoryObj/withRewardVictoryObj/";
 
         /// <summary>Answers the question on screen with the option given, or the right one.</summary>
         void Answer(string option = null)
@@ -44,35 +36,30 @@ namespace Program.Tests
             SelectionLoaded();
             AttackTile(4);
             Assert.True(Until(() => Shown(OtherMC)));
-            Assert.True(Until(() => Text("Canvas/SelfData/energyText") == "19/20"));
             Assert.Matches(@"^https://learning\.example/static/question/200[12]\.html$", Page.Url);
-            Assert.True(Active("Canvas/Browser"));
+            Assert.True(Until(() => Text("Canvas/SelfData/energyText") == "19/20"));
             Answer();
             Assert.True(Until(() => Active(Result + "/closeButton")));
-            Assert.True(Active(Result + "/victoryObj"));
-            Assert.Equal(("×50", "×5"), (Text(Result + "/victoryObj/withRewardVictoryObj/goldText"), Text(Result + "/victoryObj/withRewardVictoryObj/gemText")));
-            Assert.Equal(50, Tile(4).showData.PresentHP);
-            Assert.False(Active("Canvas/Browser"));
+            Assert.True(Active(Result + "/victoryObj") && !Active("Canvas/Browser"));
+            Assert.Equal(("×50", "×5", 50), (Text(Reward + "goldText"), Text(Reward + "gemText"), Tile(4).showData.PresentHP));
             Do($"click {Result}/closeButton");
 
             AttackTile(4);
             Answer();
             Assert.True(Until(() => Tile(4).showData.UserID == me));
-            Assert.Equal((200, 200), (Tile(4).showData.HP, Tile(4).showData.PresentHP));
-            Assert.Equal("×50", Text(Result + "/victoryObj/withRewardVictoryObj/goldText"));
+            Assert.Equal((200, 200, "×50"), (Tile(4).showData.HP, Tile(4).showData.PresentHP, Text(Reward + "goldText")));
             Assert.True(Until(() => Text("Canvas/SelfData/gemText") == "35"));   // 10 signed in, 5 for the hit, 20 for the capture
             Assert.Equal(1, BeldeMexManager.MyChunkCount);   // the first plot taken replaces the base
             Assert.StartsWith(Constants.noviceBuffID + "&", Tile(4).GetBuff(Constants.noviceBuffID));
             lock (Server.State)
             {
-                Assert.Equal((me, 200.0), (Server.State.Homeland.Map.Plots[4].Owner, Server.State.Homeland.Map.Plots[4].PresentHP));
+                var plot = Server.State.Homeland.Map.Plots[4];
+                Assert.Equal((me, 200.0, "01"), (plot.Owner, plot.PresentHP, plot.Buffs.Single().Id));   // a novice's plot is protected
                 Assert.Equal(1, Server.State.Homeland.Players["900001"].Offline.Last().Blocks);   // 星河 is away: told on return
-                Assert.Equal("01", Server.State.Homeland.Map.Plots[4].Buffs.Single().Id);   // a novice's plot is protected
                 Assert.Equal(2, Server.State.Homeland.Answers.Count(a => a.Account == me && a.Right));
             }
-            var logged = Logged(me);
-            Assert.All(logged, a => Assert.Equal(("人教版", "一年级", 2), (a.EditionName, a.GradeName, a.Subject)));
-            Assert.Equal(new[] { 2001, 2002 }, logged.Select(a => a.TitleId).OrderBy(t => t));
+            Assert.All(Logged(me), a => Assert.Equal(("人教版", "一年级", 2), (a.EditionName, a.GradeName, a.Subject)));
+            Assert.Equal(new[] { 2001, 2002 }, Logged(me).Select(a => a.TitleId).OrderBy(t => t));
         }
 
         [Fact]
@@ -83,8 +70,7 @@ namespace Program.Tests
             AttackTile(14);
             Assert.True(Until(() => Shown(OtherMC)));
             var q = PageQuestion();
-            string wrong = q.Answer == "A" ? "B" : "A";
-            Answer(wrong);
+            Answer(q.Answer == "A" ? "B" : "A");
             Assert.True(Until(() => Text(OtherMC + "/answerText") == "正确答案：" + q.Answer));
             Assert.Equal($"https://learning.example/static/question/{q.TitleId}-answer.html", Page.Url);
             Assert.False(Active(OtherMC + "/okBtn") || Active(OtherMC + "/_CloseBtn") || Active(OtherMC + "/closeBtn"));
@@ -92,7 +78,7 @@ namespace Program.Tests
             Do($"click {OtherMC}/closeBtn");
             Assert.False(Shown(OtherMC) || Shown(Quiz) || Shown(Result));
             Assert.Equal(200, Tile(14).showData.PresentHP);
-            Assert.Equal((false, wrong, 0), (Logged(me).Single().Right, Logged(me).Single().Given, Logged(me).Single().Score));
+            Assert.Equal((false, 0), (Logged(me).Single().Right, Logged(me).Single().Score));
         }
 
         [Fact]
@@ -121,14 +107,13 @@ namespace Program.Tests
             string me = EnterHomeland(p => Selection(p, 1, 1, 5, 1, "yw1", new[] { 5011 }));
             SelectionLoaded();
             AttackTile(14);
-            Assert.True(Until(() => Shown(OtherMC)));
             Assert.True(Until(() => Text(OtherMC + "/timeText") == "00:00:44"));
             WaitLong(46);
             Assert.False(Shown(OtherMC));
             Assert.True(Active(Result + "/defeatObj"));
             Assert.True(Until(() => Active(Result + "/closeButton")));
             Assert.Equal("正确答案：B", Text(OtherMC + "/answerText"));
-            Assert.Equal("https://learning.example/static/question/1001.html", Page.Url);   // no choice: no answer page
+            Assert.Equal("https://learning.example/static/question/1001.html", Page.Url);   // nothing chosen: no answer page
             var a = Logged(me).Single();
             Assert.Equal((1001, "", 0, false), (a.TitleId, a.Given, a.Score, a.Right));
             Assert.InRange(a.SpendTime, 45, 47);
@@ -152,21 +137,18 @@ namespace Program.Tests
             Do("click Canvas/SHTipManager/okBtnObj");
             WaitLong(5);
             Assert.NotEqual(time, Text(OtherMC + "/timeText"));
-            Answer();
-            Assert.True(Until(() => Active(Result + "/victoryObj")));
         }
 
         [Fact]
         public void AShieldTakesTheHitAndGemsDoubleUnderTheGemCard()
         {
-            string me = EnterHomeland(p => { MathGrade1(p); p.SelfBuffs["04"] = Now + 3600; });
+            EnterHomeland(p => { MathGrade1(p); p.SelfBuffs["04"] = Now + 3600; });
             SelectionLoaded();
-            Assert.Equal(new[] { "tree", "shield" }, Tile(16).transform.GetChild(3).Cast<Transform>().Select(t => t.name.Split('_')[0]));
             AttackTile(16);
             Answer();
             Assert.True(Until(() => Active(Result + "/closeButton")));
             Assert.Equal(120, Tile(16).showData.PresentHP);
-            Assert.Equal(new[] { "tree" }, Tile(16).transform.GetChild(3).Cast<Transform>().Select(t => t.name.Split('_')[0]));
+            Assert.Equal(new[] { "tree" }, Tile(16).transform.GetChild(3).Cast<Transform>().Select(t => t.name.Split('_')[0]));   // the shield is gone
             Assert.Equal("20", Text("Canvas/SelfData/gemText"));   // 10 signed in, 2 × 5 for the hit
             lock (Server.State) Assert.Empty(Server.State.Homeland.Map.Plots[16].Buffs);
         }

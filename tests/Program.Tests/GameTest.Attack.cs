@@ -72,6 +72,19 @@ namespace Program.Tests
             Do("click " + popup + (Active(popup + "attackBtn") ? "attackBtn" : "buyBtn"));
         }
 
+        /// <summary>Forgets the homeland statics a run leaves and puts plots 4, 14 and 16 back as the fixture has them.</summary>
+        protected static void LeaveHomeland()
+        {
+            Photon.Pun.PhotonStandIn.Reset();
+            (Data.IsSubject, Data.IsInBeldeMex, Data.BeldeMex_LoginID, Constants.WorldBase_url) = (false, false, -1, null);
+            lock (Server.State)
+            {
+                var plots = Server.State.Homeland.Map.Plots;
+                foreach (int sid in new[] { 4, 14 }) (plots[sid].Owner, plots[sid].PresentHP, plots[sid].Buffs) = (sid == 4 ? "900001" : "", 200, new());
+                plots[16].Buffs = new() { new PlotBuff { Id = "02", Until = Now + 86400 } };
+            }
+        }
+
         protected static bool Shown(string path) => Comp<CanvasGroup>(path).alpha == 1;
 
         /// <summary>The question on screen: the one whose page the browser shows.</summary>

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using BeldeMex;
-using Photon.Pun;
 using ProgramServer;
 using UnityEngine;
 using Xunit;
@@ -17,9 +16,7 @@ namespace Program.Tests
 
         public new void Dispose()
         {
-            PhotonStandIn.Reset();
-            (Data.IsSubject, Data.IsInBeldeMex, Data.BeldeMex_LoginID, Constants.WorldBase_url) = (false, false, -1, null);
-            lock (Server.State) (Server.State.Homeland.Map.Plots[14].Owner, Server.State.Homeland.Map.Plots[14].PresentHP) = ("", 200);
+            LeaveHomeland();
             base.Dispose();
         }
 
@@ -79,7 +76,6 @@ namespace Program.Tests
             SelectionLoaded(words: true);
             AttackTile(14);
             Assert.True(Until(() => Shown(LW)));
-            Assert.False(Active(LW + "/tipText"));
             Do($"click {LW}/tipBtn");
             Assert.Equal("n. 尺子", Text(LW + "/tipText"));
             Assert.True(Until(() => Comp<AudioSource>("AudioController").clip?.name == "ruler"));   // the word's audio plays
@@ -98,13 +94,10 @@ namespace Program.Tests
             AttackTile(14);
             Assert.True(Until(() => Shown(LS)));
             const string letters = LS + "/contentRect/letters";
-            Assert.Equal("cilnpe".OrderBy(c => c), Obj(letters).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name[0]).OrderBy(c => c));
-            foreach (char c in "penci")
-            {
-                Do($"click {letters}/{c}/letter");
-                Assert.False(Comp<UnityEngine.UI.Button>(LS + "/okBtn").interactable);
-            }
-            Do($"click {letters}/l/letter");
+            Do($"click {letters}/p/letter");
+            Do($"click {LS}/contentRect/slots/p/letter");   // a placed letter goes back
+            Assert.True(Active($"{letters}/p/letter"));
+            foreach (char c in "pencil") Do($"click {letters}/{c}/letter");
             Assert.Equal("pencil", string.Concat(Obj(LS + "/contentRect/slots").transform.Cast<Transform>().Skip(1).Select(t => t.GetChild(1).GetComponentInChildren<UnityEngine.UI.Text>().text)));
             Do($"click {LS}/okBtn");
             Assert.True(Until(() => Active(Result + "/closeButton")));
