@@ -1081,19 +1081,13 @@ namespace BeldeMex
         /// <returns></returns>
         private string[] AroundIDS(ChunkData chunk, int index, int number)
         {
-            // number must be at least 1. The walk stops at the first tile not in allChunks, and
-            // any remaining entries stay null.
-            var aroundIds = new string[number];
-            aroundIds[0] = chunk.AroundID(index);
+            // The walk stops at the first tile not on the map (its edge, or off screen): a line
+            // there is shorter than number.
+            var aroundIds = new List<string>();
+            for (var tempData = GetChunk(chunk.AroundID(index)); tempData != null && aroundIds.Count < number; tempData = GetChunk(tempData.AroundID(index)))
+                aroundIds.Add(tempData.ID);
 
-            for (var i = 1; i < number; i++)
-            {
-                var tempData = GetChunk(aroundIds[i - 1]);
-                if (tempData == null) break;
-                aroundIds[i] = tempData.AroundID(index);
-            }
-
-            return aroundIds;
+            return aroundIds.ToArray();
         }
 
         #endregion

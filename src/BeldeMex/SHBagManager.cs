@@ -420,7 +420,7 @@ namespace BeldeMex
                                         if (b)
                                         {
                                             StopInit(false);
-                                            BeldeMexManager.Get.AcquireArea(chunkData.ID, Data.loginData.data.account);
+                                            // SendChunkOwner goes to All, this client too: its AcquireArea takes the plot (once).
                                             SHPhotonGameManager.Instance.SendChunkOwner(chunkData.ID);
                                         }
                                         else
@@ -663,17 +663,14 @@ namespace BeldeMex
 
 
                 SeverUseData severData = JsonUtility.FromJson<SeverUseData>(www.text);
+                // novice_expires comes with a result (a success too): the protection ends and the
+                // reply is still handled.
+                if (LitJson.JsonMapper.ToObject(www.text).ContainsKey("novice_expires") && UnityUISingleton<SelfDataManager>.Instance.IsNovice)
+                    UnityUISingleton<SelfDataManager>.Instance.IsNovice = false;
                 // 300 and 500 go to the shared handler before any other check.
                 if (severData.code == 300 || severData.code == 500)
                 {
                     SHPhotonGameManager.Instance.WebCodeJudge(severData.code);
-                }
-                else if (LitJson.JsonMapper.ToObject(www.text).ContainsKey("novice_expires"))
-                {
-                    if(UnityUISingleton<SelfDataManager>.Instance.IsNovice)
-                    {
-                        UnityUISingleton<SelfDataManager>.Instance.IsNovice=false;
-                    }
                 }
                 else if (severData.code == 1)
                 {

@@ -420,14 +420,17 @@ namespace BeldeMex
 
                 if (item != null)
                 {
-                    // Removing by stored index shifts later components down, so other buffs'
-                    // stored indexes above it no longer match.
+                    // Removing by stored index shifts later components down, so the other buffs'
+                    // stored indexes above it move down with them.
                     if (bcManager.ContainsKey(item))
                     {
+                        int index = bcManager[item];
                         //删除模型
-                        SHPoolManager.Get.Recycle(Component.GetChild(bcManager[item]).gameObject);
+                        SHPoolManager.Get.Recycle(Component.GetChild(index).gameObject);
                         //删除bcManager中的组件ID
-                        showData.ComponentID.RemoveAt(bcManager[item]);
+                        showData.ComponentID.RemoveAt(index);
+                        bcManager.Remove(item);
+                        foreach (var other in bcManager.Keys.ToList()) if (bcManager[other] > index) bcManager[other]--;
                     }
                     else
                     {
@@ -489,12 +492,11 @@ namespace BeldeMex
             }
             else
             {
-                // First buff on the tile replaces ComponentID with an empty list, dropping the
-                // tile's existing component ids from the data; the component objects themselves
-                // stay.
+                // The tile's component ids stay: the buff's component is appended after them, as
+                // its object is after theirs.
                 bcManager = new Dictionary<SHBuff, int>();
                 showData.Buffs = new List<SHBuff>();
-                showData.ComponentID = new List<int>();
+                if (showData.ComponentID == null) showData.ComponentID = new List<int>();
             }
 
             showData.Buffs.Add(temp);
