@@ -424,13 +424,11 @@ namespace BeldeMex
                     // stored indexes above it move down with them.
                     if (bcManager.ContainsKey(item))
                     {
-                        int index = bcManager[item];
                         //删除模型
-                        SHPoolManager.Get.Recycle(Component.GetChild(index).gameObject);
+                        SHPoolManager.Get.Recycle(Component.GetChild(bcManager[item]).gameObject);
                         //删除bcManager中的组件ID
-                        showData.ComponentID.RemoveAt(index);
-                        bcManager.Remove(item);
-                        foreach (var other in bcManager.Keys.ToList()) if (bcManager[other] > index) bcManager[other]--;
+                        showData.ComponentID.RemoveAt(bcManager[item]);
+                        foreach (var other in bcManager.Keys.ToList()) if (bcManager[other] > bcManager[item]) bcManager[other]--;
                     }
                     else
                     {
