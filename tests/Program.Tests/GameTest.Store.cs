@@ -22,7 +22,7 @@ namespace Program.Tests
             item.UseBtn.onClick.Invoke();
         }
 
-        /// <summary>The world's plots as they are now, to put back after a test: the map is the server's, shared by all tests.</summary>
+        /// <summary>Plots (with no buffs) as they are now, to put back after a test: all tests share the server's map.</summary>
         protected static List<string> SavePlots(params int[] sids)
         {
             lock (Server.State) return sids.Select(s => Server.State.Homeland.Record(Server.State.Homeland.Map.Plots[s], Now)).ToList();

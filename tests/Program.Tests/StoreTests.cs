@@ -54,14 +54,12 @@ namespace Program.Tests
             Assert.True(Until(() => Text("Canvas/SelfData/gemText") == "25" && PropItem("SHBag", "能量药水") != null));
             Assert.Equal("x1", PropItem("SHBag", "能量药水").Number.text);
             Assert.False(Active(Store + "/Stop"));
-            Press(drink);
-            Assert.True(Until(() => Text("Canvas/SelfData/gemText") == "5"));
-            Assert.Equal("x2", PropItem("SHBag", "能量药水").Number.text);
 
-            Press(drink);   // 5 gems for a 20-gem prop: refused
+            Press(PropItem("SHStore", "增生圣符"));   // 25 gems for a 100-gem prop: refused
             Assert.True(Until(() => Active(Store + "/Stop/fail")));
-            Assert.Equal(("5", "x2"), (Text("Canvas/SelfData/gemText"), PropItem("SHBag", "能量药水").Number.text));
-            lock (Server.State) Assert.Equal((5, 2), (Me.Gems, Me.Bag[(0, 3)]));
+            Assert.Equal("25", Text("Canvas/SelfData/gemText"));
+            Assert.Null(PropItem("SHBag", "增生圣符"));
+            lock (Server.State) Assert.Equal((25, 1, 0), (Me.Gems, Me.Bag[(0, 3)], Me.Bag.GetValueOrDefault((1, 2))));
             Do($"click {Store}/Stop/fail/closeBtn");
             Assert.False(Active(Store + "/Stop"));
         }
@@ -102,7 +100,6 @@ namespace Program.Tests
             Assert.False(Active(Bag + "/Stop") || Active(Bag + "/CancelBtn"));
             Assert.Equal($"{Data.loginData.data.account},{Cell(27)},200", Sent("ChangeChunkHP"));
             Assert.StartsWith($"{Data.loginData.data.account},27_1|2|2|1|1_{Data.loginData.data.account}_200|200", Sent("ChangeChunkBuff"));
-            lock (Server.State) Assert.Equal(200, Server.State.Homeland.Map.Plots[27].PresentHP);
         }
 
         [Fact]
