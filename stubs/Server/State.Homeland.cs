@@ -165,10 +165,23 @@ public sealed class HomelandWorld
         FixtureUsers = w["players"].AsArray().Select(p => ((string)p["account"], (string)p["username"])).ToList();
         Props = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "propcatalog.json")))["data"].AsArray()
             .Select(p => p.AsObject()).ToDictionary(p => ((int)p["Type"], (int)p["ID"]));
+        LoadPlots(w);
+    }
+
+    void LoadPlots(JsonObject w)
+    {
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         string tile = (string)w["tile"];
         foreach (var p in Map.Plots.Values) p.Apply(p.Sid + "_" + tile + "__" + w["hp"] + "|" + w["hp"], now);
         foreach (var rec in w["plots"].AsArray().Select(n => (string)n)) Map.Plots[int.Parse(rec.Split('_')[0])].Apply(rec, now);
+    }
+
+    /// <summary>Puts the map, the fixture players and the answers back as the fixtures have them (a test's own call).</summary>
+    public void Reset()
+    {
+        LoadPlots(JsonNode.Parse(File.ReadAllText(Path.Combine(Dir, "world.json"))).AsObject());
+        Answers.Clear();
+        foreach (var (account, _) in FixtureUsers) Players.Remove(account);
     }
 
     /// <summary>The day of a unix time in China time (the game's day for sign-in and energy).</summary>

@@ -35,6 +35,7 @@ namespace Program.Tests
             EngineHost.Reset();
             ResetGameState();
             Photon.Pun.PhotonStandIn.Reset();
+            lock (Server.State) Server.State.Homeland.Reset();
             DataDir = Path.Combine(Path.GetTempPath(), "program-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("UNITY_DATA", DataDir);
