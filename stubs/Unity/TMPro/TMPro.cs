@@ -23,44 +23,11 @@ namespace TMPro
 
     public class TextMeshProUGUI : TMP_Text { }
 
-    public class TMP_InputField : Selectable
+    public class TMP_InputField : InputFieldBase { }
+
+    public class TMP_Dropdown : DropdownBase
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        string m_Text = "";
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        internal override void ResetRuntimeState() { base.ResetRuntimeState(); onValueChanged = new OnChangeEvent(); onEndEdit = new SubmitEvent(); }
-
-        public string text
-        {
-            get => m_Text;
-            set
-            {
-                value = value ?? "";
-                if (m_Text == value) return;
-                m_Text = value;
-                onValueChanged.Invoke(m_Text);
-            }
-        }
-    }
-
-    public class TMP_Dropdown : Selectable
-    {
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-        public class OptionData
-        {
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
-            public string text { get; set; }
-        }
-
-        List<OptionData> m_Options = new List<OptionData>();
-        int m_Value;
         TMP_Text m_CaptionText;
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-        internal override void ResetRuntimeState() { base.ResetRuntimeState(); onValueChanged = new DropdownEvent(); m_Options = m_Options.Select(o => new OptionData(o.text)).ToList(); }
-        public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
 
         // The caption is the child "Label" of TMP's default dropdown (blank under the scene stand-in).
         public TMP_Text captionText
@@ -69,25 +36,6 @@ namespace TMPro
             set { m_CaptionText = value; RefreshShownValue(); }
         }
 
-        public virtual int value
-        {
-            get => m_Value;
-            set
-            {
-                if (value == m_Value || m_Options.Count == 0) return;
-                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
-                RefreshShownValue();
-                onValueChanged.Invoke(m_Value);
-            }
-        }
-
-        public void RefreshShownValue()
-        {
-            var caption = captionText;
-            if (caption != null) caption.text = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
-        }
-
-        public void AddOptions(List<string> options) { m_Options.AddRange(options.Select(s => new OptionData(s))); RefreshShownValue(); }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+        protected override void ShowCaption(string text) { var caption = captionText; if (caption != null) caption.text = text; }
     }
 }

@@ -90,9 +90,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    /// <summary>What UGUI's InputField and TMP's TMP_InputField both keep: the text and its events.</summary>
+    public abstract class InputFieldBase : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
@@ -100,7 +100,6 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         internal override void ResetRuntimeState() { base.ResetRuntimeState(); onValueChanged = new OnChangeEvent(); onEndEdit = new SubmitEvent(); }
-        public Text textComponent { get; set; }
 
         public string text
         {
@@ -111,9 +110,18 @@ namespace UnityEngine.UI
                 if (m_Text == value) return;
                 m_Text = value;
                 onValueChanged.Invoke(m_Text);
-                UpdateLabel();
+                TextChanged();
             }
         }
+
+        /// <summary>Runs after the text changed and onValueChanged was raised.</summary>
+        protected virtual void TextChanged() { }
+    }
+
+    public class InputField : InputFieldBase
+    {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public Text textComponent { get; set; }
 
         // As in Unity, changing it does not refresh the label by itself (UpdateLabel does).
         public ContentType contentType { get; set; }
@@ -121,15 +129,18 @@ namespace UnityEngine.UI
         // Focus follows the EventSystem's selected object (Select), as a click into the field would.
         public bool isFocused => IsActive() && IsInteractable() && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
 
+        protected override void TextChanged() => UpdateLabel();
+
         // Shows the text (or one '*' per character for a password) in the label.
         protected void UpdateLabel()
         {
             if (textComponent != null)
-                textComponent.text = contentType == ContentType.Password ? new string('*', m_Text.Length) : m_Text;
+                textComponent.text = contentType == ContentType.Password ? new string('*', text.Length) : text;
         }
     }
 
-    public class Dropdown : Selectable
+    /// <summary>What UGUI's Dropdown and TMP's TMP_Dropdown both keep: the options, the value and its caption.</summary>
+    public abstract class DropdownBase : Selectable
     {
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         public class OptionData
@@ -141,19 +152,11 @@ namespace UnityEngine.UI
 
         List<OptionData> m_Options = new List<OptionData>();
         int m_Value;
-        Text m_CaptionText;
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
         internal override void ResetRuntimeState() { base.ResetRuntimeState(); onValueChanged = new DropdownEvent(); m_Options = m_Options.Select(o => new OptionData(o.text)).ToList(); }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
 
-        // The caption is the child "Label" of Unity's default dropdown (blank under the scene stand-in).
-        public Text captionText
-        {
-            get => m_CaptionText ?? (m_CaptionText = transform.Find("Label")?.GetComponent<Text>());
-            set { m_CaptionText = value; RefreshShownValue(); }
-        }
-
-        public int value
+        public virtual int value
         {
             get => m_Value;
             set
@@ -165,14 +168,26 @@ namespace UnityEngine.UI
             }
         }
 
-        public void RefreshShownValue()
-        {
-            var caption = captionText;
-            if (caption != null) caption.text = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
-        }
+        public void RefreshShownValue() => ShowCaption(m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "");
+        /// <summary>Puts the chosen option's text into the caption, if there is one.</summary>
+        protected abstract void ShowCaption(string text);
 
         public void AddOptions(List<string> options) { m_Options.AddRange(options.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+    }
+
+    public class Dropdown : DropdownBase
+    {
+        Text m_CaptionText;
+
+        // The caption is the child "Label" of Unity's default dropdown (blank under the scene stand-in).
+        public Text captionText
+        {
+            get => m_CaptionText ?? (m_CaptionText = transform.Find("Label")?.GetComponent<Text>());
+            set { m_CaptionText = value; RefreshShownValue(); }
+        }
+
+        protected override void ShowCaption(string text) { var caption = captionText; if (caption != null) caption.text = text; }
     }
 
     public class Slider : Selectable
