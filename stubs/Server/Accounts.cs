@@ -10,7 +10,7 @@ namespace ProgramServer;
 static class Accounts
 {
     // The same scrubbed placeholders as src (Constants.TKsecretid; PKLogin.LoginCtrl's salt literal).
-    internal const string TKsecretid = "YOUR_TK_SECRET";
+    const string TKsecretid = "YOUR_TK_SECRET";
     const string SignSalt = "YOUR_SIGN_SALT";
 
     const string Api = "https://api.app.example/aiapp_api.php?action=";
@@ -21,11 +21,14 @@ static class Accounts
     internal static readonly byte[] BlankPng = Convert.FromBase64String(
         "iVBORw0KGgoAAAANSUhEUgAAAEAAAABACAYAAACqaXHeAAAAJ0lEQVR42u3BAQ0AAADCoPdPbQ43oAAAAAAAAAAAAAAAAAAAAIB3A0BAAAGveg7oAAAAAElFTkSuQmCC");
 
-    static Reply Info(int errorid, string error) => Reply.Json(new { errorinfo = new { errorid, error } });
     static Reply Ok(object data) => Reply.Json(new { data, errorinfo = new { errorid = 1, error = "" } });
 
     static bool IsPhone(string s) => s.Length == 11 && s.All(char.IsAsciiDigit);
     static bool IsPng(byte[] b) => b != null && b.Length > 8 && b[0] == 0x89 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G';
+
+    /// <summary>Every account-server call is signed: safekey = md5(TKsecretid + timestamp); 11 when wrong.</summary>
+    internal static Func<Req, Reply> SafekeyChecked(Func<Req, Reply> h) =>
+        r => r["timestamp"] != "" && r["safekey"] == Reply.Md5(TKsecretid + r["timestamp"]) ? h(r) : Reply.Info(11, "safekey check failed");
 
     /// <summary>The LoginData shape (src/LoginData.cs): login, phone login and another user's profile.</summary>
     static Reply LoginReply(State st, User u) => Ok(new
@@ -51,26 +54,24 @@ static class Accounts
     {
         var st = s.State;
 
-        // Every account-server call is signed: safekey = md5(TKsecretid + timestamp); 11 when wrong.
-        void Signed(string action, Func<Req, Reply> h) =>
-            s.Map(Api + action, r => r["timestamp"] != "" && r["safekey"] == Reply.Md5(TKsecretid + r["timestamp"]) ? h(r) : Info(11, "safekey check failed"));
+        void Signed(string action, Func<Req, Reply> h) => s.Map(Api + action, SafekeyChecked(h));
 
         Signed("getLoginCode", r =>
         {
             string phone = r["phone"];
-            if (!IsPhone(phone)) return Info(13, "not a phone number");
-            if (st.Sms.TryGetValue(phone, out var last) && st.Now() - last.SentAt < 120) return Info(21, "wait 120 s between SMS");
+            if (!IsPhone(phone)) return Reply.Info(13, "not a phone number");
+            if (st.Sms.TryGetValue(phone, out var last) && st.Now() - last.SentAt < 120) return Reply.Info(21, "wait 120 s between SMS");
             string code = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
             st.Sms[phone] = new SmsCode { Code = code, SentAt = st.Now() };
             Console.WriteLine("[SMS to " + phone + "] your code is " + code);
-            return Info(1, "");
+            return Reply.Info(1, "");
         });
 
         Signed("signup", r =>
         {
             string phone = r["phone"];
-            if (st.ByPhone(phone) != null) return Info(13, "phone already registered");
-            if (!st.TakeSmsCode(phone, r["code"])) return Info(21, "wrong SMS code");
+            if (st.ByPhone(phone) != null) return Reply.Info(13, "phone already registered");
+            if (!st.TakeSmsCode(phone, r["code"])) return Reply.Info(21, "wrong SMS code");
             var u = new User
             {
                 Account = (st.NextAccount++).ToString(), Phone = phone, Username = r["name"],
@@ -85,25 +86,25 @@ static class Accounts
         {
             var u = st.ByAccountOrPhone(r["account"]);
             if (u == null || !string.Equals(u.PasswordMd5, r["password"], StringComparison.OrdinalIgnoreCase))
-                return Info(21, "wrong account or password");
+                return Reply.Info(21, "wrong account or password");
             return LoginReply(st, u);
         });
 
         Signed("phoneLogin", r =>
         {
             var u = st.ByPhone(r["phone"]);
-            return u != null && st.TakeSmsCode(r["phone"], r["code"]) ? LoginReply(st, u) : Info(21, "wrong SMS code");
+            return u != null && st.TakeSmsCode(r["phone"], r["code"]) ? LoginReply(st, u) : Reply.Info(21, "wrong SMS code");
         });
 
-        Signed("activateCard", r => Info(13, "serial number not valid"));
+        Signed("activateCard", r => Reply.Info(13, "serial number not valid"));
 
-        Signed("getUserInfo", r => st.Users.TryGetValue(r["account"], out var u) ? LoginReply(st, u) : Info(13, "no such account"));
+        Signed("getUserInfo", r => st.Users.TryGetValue(r["account"], out var u) ? LoginReply(st, u) : Reply.Info(13, "no such account"));
 
         Signed("updatePortrait", r =>
         {
             var png = r.File("avatar");
-            if (!st.Users.TryGetValue(r["account"], out var u)) return Info(13, "no such account");
-            if (!IsPng(png)) return Info(13, "avatar is not a PNG");
+            if (!st.Users.TryGetValue(r["account"], out var u)) return Reply.Info(13, "no such account");
+            if (!IsPng(png)) return Reply.Info(13, "avatar is not a PNG");
             u.Avatar = png;
             return Ok(new { account = u.Account, avatar = AvatarBase + u.Account + ".png" });
         });
@@ -111,10 +112,10 @@ static class Accounts
         // The session seconds reported at quit (card "HIGHVIP", field time).
         Signed("updateUserCardTime", r =>
         {
-            if (!st.Users.TryGetValue(r["account"], out var u)) return Info(13, "no such account");
-            if (!int.TryParse(r["time"], out int t) || t < 0) return Info(13, "bad time");
+            if (!st.Users.TryGetValue(r["account"], out var u)) return Reply.Info(13, "no such account");
+            if (!int.TryParse(r["time"], out int t) || t < 0) return Reply.Info(13, "bad time");
             u.SessionSeconds += t;
-            return Info(1, "");
+            return Reply.Info(1, "");
         });
 
         // The avatar URL of the login reply: the uploaded PNG or the blank one.

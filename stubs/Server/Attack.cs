@@ -79,7 +79,6 @@ static class Attack
     public const float LearnedScore = 90;
     const long OnlineSeconds = 15 * 60;
 
-    static Reply Code(int code) => Reply.Json(new { code });
     static bool Active(PlotBuff b, long now) => b.Until == -1 || b.Until > now;
 
     static Reply Html(string title, string body) => new(200, "text/html; charset=utf-8", System.Text.Encoding.UTF8.GetBytes(
@@ -95,11 +94,11 @@ static class Attack
         // sent once the player's own novice protection has ended.
         s.MapBase("energy/use", r =>
         {
-            if (!st.Users.ContainsKey(r["account"]) || !int.TryParse(r["bid"], out int bid) || !w.Map.Plots.TryGetValue(bid, out var plot)) return Code(-1);
+            if (!st.Users.ContainsKey(r["account"]) || !int.TryParse(r["bid"], out int bid) || !w.Map.Plots.TryGetValue(bid, out var plot)) return Reply.Code(-1);
             long now = st.Now();
             var p = w.Player(r["account"], now);
-            if (p.Energy <= 0) return Code(-2);
-            if (plot.Owner != "" && plot.Owner != p.Account && plot.Buffs.Any(b => b.Id == "01" && Active(b, now))) return Code(-31);
+            if (p.Energy <= 0) return Reply.Code(-2);
+            if (plot.Owner != "" && plot.Owner != p.Account && plot.Buffs.Any(b => b.Id == "01" && Active(b, now))) return Reply.Code(-31);
             p.Energy--;
             st.Attacks[p.Account] = bid;
             var reply = new JsonObject { ["code"] = 1, ["total_energy"] = w.TotalEnergy, ["energy"] = p.Energy };
@@ -113,11 +112,11 @@ static class Attack
         {
             string account = r["account"];
             if (!st.Users.ContainsKey(account) || !int.TryParse(r["subjectId"], out int sj) || !int.TryParse(r["pharseId"], out int p)
-                || !int.TryParse(r["editionId"], out int e) || !int.TryParse(r["gradeId"], out int g) || r["units"] == "") return Code(-1);
+                || !int.TryParse(r["editionId"], out int e) || !int.TryParse(r["gradeId"], out int g) || r["units"] == "") return Reply.Code(-1);
             var units = r["units"].Split('_').Select(u => int.TryParse(u, out int id) ? id : 0).ToHashSet();
             var left = st.Questions.Where(q => q.Subject == sj && q.Pharse == p && q.Edition == e && q.Grade == g && units.Contains(q.UnitId)
                 && !st.Answers.Any(a => a.Account == account && a.TitleId == q.TitleId && a.Right)).ToList();
-            if (left.Count == 0) return Code(-4);
+            if (left.Count == 0) return Reply.Code(-4);
             var q = left[Random.Shared.Next(left.Count)];
             return Reply.Json(new
             {
@@ -151,7 +150,7 @@ static class Attack
         s.MapBase("question/saveOtherScore", r =>
         {
             var q = int.TryParse(r["titleid"], out int id) ? st.Questions.FirstOrDefault(x => x.TitleId == id) : null;
-            if (q == null || !st.Users.ContainsKey(r["account"])) return Code(-1);
+            if (q == null || !st.Users.ContainsKey(r["account"])) return Reply.Code(-1);
             bool right = q.Accepts(r["answers"]);
             var a = new Answer
             {
@@ -169,7 +168,7 @@ static class Attack
         {
             var book = st.BookOf((_, g) => (string)g["bookid"] == r["bookid"]);
             if (book == null || !st.Users.ContainsKey(r["account"]) || r["word"] == "" || !int.TryParse(r["unit"], out int unit)
-                || !float.TryParse(r["score"].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out float score)) return Code(-1);
+                || !float.TryParse(r["score"].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out float score)) return Reply.Code(-1);
             var a = new Answer
             {
                 Account = r["account"], Time = st.Now(), Word = r["word"], Given = r["word"], Right = score >= LearnedScore, Score = (int)score,
@@ -185,7 +184,7 @@ static class Attack
         s.MapBase("word/learned", r =>
         {
             string account = r["account"];
-            if (!st.Users.ContainsKey(account)) return Code(-1);
+            if (!st.Users.ContainsKey(account)) return Reply.Code(-1);
             var learned = st.Answers.Where(a => a.Account == account && a.Word != null && a.Score >= LearnedScore)
                 .GroupBy(a => (string)st.BookOf((e, g) => e == a.Edition && (int)g["gradeId"] == a.Grade)?["bookid"] ?? "").Where(b => b.Key != "").Select(b => new
                 {
@@ -202,9 +201,9 @@ static class Attack
         // Fields account, subjectId, editionId, gradeId, unitId, titleid: a faulty question reported (200).
         s.MapBase("question/submitWrong", r =>
         {
-            if (!st.Users.ContainsKey(r["account"]) || !int.TryParse(r["titleid"], out int id) || st.Questions.All(q => q.TitleId != id)) return Code(-1);
+            if (!st.Users.ContainsKey(r["account"]) || !int.TryParse(r["titleid"], out int id) || st.Questions.All(q => q.TitleId != id)) return Reply.Code(-1);
             st.WrongReports.Add((r["account"], id));
-            return Code(200);
+            return Reply.Code(200);
         });
 
         // GET <word>.mp3: a blank clip (no recordings here).

@@ -73,7 +73,6 @@ static class Books
 {
     const string Covers = "https://game.example/ai/images/book/";
 
-    static Reply Code(int code) => Reply.Json(new { code });
     static bool Ints(Req r, bool grade, out int s, out int p, out int e, out int g)
     {
         g = 0;
@@ -88,7 +87,7 @@ static class Books
         // Field account: the whole tree; each grade's open is 1 up to the user's unlocked grade of its edition.
         s.MapBase("course/all", r =>
         {
-            if (!st.Users.ContainsKey(r["account"])) return Code(-1);
+            if (!st.Users.ContainsKey(r["account"])) return Reply.Code(-1);
             var shelf = st.ShelfOf(r["account"]);
             var tree = st.Courses.DeepClone().AsArray();
             foreach (var sub in tree)
@@ -112,7 +111,7 @@ static class Books
         s.MapBase("course/units", r =>
         {
             var book = Ints(r, true, out int sj, out int p, out int e, out int g) ? st.Book(sj, p, e, g) : null;
-            if (book == null) return Code(-1);
+            if (book == null) return Reply.Code(-1);
             var names = book["units"].AsArray().Select(n => (string)n).ToList();
             var units = names.Select((n, i) => new { id = e * 1000 + g * 10 + i + 1, name = n, unit = i + 1 });
             return Reply.Json(new { code = 200, data = new { bookid = (string)book["bookid"], units } });
@@ -122,8 +121,8 @@ static class Books
         // book; else 200 with the account's open code and the grades now open.
         s.MapBase("course/open", r =>
         {
-            if (!Ints(r, true, out int sj, out int p, out int e, out int g) || !st.Users.ContainsKey(r["account"])) return Code(-1);
-            if (st.Book(sj, p, e, g) == null) return Code(-3);
+            if (!Ints(r, true, out int sj, out int p, out int e, out int g) || !st.Users.ContainsKey(r["account"])) return Reply.Code(-1);
+            if (st.Book(sj, p, e, g) == null) return Reply.Code(-3);
             int open = st.OpenBook(r["account"], sj, p, e, g);
             var grades = open == 1 ? st.OpenedGrades(sj, p, e, g) : new List<string>();
             return Reply.Json(new { code = 200, data = new[] { new { account = r["account"], open, openGrade = grades } } });
@@ -133,7 +132,7 @@ static class Books
         s.MapBase("course/openingRecord", r =>
         {
             string acc = r["students"];
-            if (!st.Users.ContainsKey(acc)) return Code(-1);
+            if (!st.Users.ContainsKey(acc)) return Reply.Code(-1);
             var list = st.ShelfOf(acc).Opened.Select(kv =>
             {
                 var sub = ById(st.Courses, kv.Key);
@@ -152,26 +151,26 @@ static class Books
 
         // Field students: the saved English exercise types.
         s.MapBase("course/enMode", r => st.Users.ContainsKey(r["students"])
-            ? Reply.Json(new { code = 200, data = new[] { new { learn_mode = st.ShelfOf(r["students"]).LearnMode } } }) : Code(-1));
+            ? Reply.Json(new { code = 200, data = new[] { new { learn_mode = st.ShelfOf(r["students"]).LearnMode } } }) : Reply.Code(-1));
 
         // Fields students, learn_mode ("1_2_5": QuestionType values joined by '_').
         s.MapBase("course/saveEnMode", r =>
         {
             string mode = r["learn_mode"];
-            if (!st.Users.ContainsKey(r["students"]) || mode.Split('_').Any(t => !int.TryParse(t, out int q) || q < 1 || q > 6)) return Code(-1);
+            if (!st.Users.ContainsKey(r["students"]) || mode.Split('_').Any(t => !int.TryParse(t, out int q) || q < 1 || q > 6)) return Reply.Code(-1);
             st.ShelfOf(r["students"]).LearnMode = mode;
-            return Code(200);
+            return Reply.Code(200);
         });
 
         // Field account: code 1 with the saved selection (data and the top-level other), -1 when none.
         s.MapBase("word/optionalConfig", r =>
         {
-            if (!st.Users.ContainsKey(r["account"])) return Code(-1);
+            if (!st.Users.ContainsKey(r["account"])) return Reply.Code(-1);
             var other = new JsonArray(st.ShelfOf(r["account"]).Units.Select(kv => (JsonNode)new JsonObject
             {
                 ["subjectId"] = kv.Key.s, ["pharseId"] = kv.Key.p, ["editionId"] = kv.Key.e, ["learnMode"] = "", ["list"] = kv.Value.DeepClone(),
             }).ToArray());
-            return other.Count == 0 ? Code(-1) : Reply.Json(new JsonObject { ["code"] = 1, ["data"] = other.DeepClone(), ["other"] = other });
+            return other.Count == 0 ? Reply.Code(-1) : Reply.Json(new JsonObject { ["code"] = 1, ["data"] = other.DeepClone(), ["other"] = other });
         });
 
         // Fields account, subjectId, pharseId, editionId, gradeUnits ({"data":[{gradeId, bookid, unit, aiwordUnit}]}):
@@ -179,12 +178,12 @@ static class Books
         s.MapBase("course/setUnits", r =>
         {
             JsonArray data;
-            try { data = JsonNode.Parse(r["gradeUnits"])["data"].AsArray(); } catch (Exception) { return Code(-1); }
-            if (!Ints(r, false, out int sj, out int p, out int e, out _) || !st.Users.ContainsKey(r["account"]) || st.Edition(sj, p, e) == null) return Code(-1);
+            try { data = JsonNode.Parse(r["gradeUnits"])["data"].AsArray(); } catch (Exception) { return Reply.Code(-1); }
+            if (!Ints(r, false, out int sj, out int p, out int e, out _) || !st.Users.ContainsKey(r["account"]) || st.Edition(sj, p, e) == null) return Reply.Code(-1);
             var units = st.ShelfOf(r["account"]).Units;
             if (data.Count == 0) units.Remove((sj, p, e));
             else units[(sj, p, e)] = data;
-            return Code(200);
+            return Reply.Code(200);
         });
     }
 

@@ -39,6 +39,11 @@ public sealed record Reply(int Status, string ContentType, byte[] Body)
 
     /// <summary>One line of JSON, no trailing newline: the client parses the body's last line.</summary>
     public static Reply Json(object o) => new(200, "application/json; charset=utf-8", JsonSerializer.SerializeToUtf8Bytes(o, opts));
+    /// <summary>The account server's reply style: {"errorinfo":{"errorid":N,"error":S}}.</summary>
+    public static Reply Info(int errorid, string error) => Json(new { errorinfo = new { errorid, error } });
+    /// <summary>A bare result code, with or without a message.</summary>
+    public static Reply Code(int code) => Json(new { code });
+    public static Reply Code(int code, string msg) => Json(new { code, msg });
     public static Reply Png(byte[] b) => new(200, "image/png", b);
     public static Reply NotFound(string what) => new(404, "text/plain; charset=utf-8", Encoding.UTF8.GetBytes("no such route: " + what));
 

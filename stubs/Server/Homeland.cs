@@ -18,7 +18,7 @@ static class Homeland
     /// <summary>A session with no heartbeat (every 5 minutes) for this long has ended.</summary>
     const long SessionSeconds = 15 * 60;
 
-    static Reply Code(int code, string msg = "") => Reply.Json(new { code, msg });
+    static Reply Code(int code, string msg = "") => Reply.Code(code, msg);
 
     /// <summary>The map JSON compressed as SevenZipHelper does (LZMA alone: properties, length, stream).</summary>
     static Reply Lzma(object o)

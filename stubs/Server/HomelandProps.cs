@@ -10,7 +10,6 @@ static class HomelandProps
     const long SelfBuffSeconds = 3600, ShieldSeconds = 86400;
     const int LordCards = 2, MeteorDamage = 50, CapturedHP = 200;
 
-    static Reply Code(int code, string msg) => Reply.Json(new { code, msg });
 
     public static void Map(GameServer s)
     {
@@ -24,9 +23,9 @@ static class HomelandProps
             var p = w.Player(r["account"], st.Now());
             if (!int.TryParse(r["type"], out int type) || !int.TryParse(r["id"], out int id)
                 || !w.Props.TryGetValue((type, id), out var prop) || (int)prop["Shop"] == 0 || (int)prop["Cost"] < 0)
-                return Code(0, "不出售的道具");
+                return Reply.Code(0, "不出售的道具");
             int cost = (int)prop["Cost"];
-            if (p.Gems < cost) return Code(-3, "宝石不足");
+            if (p.Gems < cost) return Reply.Code(-3, "宝石不足");
             p.Gems -= cost;
             w.Give(p, type, id, 1);
             return Reply.Json(new { code = 1, prop = new[] { new { type = 0, id = 0, amount = p.Gems }, new { type, id, amount = p.Bag[(type, id)] } } });
@@ -42,18 +41,18 @@ static class HomelandProps
             long now = st.Now();
             var p = w.Player(r["account"], now);
             if (!int.TryParse(r["type"], out int type) || !int.TryParse(r["id"], out int id) || !w.Props.ContainsKey((type, id)))
-                return Code(0, "没有这个道具");
-            if (p.Bag.GetValueOrDefault((type, id)) <= 0) return Code(-4, "道具数量不足");
+                return Reply.Code(0, "没有这个道具");
+            if (p.Bag.GetValueOrDefault((type, id)) <= 0) return Reply.Code(-4, "道具数量不足");
             string today = HomelandWorld.Day(now);
             bool daily = Daily.Contains((type, id));
-            if (daily && st.PropUsedOn.GetValueOrDefault((p.Account, type, id)) == today) return Code(-41, "当天已经使用");
+            if (daily && st.PropUsedOn.GetValueOrDefault((p.Account, type, id)) == today) return Reply.Code(-41, "当天已经使用");
 
             var targets = new List<Plot>();
             foreach (var sid in r["bid"].Split('_', StringSplitOptions.RemoveEmptyEntries))
             {
-                if (!int.TryParse(sid, out int n) || !w.Map.Plots.TryGetValue(n, out var plot)) return Code(0, "不能选择的土地");
+                if (!int.TryParse(sid, out int n) || !w.Map.Plots.TryGetValue(n, out var plot)) return Reply.Code(0, "不能选择的土地");
                 if (!w.Map.IsBase(n)) targets.Add(plot);   // system land: a line passes it by, a single target is refused
-                else if (type != 2) return Code(0, "不可以选择系统用地");
+                else if (type != 2) return Reply.Code(0, "不可以选择系统用地");
             }
             var changed = new List<Plot>();
             float value = 0;
@@ -68,7 +67,7 @@ static class HomelandProps
                 (2, 1) => Meteor(),
                 _ => "这个道具不能使用",
             };
-            if (error != null) return Code(0, error);
+            if (error != null) return Reply.Code(0, error);
 
             p.Bag[(type, id)]--;
             if (daily) st.PropUsedOn[(p.Account, type, id)] = today;

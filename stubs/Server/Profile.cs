@@ -5,31 +5,29 @@ namespace ProgramServer;
 
 static class Profile
 {
-    static Reply Info(int errorid, string error) => Reply.Json(new { errorinfo = new { errorid, error } });
 
     public static void Map(GameServer s)
     {
         var st = s.State;
-        void Signed(string url, Func<Req, Reply> h) =>
-            s.Map(url, r => r["timestamp"] != "" && r["safekey"] == Reply.Md5(Accounts.TKsecretid + r["timestamp"]) ? h(r) : Info(11, "safekey check failed"));
+        void Signed(string url, Func<Req, Reply> h) => s.Map(url, Accounts.SafekeyChecked(h));
 
         // Fields account, name (trimmed by the client): the name every later login returns.
         Signed("https://api.app.example/aiapp_api.php?action=setUserName", r =>
         {
-            if (!st.Users.TryGetValue(r["account"], out var u)) return Info(13, "no such account");
+            if (!st.Users.TryGetValue(r["account"], out var u)) return Reply.Info(13, "no such account");
             string name = r["name"].Trim();
-            if (name.Length == 0 || name.Length > 20) return Info(13, "bad name");
+            if (name.Length == 0 || name.Length > 20) return Reply.Info(13, "bad name");
             u.Username = name;
-            return Info(1, "");
+            return Reply.Info(1, "");
         });
 
         // Fields account, password (plain, M24): stored as md5, which the login compares.
         Signed("https://api.app.example/aiapp_api_test.php?action=updateUserPassword", r =>
         {
-            if (!st.Users.TryGetValue(r["account"], out var u)) return Info(12, "no such account");
-            if (r["password"].Length < 8) return Info(12, "bad password");
+            if (!st.Users.TryGetValue(r["account"], out var u)) return Reply.Info(12, "no such account");
+            if (r["password"].Length < 8) return Reply.Info(12, "bad password");
             u.PasswordMd5 = Reply.Md5(r["password"]);
-            return Info(1, "");
+            return Reply.Info(1, "");
         });
     }
 }
