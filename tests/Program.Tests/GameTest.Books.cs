@@ -19,9 +19,6 @@ namespace Program.Tests
             return account;
         }
 
-        /// <summary>Logs in for real (past the card gate) and goes into the homeland, where the textbook panels are.</summary>
-        protected void EnterBooks(string account) => EnterHomeland(account: account);
-
         /// <summary>Active, and false while the object does not exist yet.</summary>
         protected static bool Shows(string path)
         {

@@ -86,7 +86,9 @@ namespace Program.Tests
         /// <summary>Game time in one-second frames, a little real time each for web replies.</summary>
         protected static void WaitLong(float seconds)
         {
-            for (float t = 0; t < seconds; t += 1) { EngineHost.Frame(1); System.Threading.Thread.Sleep(2); }
+            // 10 ms of real time a game second, so a web request made in a frame reaches the server
+            // (which stamps it with game time) before many more game seconds have gone by.
+            for (float t = 0; t < seconds; t += 1) { EngineHost.Frame(1); System.Threading.Thread.Sleep(10); }
         }
 
         protected static T Comp<T>(string path) => Obj(path).GetComponents<T>().First();

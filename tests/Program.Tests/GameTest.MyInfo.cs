@@ -9,12 +9,9 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>Helpers for the homeland's "My info" screen: a real way into the homeland and the server's answer log.</summary>
+    /// <summary>Helpers for the homeland's "My info" screen: the server's answer log.</summary>
     public abstract partial class GameTest
     {
-        /// <summary>Registers a user with an English card, logs in and goes into the homeland, where "My info" is.</summary>
-        protected string EnterMyInfo() => EnterHomeland();
-
         /// <summary>Adds answers to the server's answer log for the account.</summary>
         protected static void Seed(string account, params Answer[] answers)
         {

@@ -63,7 +63,8 @@ namespace Program.Tests
                 EnterHomeland();
                 var seen = Server.State.Homeland.SessionSeen;
                 Assert.True(Until(() => { lock (Server.State) return seen.ContainsKey(Data.BeldeMex_LoginID); }));
-                WaitLong(2);   // the entry's own beat (sent with the map's first requests) has come back
+                System.Threading.Thread.Sleep(200);   // the entry's own beat (sent with the map's first requests) has come back
+                WaitLong(2);
                 var beats = new List<long>();
                 for (int t = 0; t < 700; t++)
                 {

@@ -70,22 +70,14 @@ namespace Program.Tests
             lock (Server.State) Assert.Null(Server.State.ByPhone(phone));
         }
 
-        void LogIn(string account, string password)
-        {
-            Obj(Login + "/Bar_Hint").GetComponents<UnityEngine.UI.Text>()[0].text = "";
-            Do($"type {Login}/passWordObj/userName {account}");
-            Do($"type {Login}/passWordObj/passWord {password}");
-            Do($"call {Login} PKLogin.Click");
-        }
-
         [Fact]
         public void PasswordLoginWithoutACardStopsAtTheGate()
         {
             var (account, _) = Register();
             Start();
-            LogIn(account, "wrong999");
+            LogInAs(account, "wrong999");
             Assert.True(Until(() => Text(Login + "/Bar_Hint") == "账号或密码错误"));
-            LogIn(account, "abc12345");
+            LogInAs(account, "abc12345");
             Assert.True(Until(() => Active(Login + "/Bar_NoHint")));
             Assert.False(Active("Canvas/LoadingPanel"));
         }
@@ -96,7 +88,7 @@ namespace Program.Tests
             var (account, _) = Register();
             Server.GrantCard(account, "ENGLISH", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600);
             Start();
-            LogIn(account, "abc12345");
+            LogInAs(account, "abc12345");
             Assert.True(Until(() => Active("Canvas/LoadingPanel")));
             Assert.False(Active(Login + "/Bar_NoHint"));
         }
@@ -108,7 +100,7 @@ namespace Program.Tests
             Start();
             for (int i = 0; i < 3; i++)
             {
-                LogIn(account, "wrong999");
+                LogInAs(account, "wrong999");
                 Assert.True(Until(() => Text(Login + "/Bar_Hint") == "账号或密码错误"));
             }
             Assert.True(Until(() => Active(Login + "/loadingImage") && Text(Login + "/loadingImage").StartsWith("请稍后再试")));
@@ -138,7 +130,7 @@ namespace Program.Tests
         {
             var (account, _) = Register();
             Start();
-            LogIn(account, "abc12345");
+            LogInAs(account, "abc12345");
             Assert.True(Until(() => Active(Login + "/Bar_NoHint")));
             Do("type Canvas/CodePanel/code ABCD-1234");
             Do("call Canvas/CodePanel CodePanel.Click");
@@ -192,7 +184,7 @@ namespace Program.Tests
             var (account, _) = Register();
             Server.GrantCard(account, "ENGLISH", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600);
             Start();
-            LogIn(account, "abc12345");
+            LogInAs(account, "abc12345");
             Assert.True(Until(() => Active("Canvas/LoadingPanel")));
             Director.isLogin = true;
             Data.runTime = 42.5f;

@@ -19,7 +19,7 @@ namespace Program.Tests
 
         string Open(params ProgramServer.Answer[] log)
         {
-            string account = EnterMyInfo();
+            string account = EnterHomeland();
             Seed(account, log);
             Do("click Canvas/MyInfoButton");
             return account;

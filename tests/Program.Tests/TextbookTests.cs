@@ -21,7 +21,7 @@ namespace Program.Tests
         {
             var account = Student("ENGLISH");
             Books(st => st.OpenBook(account, 3, 1, 1, 3)); // unlocked earlier: the server's rule, with the granted card
-            EnterBooks(account);
+            EnterHomeland(account: account);
             Assert.True(Until(() => Shows(Chooser + "/Subjects/3")));
             Do("click Canvas/UIContentManager/taskBtnTf");
             Assert.True(Shown(Chooser));
@@ -39,7 +39,7 @@ namespace Program.Tests
             Assert.Equal("1_2_4_5", ShelfOf(account).LearnMode);
             Assert.Equal("[1031,1033]", ShelfOf(account).Units[(3, 1, 1)][0]["unit"].ToJsonString());
 
-            EnterBooks(account); // again: a new chooser reads what was saved
+            EnterHomeland(account: account); // again: a new chooser reads what was saved
             Assert.True(Until(() => Text(Chooser + "/selectBookCountText") == "已选择课本：1"));
             Do("click Canvas/UIContentManager/taskBtnTf");
             Do($"click {Card}");
@@ -55,7 +55,7 @@ namespace Program.Tests
             var account = Student("ENGLISH");
             Books(st => st.OpenBook(account, 3, 1, 1, 3));
             Books(st => st.ShelfOf(account).Units[(3, 1, 1)] = JsonNode.Parse("[{\"gradeId\":3,\"bookid\":\"pep3\",\"unit\":[1032],\"aiwordUnit\":[2]}]").AsArray());
-            EnterBooks(account);
+            EnterHomeland(account: account);
             Assert.True(Until(() => Text(Chooser + "/selectBookCountText") == "已选择课本：1"));
             Do("click Canvas/UIContentManager/taskBtnTf");
             Do($"call {Chooser} OptionalBookManager.ShowSelectBookDetial");
@@ -75,7 +75,7 @@ namespace Program.Tests
         public void FirstUnlockOpensTheBookAndShowsTheServersRefusal()
         {
             var account = Student("ENGLISH", "MATH");
-            EnterBooks(account);
+            EnterHomeland(account: account);
             Assert.True(Until(() => Shows(First + "/Rows/MATH")));
             Assert.Equal(new[] { "SubjectRow", "ENGLISH", "MATH" }, Obj(First + "/Rows").transform.Cast<Transform>().Select(t => t.name));
             string en = First + "/Rows/ENGLISH";
@@ -124,7 +124,7 @@ namespace Program.Tests
         {
             var account = Student("ENGLISH");
             Books(st => st.OpenBook(account, 3, 1, 1, 3));
-            EnterBooks(account);
+            EnterHomeland(account: account);
             OpenChangeScreen("【科目·版本】英语·人教版PEP");
             Do($"select {Change}/Rows/ENGLISH/versionDp 1");
             Assert.Equal("外研版", Text(Change + "/Rows/ENGLISH/versionDp/Label"));
@@ -144,7 +144,7 @@ namespace Program.Tests
             Server.GrantCard(account, "ENGLISH", InDays(10.05));
             Server.GrantCard(account, "MATH", InDays(100));
             Server.GrantCard(account, "HIGHVIP", InDays(30));
-            EnterBooks(account);
+            EnterHomeland(account: account);
             Wait(0.1f);
             Assert.True(Shown("Canvas/CardExpire"));
             var cards = Obj("Canvas/CardExpire").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
@@ -164,7 +164,7 @@ namespace Program.Tests
         {
             var account = Student("ENGLISH");
             lock (Server.State) Server.State.Users[account].Grade = "";
-            EnterBooks(account);
+            EnterHomeland(account: account);
             string en = First + "/Rows/ENGLISH";
             Assert.True(Until(() => Shows(en)));
             Assert.Equal("", Text(First + "/gradeTipText"));
@@ -178,7 +178,7 @@ namespace Program.Tests
             var account = Student("ENGLISH");
             Books(st => st.OpenBook(account, 3, 1, 1, 3));
             Books(st => st.ShelfOf(account).Opened[3].Changes = State.BookChangeLimit);
-            EnterBooks(account);
+            EnterHomeland(account: account);
             OpenChangeScreen("【科目·版本】英语·人教版PEP");
             Do($"select {Change}/levelDp 2"); // 高中: no subject has it
             Assert.False(Active(Change + "/Rows/ENGLISH"));
@@ -196,7 +196,7 @@ namespace Program.Tests
             var account = Student("ENGLISH", "MATH");
             Books(st => st.OpenBook(account, 3, 1, 1, 3));
             Books(st => st.ShelfOf(account).Units[(3, 1, 1)] = JsonNode.Parse("[{\"gradeId\":3,\"bookid\":\"pep3\",\"unit\":[1032],\"aiwordUnit\":[2]}]").AsArray());
-            EnterBooks(account);
+            EnterHomeland(account: account);
             Assert.True(Until(() => Shows(First + "/Rows/MATH")));
             Assert.True(Active(First + "/Rows/ENGLISH/sureObj")); // English is open: its row is locked
             Assert.Equal("已选择课本：1", Text(Chooser + "/selectBookCountText"));
