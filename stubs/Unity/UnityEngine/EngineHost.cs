@@ -70,8 +70,6 @@ namespace UnityEngine
             foreach (Transform c in g.transform.children.ToList()) foreach (var x in Walk(c.gameObject)) yield return x;
         }
 
-        internal static void ParentChanged(GameObject go, bool wasRoot) { }
-
         /// <summary>
         /// The scene stand-in: serialized fields a scene or prefab would have set and that are null are
         /// filled. A game component type is the scene's object of that type if there is one; any other
@@ -259,7 +257,7 @@ namespace UnityEngine
             foreach (var mb in starts)
             {
                 mb.startQueued = false;
-                if (mb.destroyed || mb.started || !mb.isActiveAndEnabled) { if (!mb.started && !mb.destroyed) mb.startQueued = false; continue; }
+                if (mb.destroyed || mb.started || !mb.isActiveAndEnabled) continue;
                 mb.started = true;
                 var r = Send(mb, "Start");
                 if (r is IEnumerator e && mb.gameObject.activeInHierarchy) mb.StartCoroutine(e);

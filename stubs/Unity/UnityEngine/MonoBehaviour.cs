@@ -9,15 +9,15 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started, startQueued;
-        internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal readonly List<EngineHost.Invocation> invocations = new List<EngineHost.Invocation>();
+        internal List<Coroutine> coroutines = new List<Coroutine>();
+        internal List<EngineHost.Invocation> invocations = new List<EngineHost.Invocation>();
         public bool useGUILayout { get; set; } = true;
 
         internal override void ResetRuntimeState()
         {
             awoken = started = startQueued = false;
-            typeof(MonoBehaviour).GetField(nameof(coroutines), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, new List<Coroutine>());
-            typeof(MonoBehaviour).GetField(nameof(invocations), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, new List<EngineHost.Invocation>());
+            coroutines = new List<Coroutine>();
+            invocations = new List<EngineHost.Invocation>();
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)

@@ -69,10 +69,8 @@ namespace UnityEngine
             if (p == parentField) return;
             bool before = gameObject.activeInHierarchy;
             Vector3 world = position;
-            bool wasRoot = parentField == null;
             SetParentRaw(p);
             if (worldPositionStays) position = world;
-            EngineHost.ParentChanged(gameObject, wasRoot);
             bool after = gameObject.activeInHierarchy;
             if (before != after) EngineHost.ActivationChanged(gameObject, after);
         }
