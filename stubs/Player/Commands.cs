@@ -1,12 +1,13 @@
 // The Player's user input: each line is a click, a call, typing, a choice or a wait, acting only on
 // objects that are active in the hierarchy and not behind a hidden CanvasGroup, as a click on the
-// screen would. Tests drive scenes through the same commands.
+// screen would; keys and the mouse go through the Input stand-in. Tests drive scenes through the same commands.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,7 +16,10 @@ namespace ProgramPlayer
 {
     public static class Commands
     {
-        public const string Help = "commands: click <path> | call <path> <Component>.<Method> [args] | type <path> <text> | select <path> <index> | wait <seconds> | show [path] | quit";
+        public const string Help = "commands: click <path> | call <path> <Component>.<Method> [args] | type <path> <text> | select <path> <index> | key <KeyCode> [seconds] | mouse <path> | drag <button> <dx> <dy> | scroll <amount> | point <x> <y> | wait <seconds> | show [path] | quit";
+
+        /// <summary>Less than a frame's time: waiting it runs one frame.</summary>
+        const float OneFrame = 0.01f;
 
         /// <summary>Runs one command line; returns what it prints. Waiting is left to the caller (Player.Wait).</summary>
         public static string Run(string line, Action<float> wait)
@@ -41,6 +45,18 @@ namespace ProgramPlayer
                     var go = Find(Word(ref line));
                     return Select(go, int.Parse(line.Trim(), CultureInfo.InvariantCulture));
                 }
+                case "key":
+                {
+                    var key = (KeyCode)Enum.Parse(typeof(KeyCode), Word(ref line), true);
+                    return Key(key, line.Trim().Length > 0 ? Number(line) : OneFrame, wait);
+                }
+                case "mouse": return Mouse(Find(Word(ref line)), wait);
+                case "drag": return Drag(int.Parse(Word(ref line), CultureInfo.InvariantCulture), Number(Word(ref line)), Number(line), wait);
+                case "scroll": Input.SetAxis("Mouse ScrollWheel", Number(line)); wait(OneFrame); return "";
+                case "point":
+                    Input.SetMouseOver(null);   // no raycast tells what is under a screen point
+                    Input.SetMousePosition(new Vector3(Number(Word(ref line)), Number(line), 0));
+                    return "";
                 case "wait": wait(float.Parse(line.Trim(), CultureInfo.InvariantCulture)); return "";
                 case "show": return Show(line.Trim());
                 case "quit": Application.Quit(); return "";
@@ -64,6 +80,8 @@ namespace ProgramPlayer
             return w;
         }
 
+        static float Number(string text) => float.Parse(text.Trim(), CultureInfo.InvariantCulture);
+
         static List<string> Args(string line)
         {
             var list = new List<string>();
@@ -75,17 +93,25 @@ namespace ProgramPlayer
         public static GameObject Find(string path)
         {
             var parts = path.Split('/');
-            foreach (var root in EngineHost.RootObjects().Where(r => r.name == parts[0]))
+            foreach (var root in Named(EngineHost.RootObjects(), parts[0]))
             {
                 var t = root.transform;
                 foreach (var p in parts.Skip(1))
                 {
-                    t = t.Cast<Transform>().FirstOrDefault(c => c.name == p);
+                    t = Named(t.Cast<Transform>().Select(c => c.gameObject), p).FirstOrDefault()?.transform;
                     if (t == null) break;
                 }
                 if (t != null) return t.gameObject;
             }
             throw new InvalidOperationException("no object " + path);
+        }
+
+        /// <summary>The siblings a path step names: "name", or "name#n" for the n-th (from 1) of that name.</summary>
+        static IEnumerable<GameObject> Named(IEnumerable<GameObject> siblings, string step)
+        {
+            var m = Regex.Match(step, @"^(.*)#(\d+)$");
+            var named = siblings.Where(g => g.name == (m.Success ? m.Groups[1].Value : step));
+            return m.Success ? named.Skip(int.Parse(m.Groups[2].Value) - 1).Take(1) : named;
         }
 
         static void Reachable(GameObject go)
@@ -136,8 +162,9 @@ namespace ProgramPlayer
         {
             Reachable(go);
             var input = go.GetComponents<InputField>().FirstOrDefault();
-            if (input != null) { input.text = text; input.onEndEdit.Invoke(text); return ""; }
+            if (input != null) { input.Select(); input.text = text; input.onEndEdit.Invoke(text); return ""; }
             var tmp = go.GetComponents<TMP_InputField>().FirstOrDefault() ?? throw new InvalidOperationException(go.name + " has no input field");
+            tmp.Select();
             tmp.text = text;
             tmp.onEndEdit.Invoke(text);
             return "";
@@ -153,18 +180,63 @@ namespace ProgramPlayer
             return "";
         }
 
+        /// <summary>The key goes down (GetKeyDown in the first frame) and is held for the given time.</summary>
+        static string Key(KeyCode key, float seconds, Action<float> wait)
+        {
+            Input.SetKey(key, true);
+            wait(seconds);
+            Input.SetKey(key, false);
+            return "";
+        }
+
+        /// <summary>The pointer onto an object (as if it had a collider) and a left click: OnMouseEnter,
+        /// then OnMouseDown and OnMouseUp/OnMouseUpAsButton with GetMouseButtonDown/Up(0) on their frames.</summary>
+        static string Mouse(GameObject go, Action<float> wait)
+        {
+            Reachable(go);
+            Input.SetMouseOver(go);
+            wait(OneFrame);
+            Input.SetMouseButton(0, true);
+            wait(OneFrame);
+            Input.SetMouseButton(0, false);
+            wait(OneFrame);
+            return "";
+        }
+
+        /// <summary>A button held while the Mouse X / Mouse Y axes move by dx, dy in all over a few frames.</summary>
+        static string Drag(int button, float dx, float dy, Action<float> wait)
+        {
+            const int steps = 5;
+            Input.SetMouseButton(button, true);
+            wait(OneFrame);
+            for (int i = 0; i < steps; i++)
+            {
+                Input.SetAxis("Mouse X", dx / steps);
+                Input.SetAxis("Mouse Y", dy / steps);
+                wait(OneFrame);
+            }
+            Input.SetMouseButton(button, false);
+            wait(OneFrame);
+            return "";
+        }
+
         /// <summary>The tree below a path (or every root): names, inactive marks, and what each control shows.</summary>
         public static string Show(string path)
         {
             var sb = new StringBuilder();
             var roots = path.Length > 0 ? new[] { Find(path) } : EngineHost.RootObjects();
-            foreach (var r in roots) Describe(r, 0, sb);
+            foreach (var (r, label) in Labelled(roots)) Describe(r, label, 0, sb);
             return sb.ToString();
         }
 
-        static void Describe(GameObject go, int depth, StringBuilder sb)
+        /// <summary>Each object with its path step: a repeated name gets "#n", as Find reads it.</summary>
+        static IEnumerable<(GameObject, string)> Labelled(IList<GameObject> siblings)
+            => siblings.Select((g, i) => (g, siblings.Count(s => s.name == g.name) == 1 ? g.name
+                : g.name + "#" + (siblings.Take(i).Count(s => s.name == g.name) + 1)));
+
+        static void Describe(GameObject go, string label, int depth, StringBuilder sb)
         {
-            sb.Append(' ', depth * 2).Append(go.name);
+            sb.Append(' ', depth * 2).Append(label);
             if (!go.activeSelf) sb.Append(" (inactive)");
             foreach (var c in go.GetComponents<Component>())
             {
@@ -172,7 +244,7 @@ namespace ProgramPlayer
                 if (state != null) sb.Append("  [").Append(state).Append(']');
             }
             sb.AppendLine();
-            foreach (Transform child in go.transform) Describe(child.gameObject, depth + 1, sb);
+            foreach (var (child, step) in Labelled(go.transform.Cast<Transform>().Select(t => t.gameObject).ToList())) Describe(child, step, depth + 1, sb);
         }
 
         static string State(Component c)
@@ -190,6 +262,11 @@ namespace ProgramPlayer
                 case Button b: return b.interactable ? "Button" : "Button (not interactable)";
                 case Image i when i.fillAmount < 1: return "Image fill " + i.fillAmount.ToString("0.00", CultureInfo.InvariantCulture);
                 case CanvasGroup g: return "CanvasGroup alpha " + g.alpha.ToString("0.##", CultureInfo.InvariantCulture) + (g.interactable ? "" : " (no input)");
+                case ZenFulcrum.EmbeddedBrowser.Browser b: return "Browser \"" + b.Url + "\"";
+                case RenderHeads.Media.AVProVideo.MediaPlayer m: return "MediaPlayer \"" + m.MediaPath + "\"";
+                case MonoBehaviour mb when mb.GetType().GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null:
+                    var p = mb.transform.position;   // an object clicked with the mouse: where it stands on the map
+                    return string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.##}, {2:0.##}, {3:0.##})", mb.GetType().Name, p.x, p.y, p.z);
                 case Transform _: return null;
                 case Behaviour b when !b.enabled: return b.GetType().Name + " (disabled)";
                 default: return c.GetType().Assembly == typeof(Commands).Assembly || c.GetType().Assembly == typeof(EngineHost).Assembly ? null : c.GetType().Name;

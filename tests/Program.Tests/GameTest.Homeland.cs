@@ -70,18 +70,8 @@ namespace Program.Tests
         /// <summary>The tile view drawn for a plot, or null when it is not on the map.</summary>
         protected static SHChunk Tile(int sid) => BeldeMexManager.Get.GetArea(Cell(sid));
 
-        /// <summary>A left click on a tile: the pointer over it, the button down and up (Unity's mouse messages).</summary>
-        protected static void ClickTile(int sid)
-        {
-            Input.SetMouseOver(Tile(sid).gameObject);
-            Input.SetMousePosition(new Vector3(640, 360, 0));
-            EngineHost.Frame(0.05f);
-            Input.SetMouseButton(0, true);
-            EngineHost.Frame(0.05f);
-            Input.SetMouseButton(0, false);
-            EngineHost.Frame(0.05f);
-            Input.SetMouseOver(null);
-        }
+        /// <summary>A left click on a tile with the mouse command.</summary>
+        protected static void ClickTile(int sid) => Do("mouse " + PathOf(Tile(sid).gameObject));
 
         /// <summary>Game time in one-second frames, a little real time each for web replies.</summary>
         protected static void WaitLong(float seconds)

@@ -38,7 +38,7 @@ namespace Program.Tests
             Obj(login + "/Bar_Hint").GetComponent<UnityEngine.UI.Text>().text = "";
             Do($"type {login}/passWordObj/userName {account}");
             Do($"type {login}/passWordObj/passWord {password}");
-            Do($"call {login} PKLogin.Click");
+            Do("key Return");
         }
 
         protected static bool InScene(string name) => SceneManager.GetActiveScene().name == name;

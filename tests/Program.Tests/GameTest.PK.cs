@@ -42,13 +42,8 @@ namespace Program.Tests
         /// <summary>The active rows of a list (its children), in order.</summary>
         protected static GameObject[] Rows(string list) => Obj(list).transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeSelf).ToArray();
 
-        /// <summary>What the click command does, for a row among copies of the same name.</summary>
-        protected static void Press(GameObject row)
-        {
-            Assert.True(row.activeInHierarchy);
-            var button = row.GetComponent<Button>();
-            if (button.interactable) button.onClick.Invoke();
-        }
+        /// <summary>The click command on a row among copies of the same name.</summary>
+        protected static void Press(GameObject row) => Do("click " + PathOf(row));
 
         /// <summary>Runs frames until the scene is loaded.</summary>
         protected static bool Reached(string scene) => Until(() => SceneManager.GetActiveScene().name == scene);

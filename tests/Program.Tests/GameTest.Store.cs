@@ -15,12 +15,8 @@ namespace Program.Tests
             => Obj($"Canvas/{part}/list/{(part == "SHBag" ? "Content/" : "")}Box").transform.Cast<Transform>().Skip(1)
                 .Select(t => t.GetComponent<SHPropItem>()).FirstOrDefault(i => i.gameObject.activeSelf && i.ShowName.text == name);
 
-        /// <summary>A click on an item's button (the clones share one name, so no path tells them apart).</summary>
-        protected static void Press(SHPropItem item)
-        {
-            Assert.True(item.UseBtn.gameObject.activeInHierarchy);
-            item.UseBtn.onClick.Invoke();
-        }
+        /// <summary>A click on an item's button (the clones share one name: the path has its "#n").</summary>
+        protected static void Press(SHPropItem item) => Do("click " + PathOf(item.UseBtn.gameObject));
 
         /// <summary>Plots (with no buffs) as they are now, to put back after a test: all tests share the server's map.</summary>
         protected static List<string> SavePlots(params int[] sids)

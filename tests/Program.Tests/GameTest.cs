@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using ProgramPlayer;
 using ProgramServer;
@@ -56,7 +57,16 @@ namespace Program.Tests
         }
 
         /// <summary>Runs one Player command.</summary>
-        protected void Do(string command) => Commands.Run(command, Wait);
+        protected static void Do(string command) => Commands.Run(command, Wait);
+
+        /// <summary>The path that show prints for an object: a repeated name with its "#n".</summary>
+        protected static string PathOf(GameObject go)
+        {
+            var parent = go.transform.parent;
+            var same = (parent == null ? EngineHost.RootObjects() : parent.Cast<Transform>().Select(t => t.gameObject)).Where(g => g.name == go.name).ToList();
+            string step = same.Count == 1 ? go.name : go.name + "#" + (same.IndexOf(go) + 1);
+            return parent == null ? step : PathOf(parent.gameObject) + "/" + step;
+        }
 
         /// <summary>Runs game frames for a span of game time.</summary>
         protected static void Wait(float seconds)

@@ -105,22 +105,12 @@ namespace Program.Tests
             finally { lock (Server.State) Server.State.Homeland.Versions["module"] = "1.0.0"; }
         }
 
-        /// <summary>A right-button drag: each frame moves the view −0.75 × Mouse Y to the right.</summary>
-        static void DragRight(float mouseY, int frames)
-        {
-            Input.SetMouseButton(1, true);
-            EngineHost.Frame(0.05f);
-            for (int i = 0; i < frames; i++) { Input.SetAxis("Mouse Y", mouseY); EngineHost.Frame(0.05f); }
-            Input.SetMouseButton(1, false);
-            EngineHost.Frame(0.05f);
-        }
-
         [Fact]
         public void DraggingTheViewLoadsTheMapAroundTheNearestPlot()
         {
             EnterHomeland();
             Assert.Null(Tile(21));
-            DragRight(-0.8f, 2);   // x 2.5 → 3.7 on row 1: the nearest plot is 17 (x 3.5), not 18 (x 4.5)
+            Do("drag 1 0 -1.6");   // a right drag moves the view −0.75 × Mouse Y to the right: x 2.5 → 3.7 on row 1: the nearest plot is 17 (x 3.5), not 18 (x 4.5)
             Assert.True(Active("Canvas/MapLoad"));
             Assert.True(Until(() => Tile(21) != null && !Active("Canvas/MapLoad")));
             Assert.Null(Tile(22));
@@ -136,11 +126,11 @@ namespace Program.Tests
             EnterHomeland();
             Do("click Canvas/TopBar/drag_click");
             Assert.Equal("False", PlayerPrefs.GetString("PlayerMove"));
-            Input.SetMousePosition(new Vector3(1275, 360, 0));   // the right edge moves the view down the map
+            Do("point 1275 360");   // the right edge moves the view down the map
             Wait(1);
             Assert.True(Active("Canvas/MoveTip/right"));
             Assert.Equal(-1.9f, Obj("Player").transform.position.z, 3);   // held at MinZ: 14 rows × 0.85 − 10
-            Input.SetMousePosition(new Vector3(640, 360, 0));
+            Do("point 640 360");
             EngineHost.Frame(0.05f);
             Assert.False(Active("Canvas/MoveTip"));
             Assert.True(Until(() => Tile(85) != null && !Active("Canvas/MapLoad")));   // row 7 comes into reach

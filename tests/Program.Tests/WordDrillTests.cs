@@ -89,20 +89,20 @@ namespace Program.Tests
         [Fact]
         public void ArrangeTheLettersOfTheWord()
         {
-            string me = EnterHomeland(p => { Pep3Words(p, "3"); Learned(p, "ruler", "eraser"); });
+            string me = EnterHomeland(p => { Pep3Words(p, "3"); Learned(p, "pencil", "eraser"); });
             SelectionLoaded(words: true);
             AttackTile(14);
             Assert.True(Until(() => Shown(LS)));
             const string letters = LS + "/contentRect/letters";
-            Do($"click {letters}/p/letter");
-            Do($"click {LS}/contentRect/slots/p/letter");   // a placed letter goes back
-            Assert.True(Active($"{letters}/p/letter"));
-            foreach (char c in "pencil") Do($"click {letters}/{c}/letter");
-            Assert.Equal("pencil", string.Concat(Obj(LS + "/contentRect/slots").transform.Cast<Transform>().Skip(1).Select(t => t.GetChild(1).GetComponentInChildren<UnityEngine.UI.Text>().text)));
+            Do($"click {letters}/r/letter");
+            Do($"click {LS}/contentRect/slots/r/letter");   // a placed letter goes back
+            Assert.True(Active($"{letters}/r/letter"));
+            foreach (string c in new[] { "r", "u", "l", "e", "r#2" }) Do($"click {letters}/{c}/letter");   // the second "r" by its index
+            Assert.Equal("ruler", string.Concat(Obj(LS + "/contentRect/slots").transform.Cast<Transform>().Skip(1).Select(t => t.GetChild(1).GetComponentInChildren<UnityEngine.UI.Text>().text)));
             Do($"click {LS}/okBtn");
             Assert.True(Until(() => Active(Result + "/closeButton")));
             Assert.True(Active(Result + "/victoryObj"));
-            Assert.Equal(("pencil", 100, true), (Logged(me).Last().Word, Logged(me).Last().Score, Logged(me).Last().Right));
+            Assert.Equal(("ruler", 100, true), (Logged(me).Last().Word, Logged(me).Last().Score, Logged(me).Last().Right));
         }
 
         [Fact]

@@ -23,7 +23,8 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetMouseButtonDown(int button) => mouseDown[button];
         public static bool GetMouseButtonUp(int button) => mouseUp[button];
-        public static Vector3 mousePosition { get; private set; }
+        /// <summary>The pointer starts at the centre of the screen.</summary>
+        public static Vector3 mousePosition { get; private set; } = new Vector3(640, 360, 0);
         /// <summary>"Mouse X", "Mouse Y", "Mouse ScrollWheel": this frame's movement, as set by the host.</summary>
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
         /// <summary>No touch screen here.</summary>
