@@ -644,11 +644,10 @@ public class WebTools
             {
                 case 1:
                     Debug.Log("程序正常执行");
-                    action?.Invoke(true);
                     // The stored remaining count is the server's countremain minus one. For
-                    // example, a reply of 5 stores 4. The callback has already fired before this
-                    // assignment, so the callback sees the old value.
+                    // example, a reply of 5 stores 4, before the callback sees it.
                     Data.cardObj.countremain = int.Parse(data2["data"]["countremain"].ToString())-1;
+                    action?.Invoke(true);
                     break;
                 case 11:
                     Debug.Log("参数不全或错误");

@@ -1,8 +1,9 @@
 // Stand-in for the account server (api.app.example/aiapp_api.php?action=..., "errorinfo" replies),
 // the SMS gateway (prints each code it "sends" on the console), the avatar host, and the account
-// calls of the game records server (login status, the app version record).
+// calls of the game records server (login status, speech-call records, the app version record).
 // Unpaid: cards, activation codes and the demo quota are purchase and licence checks. No user has a
-// card unless a test calls GameServer.GrantCard, every serial is refused, the quota is never raised.
+// card unless a test calls GameServer.GrantCard, every serial is refused, and no account is a demo
+// account with a quota, nor lets the login control pass, unless a test calls GrantDemoQuota/OpenDemoLogin.
 using System.Security.Cryptography;
 
 namespace ProgramServer;
@@ -44,8 +45,8 @@ static class Accounts
         {
             id = c.Id,
             endtime = c.EndTime.ToString(),
-            timeleft = (int)Math.Clamp(c.EndTime - st.Now(), 0, int.MaxValue),
-            countremain = 0,
+            timeleft = (int)Math.Clamp(c.SecondsLeft ?? c.EndTime - st.Now(), 0, int.MaxValue),
+            countremain = c.CountRemain,
         }),
         classmate = Array.Empty<object>(),
     });
@@ -109,13 +110,26 @@ static class Accounts
             return Ok(new { account = u.Account, avatar = AvatarBase + u.Account + ".png" });
         });
 
-        // The session seconds reported at quit (card "HIGHVIP", field time).
+        // The session seconds reported at quit (card "HIGHVIP", field time), taken off the card's budget.
         Signed("updateUserCardTime", r =>
         {
             if (!st.Users.TryGetValue(r["account"], out var u)) return Reply.Info(13, "no such account");
             if (!int.TryParse(r["time"], out int t) || t < 0) return Reply.Info(13, "bad time");
             u.SessionSeconds += t;
+            var c = u.Cards.Find(k => k.Id == r["card"] && k.SecondsLeft != null);
+            if (c != null) c.SecondsLeft = Math.Max(0, c.SecondsLeft.Value - t);
             return Reply.Info(1, "");
+        });
+
+        // One evaluation taken off the demo quota (card "AI_DEMO", field count); 13 when it is spent.
+        // countremain is the count before this call: the client stores it less one (WebTools.UpdateChivoxTime).
+        Signed("updateUserCardCount", r =>
+        {
+            if (!st.Users.TryGetValue(r["account"], out var u)) return Reply.Info(13, "no such account");
+            var c = u.Cards.Find(k => k.Id == r["card"]);
+            if (!int.TryParse(r["count"], out int n) || n < 1 || c == null || c.CountRemain < n) return Reply.Info(13, "no count left");
+            c.CountRemain -= n;
+            return Ok(new { countremain = c.CountRemain + n });
         });
 
         // The avatar URL of the login reply: the uploaded PNG or the blank one.
@@ -127,11 +141,19 @@ static class Accounts
         });
 
         // Login control for "sales" (demo) accounts: sign = md5(timestamp + salt), 401 when wrong.
-        // The request names no account, so there is nothing to look up: status 0 says the demo
-        // quota allows no login, as the quota is never raised (unpaid); demo accounts stay out.
+        // The request names no account, so there is nothing to look up: status 0 keeps demo accounts
+        // out (unpaid), status 1 only after a test's OpenDemoLogin.
         s.Map(Records + "user/loginStatus", r => r["timestamp"] != "" && r["sign"] == Reply.Md5(r["timestamp"] + SignSalt)
-            ? Reply.Json(new { code = 200, msg = "", data = new { status = 0 } })
+            ? Reply.Json(new { code = 200, msg = "", data = new { status = st.DemoLoginOpen ? 1 : 0 } })
             : Reply.Json(new { code = 401, msg = "bad sign" }));
+
+        // A demo account's speech-call record (account, recordid), saved before its quota is counted down.
+        s.Map(Records + "record/call", r =>
+        {
+            if (!st.Users.TryGetValue(r["account"], out var u) || u.Type != "sales" || r["recordid"] == "") return Reply.Code(400, "not a demo account's record");
+            u.CallRecords.Add(r["recordid"]);
+            return Reply.Code(200, "");
+        });
 
         // The app version record PKUpdate GETs (literal URL in src/PKUpdate.cs): data.version is a PKVersion.
         s.Map(Records + "game/ver", r => Reply.Json(new { code = 200, data = new { version = st.Version } }));

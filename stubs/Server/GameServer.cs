@@ -130,15 +130,34 @@ public sealed class GameServer : IDisposable
 
     // ---- Test hooks: C# only. Nothing over HTTP, no setting and no start option grants a card. ----
 
-    /// <summary>Gives the account a course card (e.g. "ENGLISH", "HIGHVIP") valid until endTime (unix seconds).</summary>
-    public void GrantCard(string account, string cardId, long endTime)
+    /// <summary>Gives the account a course card (e.g. "ENGLISH", "HIGHVIP") valid until endTime (unix seconds),
+    /// with secondsLeft of learning time when given (HIGHVIP: the login's timeleft).</summary>
+    public void GrantCard(string account, string cardId, long endTime, long? secondsLeft = null)
     {
         lock (State)
         {
             if (!State.Users.TryGetValue(account, out var u)) throw new ArgumentException("no such account: " + account);
             u.Cards.RemoveAll(c => c.Id == cardId);
-            u.Cards.Add(new Card { Id = cardId, EndTime = endTime });
+            u.Cards.Add(new Card { Id = cardId, EndTime = endTime, SecondsLeft = secondsLeft });
         }
+    }
+
+    /// <summary>Makes the account a demo ("sales") account with an AI_DEMO quota of count evaluations.</summary>
+    public void GrantDemoQuota(string account, int count)
+    {
+        GrantCard(account, "AI_DEMO", 0);
+        lock (State)
+        {
+            var u = State.Users[account];
+            u.Type = "sales";
+            u.Cards.Find(c => c.Id == "AI_DEMO").CountRemain = count;
+        }
+    }
+
+    /// <summary>Lets the login control answer status 1 (demo accounts may log in), or 0 again.</summary>
+    public void OpenDemoLogin(bool open = true)
+    {
+        lock (State) State.DemoLoginOpen = open;
     }
 
     /// <summary>The last SMS code "sent" to the phone, or null.</summary>

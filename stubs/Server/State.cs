@@ -10,6 +10,10 @@ public sealed class Card
     public string Id;
     /// <summary>Unix seconds.</summary>
     public long EndTime;
+    /// <summary>Learning seconds left (HIGHVIP), set by the test's grant; null: timeleft runs to EndTime.</summary>
+    public long? SecondsLeft;
+    /// <summary>Evaluations left (AI_DEMO), set by the test's GrantDemoQuota.</summary>
+    public int CountRemain;
 }
 
 public sealed class User
@@ -22,6 +26,8 @@ public sealed class User
     public List<Card> Cards = new();
     /// <summary>Session seconds reported by UpdateUserCardTime, summed.</summary>
     public long SessionSeconds;
+    /// <summary>The speech-call record ids saved by record/call (demo accounts).</summary>
+    public List<string> CallRecords = new();
 }
 
 public sealed class SmsCode
@@ -45,6 +51,8 @@ public sealed partial class State
     int nextLoginId = 1;
     /// <summary>Accounts are numbers handed out in order from 100001 (never 11 digits, so never a phone).</summary>
     public int NextAccount = 100001;
+    /// <summary>The login control's answer for demo accounts: false (status 0) unless a test calls OpenDemoLogin.</summary>
+    public bool DemoLoginOpen;
 
     /// <summary>host + path of each Constants.base_url the client may use: the default, later the worlds' hosts.</summary>
     public readonly List<string> BaseUrls = new() { "learning.example/api/" };
