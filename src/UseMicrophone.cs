@@ -16,15 +16,15 @@ public class UseMicrophone : Singleton<UseMicrophone>
         return Microphone.devices.Length > 0;
     }
 
-    /// <summary>Starts the test recording (the test stops it after 5 s); without a microphone says so.</summary>
+    /// <summary>Starts the test recording (the test stops it after 5 s); without a microphone the hall's dialog says so.</summary>
     public void Init()
     {
         StopRecord();
         if (!IsAvailable())
         {
-            CoreEngine core = CoreEngine.Get;
-            if (core != null)
-                core.ConfirmDialog("未检测到麦克风，请连接麦克风", () => { core.confirmDialog.SetActive(false); }, () => { }, false);
+            PKGameHallCtrl hall = Object.FindObjectOfType<PKGameHallCtrl>();
+            if (hall != null)
+                hall.micDialogueBox.Show("麦克风", "检测到麦克风不可用，请检查麦克风设备是否可以正常使用。", "确定");
             return;
         }
         clip = Microphone.Start(null, false, 6, 16000);

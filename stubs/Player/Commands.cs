@@ -15,7 +15,7 @@ namespace ProgramPlayer
 {
     public static class Commands
     {
-        public const string Help = "commands: click <path> | call <path> <Component>.<Method> [args] | type <path> <text> | select <path> <index> | wait <seconds> | show [path] | quit";
+        public const string Help = "commands: click <path> | call <path> <Component>.<Method> [args] | type <path> <text> | select <path> <index> | wait <seconds> | show [path] | add <Component> | quit";
 
         /// <summary>Runs one command line; returns what it prints. Waiting is left to the caller (Player.Wait).</summary>
         public static string Run(string line, Action<float> wait)
@@ -43,6 +43,7 @@ namespace ProgramPlayer
                 }
                 case "wait": wait(float.Parse(line.Trim(), CultureInfo.InvariantCulture)); return "";
                 case "show": return Show(line.Trim());
+                case "add": return Add(line.Trim());
                 case "quit": Application.Quit(); return "";
                 default: return Help;
             }
@@ -150,6 +151,19 @@ namespace ProgramPlayer
             if (dd != null) { dd.value = index; return ""; }
             var tmp = go.GetComponents<TMP_Dropdown>().FirstOrDefault() ?? throw new InvalidOperationException(go.name + " has no dropdown");
             tmp.value = index;
+            return "";
+        }
+
+        /// <summary>The developer tools in the game's code that a developer drops into a scene and plays.</summary>
+        static readonly System.Type[] Tools = { typeof(CreatSLGMap), typeof(DebugPanel), typeof(SQLTest) };
+
+        /// <summary>The editor's Add Component on a new root object of the open scene, for a developer tool only.</summary>
+        static string Add(string typeName)
+        {
+            var type = Tools.FirstOrDefault(t => t.Name == typeName)
+                ?? throw new InvalidOperationException("add takes a developer tool: " + string.Join(", ", Tools.Select(t => t.Name)));
+            // The scene stand-in's look-up adds it blank, its references filled as a scene object's.
+            new GameObject(type.Name).GetComponent(type);
             return "";
         }
 

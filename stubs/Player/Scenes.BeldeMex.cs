@@ -131,7 +131,8 @@ namespace ProgramPlayer
 
             var content = Child(canvas, "UIContentManager", typeof(CanvasGroup), typeof(UIContentManager));
             Child(Child(content, "taskBtnTf"), "selected").SetActive(false);
-            Child(content, "msgRedPointObj").SetActive(false);
+            ButtonTo(content, "msgBtn", msg.GetComponent<SHSystemMessage>().Show);
+            Child(Find(content, "msgBtn"), "msgRedPointObj").SetActive(false);
 
             var androidTest = Child(canvas, "AndroidTest", typeof(AndroidTest));
             Child(androidTest, "inputField", typeof(TMP_InputField));

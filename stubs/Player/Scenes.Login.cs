@@ -14,6 +14,9 @@ namespace ProgramPlayer
             {
                 var global = Root("Global Control", typeof(GlobalControl), typeof(ApplicationQuitControl));
                 Hide(global.AddComponent<CanvasGroup>());
+                var quit = global.GetComponent<ApplicationQuitControl>();
+                ButtonTo(global, "OkBtn", quit.OnOkBtnEvent);
+                ButtonTo(global, "CancleBtn", quit.OnCancleBtnEvent);
             }
             Root("EventSystem", typeof(EventSystem));
             var canvas = Root("Canvas", typeof(Canvas));
@@ -39,15 +42,21 @@ namespace ProgramPlayer
             Child(signUp, "Bar_Hint", typeof(Text)).SetActive(false);
             Child(signUp, "yesHint").SetActive(false);
 
+            // The activation panel opens from the no-permission bar.
             var code = Child(canvas, "CodePanel", typeof(CodePanel));
             Set(code.GetComponent<CodePanel>(), "Bar_NoHint", noHint);
             Child(code, "Bar_YesHint").SetActive(false);
+            ButtonTo(noHint, "Btn_Code", () => code.SetActive(true));
+            code.SetActive(false);
 
             var update = Child(canvas, "PKUpdate", typeof(PKUpdate));
             var bars = Child(update, "Bars");
             Child(bars, "Notice");
             Child(bars, "StickBar").SetActive(false);
             foreach (var name in new[] { "UpdateBar", "NoUpdateBar", "Btn_Close", "Btn_Update" }) Child(update, name).SetActive(false);
+            Find(update, "Btn_Update").AddComponent<Button>().onClick.AddListener(update.GetComponent<PKUpdate>().UpdateGame);
+            // Closing the notice hides it with its buttons.
+            Find(update, "Btn_Close").AddComponent<Button>().onClick.AddListener(() => { foreach (var name in new[] { "UpdateBar", "Btn_Close", "Btn_Update" }) Find(update, name).SetActive(false); });
             Child(Child(update, "UpTimeRow"), "UpTime", typeof(Text)).transform.parent.gameObject.SetActive(false);
         }
     }

@@ -1,6 +1,7 @@
 // The PK hall (PKGameHallCtrl, on Photon): the game tiles, the room list and the create-room panel,
-// the homeland's world list (PkInitServerCtrl) and the hall's dialogs. The tiles and the panels'
-// buttons call what their listeners in the scene would call.
+// the homeland's world list (PkInitServerCtrl), the hall's dialogs and the microphone test
+// (MicphoneCheckCtrl). The tiles and the panels' buttons call what their listeners in the scene
+// would call.
 using System.Collections.Generic;
 using DevionGames.UIWidgets;
 using TMPro;
@@ -74,7 +75,10 @@ namespace ProgramPlayer
             worlds.SetActive(false);
 
             foreach (var name in new[] { "dialogBox", "tipDialogBox", "micDialogueBox" }) Dialog(hallObj, name);
-            Child(hallObj, "micphoneCheckCtrl", typeof(MicphoneCheckCtrl)).SetActive(false);
+            var mic = Child(hallObj, "micphoneCheckCtrl", typeof(MicphoneCheckCtrl));
+            Child(mic, "title", typeof(Text));
+            ButtonTo(mic, "StartButton", mic.GetComponent<MicphoneCheckCtrl>().StartRecord);
+            mic.SetActive(false);
         }
 
         /// <summary>A DevionGames dialog (hidden) with its title and text.</summary>

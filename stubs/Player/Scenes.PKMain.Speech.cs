@@ -1,8 +1,7 @@
 // PKMain's speech parts: the GameController (AudioSource + AudioController) that the voice module
 // plays on, the pronunciation-practice panel (VoiceModule: record/stop, model and replay buttons on
-// their pie timers, score texts, one IPA bar per phoneme), the PK speaking scorer (PKAiEngineManager),
-// the microphone test (MicphoneCheckCtrl) with a button that opens it, and CoreEngine's link to the
-// voice module.
+// their pie timers, score texts, one IPA bar per phoneme), the PK speaking scorer (PKAiEngineManager)
+// and CoreEngine's link to the voice module.
 using System.Linq;
 using AILayer;
 using AILayer.AiEngine;
@@ -45,13 +44,6 @@ namespace ProgramPlayer
             Set(voice, "_waitCover", cover);
 
             if (Object.FindObjectOfType<PKAiEngineManager>() == null) Root("PKAiEngineManager", typeof(PKAiEngineManager));
-
-            var check = Child(canvas, "MicphoneCheck", typeof(AudioListener), typeof(MicphoneCheckCtrl));
-            var checkCtrl = check.GetComponent<MicphoneCheckCtrl>();
-            Child(check, "title", typeof(Text));
-            Child(check, "StartButton", typeof(Button)).GetComponent<Button>().onClick.AddListener(checkCtrl.StartRecord);
-            check.SetActive(false);
-            Child(canvas, "MicphoneCheckButton", typeof(Button)).GetComponent<Button>().onClick.AddListener(() => checkCtrl.Show("麦克风测试"));
 
             // CoreEngine belongs to the profile part of PKMain; placed here only when that part has not.
             var core = Object.FindObjectOfType<CoreEngine>();

@@ -18,7 +18,7 @@ namespace ProgramPlayer
 
         /// <summary>Header, profile card, nickname, password, photo, CoreEngine and PKHint.</summary>
         static partial void PKMainProfile(GameObject canvas);
-        /// <summary>Pronunciation practice (VoiceModule), the microphone test, the GameController object.</summary>
+        /// <summary>Pronunciation practice (VoiceModule), the GameController object.</summary>
         static partial void PKMainSpeech(GameObject canvas);
         /// <summary>The PK menu and ranking boards.</summary>
         static partial void PKMainPK(GameObject canvas);

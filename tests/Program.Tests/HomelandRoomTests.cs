@@ -176,19 +176,18 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void TheMapGeneratorWritesTheCellsInTheShapeTheMapLoads()
+        public void TheMapGeneratorWritesTheShippedCellsAsTheMapTheGameLoads()
         {
-            string dir = Application.streamingAssetsPath;
-            File.WriteAllText(Path.Combine(dir, "mapsv2.json"), "{\"data\":[[[0,0,1],[100,0,2]],[[50,-85,13]]]}");
+            string output = Path.Combine(Application.streamingAssetsPath, "MapData.json");
             try
             {
                 Start();
-                new GameObject("Generator").AddComponent<CreatSLGMap>();
+                Do("add CreatSLGMap");
                 EngineHost.Frame(0.05f);
-                Assert.Equal("{\"datas\":[{\"ID\":1,\"X\":0,\"Y\":0},{\"ID\":2,\"X\":100,\"Y\":0},{\"ID\":13,\"X\":50,\"Y\":-85}]}",
-                    File.ReadAllText(Path.Combine(dir, "MapData.json")));
+                var map = JsonUtility.FromJson<CreatMap>(Resources.Load<TextAsset>("MapData").text);
+                Assert.Equal(JsonUtility.ToJson(map), File.ReadAllText(output));
             }
-            finally { File.Delete(Path.Combine(dir, "mapsv2.json")); File.Delete(Path.Combine(dir, "MapData.json")); }
+            finally { File.Delete(output); }
         }
     }
 }

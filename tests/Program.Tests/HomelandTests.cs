@@ -246,7 +246,9 @@ namespace Program.Tests
                 PhotonStandIn.ReceiveRpc(Comp<PhotonView>("PhotonManager").ViewID, "MyChunkChangeOwner", Cell(27), "900001");
                 Assert.True(Until(() => BeldeMexManager.MyChunkCount == 1));
                 Assert.Equal("你被星河收购了1块土地，快去看看吧", NewestMessage());
-                Assert.True(Active("Canvas/UIContentManager/msgRedPointObj"));
+                Assert.True(Active("Canvas/UIContentManager/msgBtn/msgRedPointObj"));
+                Do("click Canvas/UIContentManager/msgBtn");
+                Assert.Equal(1, Comp<CanvasGroup>(messages).alpha);
             }
             finally { lock (Server.State) Server.State.Homeland.Map.Plots[27].Owner = ""; }
         }
@@ -270,7 +272,7 @@ namespace Program.Tests
             var row = Obj("Canvas/PlayerDiaMessageManager/MsgBox/scrollRect").transform.GetChild(1);
             Assert.Equal("星河：加油！", row.GetChild(1).GetComponent<Text>().text);
             Assert.Equal("星河：加油！", NewestMessage());
-            Assert.True(Active("Canvas/UIContentManager/msgRedPointObj"));
+            Assert.True(Active("Canvas/UIContentManager/msgBtn/msgRedPointObj"));
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Program.Tests
             LogInToPKMain();
             var logged = new List<string>();
             Application.logMessageReceived += (text, trace, type) => logged.Add(text);
-            new GameObject("SQLTest").AddComponent<SQLTest>();
+            Do("add SQLTest");
             Wait(0.1f);
             Assert.Contains("Open the window, please.|The cat sits by the window.", logged);
             Assert.DoesNotContain(logged, l => l.Contains("I have a book."));

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -130,12 +132,35 @@ namespace Program.Tests
         {
             var (account, _) = Register();
             Start();
+            Assert.False(Active("Canvas/CodePanel"));
             LogInAs(account, "abc12345");
             Assert.True(Until(() => Active(Login + "/Bar_NoHint")));
+            Do($"click {Login}/Bar_NoHint/Btn_Code");
             Do("type Canvas/CodePanel/code ABCD-1234");
             Do("call Canvas/CodePanel CodePanel.Click");
             Assert.True(Until(() => Text(Login + "/Bar_NoHint") == "激活失败，序列号错误"));
             Assert.False(Active("Canvas/CodePanel/Bar_YesHint"));
+        }
+
+        [Fact]
+        public void DebugPanelLogsAProvinceWithItsCitiesAndCounties()
+        {
+            Start();
+            var logged = new List<string>();
+            Application.logMessageReceived += (text, trace, type) => logged.Add(text);
+            Do("add DebugPanel");
+            Do("type DebugPanel/inputField 广东省");
+            Do("call DebugPanel DebugPanel.provinceButton");
+            Do("type DebugPanel/inputField 广州市\t深圳市");
+            Do("call DebugPanel DebugPanel.cityButton");
+            Do("type DebugPanel/inputField 天河区\t越秀区");
+            Do("call DebugPanel DebugPanel.regionButton");
+            Do("type DebugPanel/inputField 南山区");
+            Do("call DebugPanel DebugPanel.regionButton");
+            Do("call DebugPanel DebugPanel.debug");
+            var province = JsonUtility.FromJson<ProvinceData>(logged.Last());
+            Assert.Equal("广东省: 广州市 天河区,越秀区; 深圳市 南山区",
+                province.provinceName + ": " + string.Join("; ", province.cityDatas.Select(c => c.cityName + " " + string.Join(",", c.countyList))));
         }
 
         [Fact]
@@ -149,6 +174,8 @@ namespace Program.Tests
                 Assert.Equal("新版本上线", Text("Canvas/PKUpdate/UpEssay"));
                 Assert.True(Active("Canvas/PKUpdate/Btn_Update"));
                 Assert.True(Active("Canvas/PKUpdate/Btn_Close"));
+                Do("click Canvas/PKUpdate/Btn_Close");
+                Assert.False(Active("Canvas/PKUpdate/UpdateBar"));
             }
             finally { lock (Server.State) { Server.State.Version["version"] = "1.0.0"; Server.State.Version["link"] = "-1"; } }
         }
@@ -194,11 +221,11 @@ namespace Program.Tests
             Assert.False(EngineHost.HasQuit);
             Assert.Equal(1, panel.alpha);
             Assert.Equal("是否确认退出？", Text("Global Control/contentText"));
-            Do("call \"Global Control\" ApplicationQuitControl.OnCancleBtnEvent");
+            Do("click \"Global Control/CancleBtn\"");
             Assert.Equal(0, panel.alpha);
 
             Do("quit");
-            Do("call \"Global Control\" ApplicationQuitControl.OnOkBtnEvent");
+            Do("click \"Global Control/OkBtn\"");
             Assert.True(Until(() => EngineHost.HasQuit));
             lock (Server.State) Assert.True(Server.State.Users[account].SessionSeconds >= 42);
         }

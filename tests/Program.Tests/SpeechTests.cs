@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>PKMain's speech jobs: word, sentence and paragraph practice, replay, PK speaking score, microphone test.</summary>
+    /// <summary>Speech jobs: word, sentence and paragraph practice, replay, PK speaking score; the hall's microphone test.</summary>
     public class SpeechTests : GameTest, IDisposable
     {
         const string Voice = "Canvas/VoiceModule";
@@ -130,17 +130,17 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void MicrophoneTestPlaysBackFiveSecondsOrSaysThereIsNone()
+        public void TheHallsMicrophoneTestPlaysBackFiveSecondsOrSaysThereIsNone()
         {
-            LogInToPKMain();
-            Do("click Canvas/MicphoneCheckButton");
-            Assert.Equal("麦克风测试", Text("Canvas/MicphoneCheck/title"));
-            Do("click Canvas/MicphoneCheck/StartButton");
-            Assert.Equal("未检测到麦克风，请连接麦克风", Dialog());
+            EnterHall(NewPKUser("ENGLISH"));
+            Do($"click {Hall}/Btn_Mic");
+            Assert.Equal("麦克风测试", Text(Hall + "/micphoneCheckCtrl/title"));
+            Do($"click {Hall}/micphoneCheckCtrl/StartButton");
+            Assert.Equal("检测到麦克风不可用，请检查麦克风设备是否可以正常使用。", Text(Hall + "/micDialogueBox/text"));
             Wait(5.5f);
 
             Mic(Recording("hello", false, "hello"));
-            Do("click Canvas/MicphoneCheck/StartButton");
+            Do($"click {Hall}/micphoneCheckCtrl/StartButton");
             Wait(4.5f);
             Assert.Null(GameObject.Find("UseMicrophone"));
             Wait(1);
