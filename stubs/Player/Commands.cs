@@ -16,7 +16,7 @@ namespace ProgramPlayer
 {
     public static class Commands
     {
-        public const string Help = "commands: click <path> | call <path> <Component>.<Method> [args] | type <path> <text> | select <path> <index> | key <KeyCode> [seconds] | mouse <path> | drag <button> <dx> <dy> | scroll <amount> | point <x> <y> | wait <seconds> | show [path] | quit";
+        public const string Help = "commands: click <path> | call <path> <Component>.<Method> [args] | type <path> <text> | select <path> <index> | key <KeyCode> [seconds] | mouse <path> | drag <button> <dx> <dy> | scroll <amount> | point <x> <y> | wait <seconds> | show [path] | add <Component> | quit";
 
         /// <summary>Less than a frame's time: waiting it runs one frame.</summary>
         const float OneFrame = 0.01f;
@@ -59,6 +59,7 @@ namespace ProgramPlayer
                     return "";
                 case "wait": wait(float.Parse(line.Trim(), CultureInfo.InvariantCulture)); return "";
                 case "show": return Show(line.Trim());
+                case "add": return Add(line.Trim());
                 case "quit": Application.Quit(); return "";
                 default: return Help;
             }
@@ -217,6 +218,19 @@ namespace ProgramPlayer
             }
             Input.SetMouseButton(button, false);
             wait(OneFrame);
+            return "";
+        }
+
+        /// <summary>The developer tools in the game's code that a developer drops into a scene and plays.</summary>
+        static readonly System.Type[] Tools = { typeof(CreatSLGMap), typeof(DebugPanel), typeof(SQLTest) };
+
+        /// <summary>The editor's Add Component on a new root object of the open scene, for a developer tool only.</summary>
+        static string Add(string typeName)
+        {
+            var type = Tools.FirstOrDefault(t => t.Name == typeName)
+                ?? throw new InvalidOperationException("add takes a developer tool: " + string.Join(", ", Tools.Select(t => t.Name)));
+            // The scene stand-in's look-up adds it blank, its references filled as a scene object's.
+            new GameObject(type.Name).GetComponent(type);
             return "";
         }
 

@@ -16,7 +16,7 @@ namespace Program.Tests
             EnterPKMain(account, "abc12345");
             Wait(6);
             Do("quit");
-            Do("call \"Global Control\" ApplicationQuitControl.OnOkBtnEvent");
+            Do("click \"Global Control/OkBtn\"");
             Assert.True(Until(() => EngineHost.HasQuit));
 
             Restart();

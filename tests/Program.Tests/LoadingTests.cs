@@ -69,7 +69,7 @@ namespace Program.Tests
             LogInToPKMain();
             var logged = new List<string>();
             Application.logMessageReceived += (text, trace, type) => logged.Add(text);
-            new GameObject("SQLTest").AddComponent<SQLTest>();
+            Do("add SQLTest");
             Wait(0.1f);
             Assert.Contains("Open the window, please.|The cat sits by the window.", logged);
             Assert.DoesNotContain(logged, l => l.Contains("I have a book."));
@@ -91,10 +91,10 @@ namespace Program.Tests
             Assert.False(EngineHost.HasQuit);
             Assert.Equal(1, quitPanel.alpha);
             Assert.Equal("是否确认退出？", Text("Global Control/contentText"));
-            Do("call \"Global Control\" ApplicationQuitControl.OnCancleBtnEvent");
+            Do("click \"Global Control/CancleBtn\"");
             Wait(0.1f);
             Assert.Equal(1, quitPanel.alpha); // the limit stays in force
-            Do("call \"Global Control\" ApplicationQuitControl.OnOkBtnEvent");
+            Do("click \"Global Control/OkBtn\"");
             Assert.True(Until(() => EngineHost.HasQuit));
             lock (Server.State) Assert.True(Server.State.Users[account].SessionSeconds >= Constants.MaxTime);
         }
