@@ -239,18 +239,21 @@ namespace ProgramPlayer
         {
             var sb = new StringBuilder();
             var roots = path.Length > 0 ? new[] { Find(path) } : EngineHost.RootObjects();
-            foreach (var (r, label) in Labelled(roots)) Describe(r, label, 0, sb);
+            foreach (var r in roots) Describe(r, 0, sb);
             return sb.ToString();
         }
 
-        /// <summary>Each object with its path step: a repeated name gets "#n", as Find reads it.</summary>
-        static IEnumerable<(GameObject, string)> Labelled(IList<GameObject> siblings)
-            => siblings.Select((g, i) => (g, siblings.Count(s => s.name == g.name) == 1 ? g.name
-                : g.name + "#" + (siblings.Take(i).Count(s => s.name == g.name) + 1)));
-
-        static void Describe(GameObject go, string label, int depth, StringBuilder sb)
+        /// <summary>An object's path step: its name, or "name#n" when siblings share it, as Find reads it.</summary>
+        public static string Step(GameObject go)
         {
-            sb.Append(' ', depth * 2).Append(label);
+            var parent = go.transform.parent;
+            var same = (parent == null ? EngineHost.RootObjects() : parent.Cast<Transform>().Select(t => t.gameObject)).Where(g => g.name == go.name).ToList();
+            return same.Count == 1 ? go.name : go.name + "#" + (same.IndexOf(go) + 1);
+        }
+
+        static void Describe(GameObject go, int depth, StringBuilder sb)
+        {
+            sb.Append(' ', depth * 2).Append(Step(go));
             if (!go.activeSelf) sb.Append(" (inactive)");
             foreach (var c in go.GetComponents<Component>())
             {
@@ -258,7 +261,7 @@ namespace ProgramPlayer
                 if (state != null) sb.Append("  [").Append(state).Append(']');
             }
             sb.AppendLine();
-            foreach (var (child, step) in Labelled(go.transform.Cast<Transform>().Select(t => t.gameObject).ToList())) Describe(child, step, depth + 1, sb);
+            foreach (Transform child in go.transform) Describe(child.gameObject, depth + 1, sb);
         }
 
         static string State(Component c)

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using ProgramPlayer;
 using ProgramServer;
@@ -61,12 +60,7 @@ namespace Program.Tests
 
         /// <summary>The path that show prints for an object: a repeated name with its "#n".</summary>
         protected static string PathOf(GameObject go)
-        {
-            var parent = go.transform.parent;
-            var same = (parent == null ? EngineHost.RootObjects() : parent.Cast<Transform>().Select(t => t.gameObject)).Where(g => g.name == go.name).ToList();
-            string step = same.Count == 1 ? go.name : go.name + "#" + (same.IndexOf(go) + 1);
-            return parent == null ? step : PathOf(parent.gameObject) + "/" + step;
-        }
+            => go.transform.parent == null ? Commands.Step(go) : PathOf(go.transform.parent.gameObject) + "/" + Commands.Step(go);
 
         /// <summary>Runs game frames for a span of game time.</summary>
         protected static void Wait(float seconds)
