@@ -58,21 +58,27 @@ namespace Program.Tests
         {
             long start = Now;
             lock (Server.State) Server.State.Now = () => start + (long)Time.time;   // the server's clock follows game time
+            var replies = new List<float>();   // game time at which the game read each beat's reply
+            Application.logMessageReceived += (text, trace, type) => { if (text.StartsWith("心跳测试成功")) replies.Add(Time.time); };
             try
             {
                 EnterHomeland();
+                Assert.True(Until(() => replies.Count == 1));   // the beat sent at entry
                 var seen = Server.State.Homeland.SessionSeen;
-                Assert.True(Until(() => { lock (Server.State) return seen.ContainsKey(Data.BeldeMex_LoginID); }));
-                System.Threading.Thread.Sleep(200);   // the entry's own beat (sent with the map's first requests) has come back
-                WaitLong(2);
-                var beats = new List<long>();
+                long Seen() { lock (Server.State) return seen[Data.BeldeMex_LoginID]; }
+                var beats = new List<long> { Seen() };
                 for (int t = 0; t < 700; t++)
                 {
-                    WaitLong(1);
-                    lock (Server.State) if (beats.Count == 0 || beats[^1] != seen[Data.BeldeMex_LoginID]) beats.Add(seen[Data.BeldeMex_LoginID]);
+                    int read = replies.Count;
+                    EngineHost.Frame(1);
+                    // a beat due now holds game time until its reply is read, so real delays do not stretch it
+                    if (Time.time - replies[^1] is >= 300 and < 302)
+                        for (var clock = System.Diagnostics.Stopwatch.StartNew(); replies.Count == read && clock.Elapsed.TotalSeconds < 5;)
+                        { EngineHost.Frame(0); System.Threading.Thread.Sleep(1); }
+                    if (Seen() != beats[^1]) beats.Add(Seen());
                 }
                 Assert.Equal(3, beats.Count);   // the one at entry, then two more
-                Assert.InRange(beats[2] - beats[1], 298, 320);   // 300 s, give or take the replies' real time
+                Assert.InRange(beats[2] - beats[1], 300, 301);
             }
             finally { lock (Server.State) Server.State.Now = () => DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
         }
