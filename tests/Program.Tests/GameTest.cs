@@ -68,15 +68,15 @@ namespace Program.Tests
             for (float t = 0; t < seconds && !EngineHost.HasQuit; t += 0.05f) EngineHost.Frame(0.05f);
         }
 
-        /// <summary>Runs frames until the condition holds (web replies arrive in real time).</summary>
-        protected static bool Until(Func<bool> done, double realSeconds = 20)
+        /// <summary>Runs frames until the condition holds (web replies arrive in real time); frames of 0 s hold game time.</summary>
+        protected static bool Until(Func<bool> done, double realSeconds = 20, float frame = 0.05f)
         {
             var clock = Stopwatch.StartNew();
             while (clock.Elapsed.TotalSeconds < realSeconds)
             {
                 if (done()) return true;
                 if (EngineHost.HasQuit) break;
-                EngineHost.Frame(0.05f);
+                EngineHost.Frame(frame);
                 Thread.Sleep(1);
             }
             return done();

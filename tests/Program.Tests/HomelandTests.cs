@@ -73,8 +73,7 @@ namespace Program.Tests
                     EngineHost.Frame(1);
                     // a beat due now holds game time until its reply is read, so real delays do not stretch it
                     if (Time.time - replies[^1] is >= 300 and < 302)
-                        for (var clock = System.Diagnostics.Stopwatch.StartNew(); replies.Count == read && clock.Elapsed.TotalSeconds < 5;)
-                        { EngineHost.Frame(0); System.Threading.Thread.Sleep(1); }
+                        Until(() => replies.Count > read, 5, frame: 0);
                     if (Seen() != beats[^1]) beats.Add(Seen());
                 }
                 Assert.Equal(3, beats.Count);   // the one at entry, then two more
