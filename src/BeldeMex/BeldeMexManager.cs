@@ -920,6 +920,7 @@ namespace BeldeMex
 
                 allPlayersChunks[data.UserID].Add(_c);
             }
+            foreach (var s in storage) Destroy(s.gameObject); // tiles the new map does not reuse leave the map
 
             // The view is refreshed and the highlight for the player currently shown is reapplied
             // to the new tiles.

@@ -58,7 +58,7 @@ namespace ProgramPlayer
                     Input.SetMousePosition(new Vector3(Number(Word(ref line)), Number(line), 0));
                     return "";
                 case "wait": wait(float.Parse(line.Trim(), CultureInfo.InvariantCulture)); return "";
-                case "show": return Show(line.Trim());
+                case "show": return Show(Word(ref line));
                 case "add": return Add(line.Trim());
                 case "quit": Application.Quit(); return "";
                 default: return Help;
@@ -281,13 +281,20 @@ namespace ProgramPlayer
                 case CanvasGroup g: return "CanvasGroup alpha " + g.alpha.ToString("0.##", CultureInfo.InvariantCulture) + (g.interactable ? "" : " (no input)");
                 case ZenFulcrum.EmbeddedBrowser.Browser b: return "Browser \"" + b.Url + "\"";
                 case RenderHeads.Media.AVProVideo.MediaPlayer m: return "MediaPlayer \"" + m.MediaPath + "\"";
+                case DevionGames.UIWidgets.TooltipTrigger t: return "Tooltip \"" + t.tooltipTitle + "\" \"" + t.tooltip + "\"";
+                case Camera cam: return At(cam);   // where the view looks from: scrolling zooms, dragging moves it
                 case MonoBehaviour mb when mb.GetType().GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null:
-                    var p = mb.transform.position;   // an object clicked with the mouse: where it stands on the map
-                    return string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.##}, {2:0.##}, {3:0.##})", mb.GetType().Name, p.x, p.y, p.z);
+                    return At(mb);   // an object clicked with the mouse: where it stands on the map
                 case Transform _: return null;
                 case Behaviour b when !b.enabled: return b.GetType().Name + " (disabled)";
                 default: return c.GetType().Assembly == typeof(Commands).Assembly || c.GetType().Assembly == typeof(EngineHost).Assembly ? null : c.GetType().Name;
             }
+        }
+
+        static string At(Component c)
+        {
+            var p = c.transform.position;
+            return string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.##}, {2:0.##}, {3:0.##})", c.GetType().Name, p.x, p.y, p.z);
         }
     }
 }

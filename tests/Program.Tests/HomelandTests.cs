@@ -126,6 +126,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AReloadWithFewerPlotsLeavesOnlyItsOwnTilesAndEachOpensItsPopup()
+        {
+            EnterHomeland();
+            Do("drag 1 0 -1.6");   // to plot 17: 70 plots within 5 columns and rows of it
+            Assert.True(Until(() => Tile(21) != null && !Active("Canvas/MapLoad")));
+            Do("drag 1 0 3.2");    // x 3.7 → 1.3, to plot 14: 49 plots, columns 0-6 of rows 0-6
+            Assert.True(Until(() => Tile(20) == null && !Active("Canvas/MapLoad")));
+            var tiles = Obj("Map").GetComponentsInChildren<SHChunk>();
+            Assert.Equal(Enumerable.Range(0, 7).SelectMany(row => Enumerable.Range(row * 12 + 1, 7)).Select(s => s.ToString()), tiles.Select(t => t.SID).OrderBy(int.Parse));
+            foreach (var tile in tiles)
+            {
+                Do("mouse " + PathOf(tile.gameObject));
+                Assert.True(ChunkClickDialogue.Instance.IsShow() && ChunkClickDialogue.Instance.ChunkID == tile.ID);
+            }
+        }
+
+        [Fact]
         public void EdgeScrollMovesTheViewWithinTheMapBounds()
         {
             EnterHomeland();
