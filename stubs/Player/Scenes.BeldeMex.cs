@@ -28,7 +28,7 @@ namespace ProgramPlayer
             var canvas = Root("Canvas", typeof(Canvas));
 
             var player = Root("Player", typeof(SHPlayerManager));
-            Child(player, "Main Camera", typeof(Camera)).transform.localPosition = new Vector3(0, 10, 0);
+            Child(player, "Main Camera", typeof(Camera)).transform.localPosition = new Vector3(0, 30, 0);
             var view = player.GetComponent<SHPlayerManager>();
             view.edgeSize = 20;
             view.MoveAmount = 5;

@@ -114,6 +114,12 @@ namespace Program.Tests
         public void DraggingTheViewLoadsTheMapAroundTheNearestPlot()
         {
             EnterHomeland();
+            var cam = Obj("Player/Main Camera").transform;
+            var height = cam.position.y;
+            Do("scroll 0.1");      // the wheel forward lowers the camera by 0.5, back raises it: on entry it lies between MinH and MaxH
+            Assert.Equal(height - 0.5f, cam.position.y);
+            Do("scroll -0.1");
+            Assert.Equal(height, cam.position.y);
             Assert.Null(Tile(21));
             Do("drag 1 0 -1.6");   // a right drag moves the view −0.75 × Mouse Y to the right: x 2.5 → 3.7 on row 1: the nearest plot is 17 (x 3.5), not 18 (x 4.5)
             Assert.True(Active("Canvas/MapLoad"));
