@@ -24,7 +24,7 @@ public class DebugPanel : MonoBehaviour
     {
         // Line breaks become tabs, so cities can be pasted one per line or tab-separated. Empty
         // pieces from doubled separators are skipped.
-        var text = inputField.text.Trim().Replace("\r\n", "\t");
+        var text = inputField.text.Trim().Replace("\r\n", "\t").Replace("\n", "\t");
         var strs = text.Split('\t');
         foreach (var str in strs)
         {
@@ -41,7 +41,7 @@ public class DebugPanel : MonoBehaviour
 
     public void regionButton()
     {
-        var text = inputField.text.Trim().Replace("\r\n", "\t");
+        var text = inputField.text.Trim().Replace("\r\n", "\t").Replace("\n", "\t");
         var strs = text.Split('\t');
         foreach (var str in strs)
         {

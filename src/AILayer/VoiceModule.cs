@@ -198,20 +198,19 @@ namespace AILayer
                 stopButton.SetActive(true);
                 recordButton.SetActive(false);
                 // Integer division on the text length. Up to 14 characters this gives 2 s, and 23
-                // characters give 4 s.
-                recordTime = 2;
+                // characters give 4 s. recordTime starts at 0 and only counts elapsed time.
+                float time = 2;
                 if (Chivox.SentText.Length > 10)
                 {
-                    recordTime = Chivox.SentText.Length / 5;
+                    time = Chivox.SentText.Length / 5;
                 }
 
+                recordTime = 0;
                 _isRecording = true;
                 isClick = true;
-                Chivox.StartRecord(Chivox.SentText, AiEngine.RecordType.WORD, recordTime, () =>
+                Chivox.StartRecord(Chivox.SentText, AiEngine.RecordType.WORD, time, () =>
                 {
-                    // The lambda reads the recordTime field when the engine invokes it, not the
-                    // value passed to StartRecord.
-                    RecordTools.SetTime(recordTime, stopButton.transform.parent.GetComponent<PieChart>(),
+                    RecordTools.SetTime(time, stopButton.transform.parent.GetComponent<PieChart>(),
                         onStopButtonClicked);
                 });
                 UseMicrophone.Instance?.StartRecord(Chivox.GetAudioClip());

@@ -161,6 +161,17 @@ namespace Program.Tests
             var province = JsonUtility.FromJson<ProvinceData>(logged.Last());
             Assert.Equal("广东省: 广州市 天河区,越秀区; 深圳市 南山区",
                 province.provinceName + ": " + string.Join("; ", province.cityDatas.Select(c => c.cityName + " " + string.Join(",", c.countyList))));
+
+            Do("type DebugPanel/inputField 海南省"); // names one per line
+            Do("call DebugPanel DebugPanel.provinceButton");
+            Do("type DebugPanel/inputField 海口市\n三亚市");
+            Do("call DebugPanel DebugPanel.cityButton");
+            Do("type DebugPanel/inputField 秀英区\n龙华区");
+            Do("call DebugPanel DebugPanel.regionButton");
+            Do("call DebugPanel DebugPanel.debug");
+            province = JsonUtility.FromJson<ProvinceData>(logged.Last());
+            Assert.Equal(new[] { "海口市", "三亚市" }, province.cityDatas.Select(c => c.cityName));
+            Assert.Equal(new[] { "秀英区", "龙华区" }, province.cityDatas[0].countyList);
         }
 
         [Fact]

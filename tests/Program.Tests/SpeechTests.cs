@@ -109,6 +109,9 @@ namespace Program.Tests
             var samples = new float[source.clip.samples];
             source.clip.GetData(samples, 0);
             Assert.True(samples.Max() > 0.2f);
+            Wait(2.2f);
+            Do($"click {Voice}/ReplayPie/replayButton"); // the replay lock lasts as long as the recording
+            Assert.True(source.isPlaying);
         }
 
         [Fact]
