@@ -49,6 +49,8 @@ public class Aiengine1
         MProvisionPath = AIEngineUtility.CopyStreamingAssets("aiengine.provision");
         MLogPath = Path.Combine(Application.persistentDataPath, "log.txt");
         MRocordPath = Path.Combine(Application.persistentDataPath, "1.wav");
+        // Playback and GetAudio read the recording that the recorder mode saves.
+        MAudioPath = MRocordPath;
 
         Debug.Log("provisionPath: " + MProvisionPath);
         Debug.Log("rocordPath: " + MRocordPath);
@@ -218,7 +220,7 @@ public class Aiengine1
         // the load reports an error.
         if (File.Exists(MAudioPath))
         {
-            WWW www = new WWW(MAudioPath);
+            WWW www = new WWW("file://" + MAudioPath);
             do
             {
                 //目的: 有时候下载的音频不存在不完整，等待完成

@@ -304,11 +304,11 @@ public class Chivox
 
         if (Constants.isAiEngine)
         {
-            AiEngineManager.Instance.StopRecordInWin(_sentText, recordType, clip);
+            AiEngineManager.Instance.StopRecordInWin(str, recordType, clip);
         }
         else
         {
-            AiEngineManager.Instance.StopsSoundEngineRecordInWin(_sentText, recordType, clip);
+            AiEngineManager.Instance.StopsSoundEngineRecordInWin(str, recordType, clip);
         }
 
 

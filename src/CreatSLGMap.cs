@@ -27,7 +27,7 @@ public class CreatSLGMap : MonoBehaviour
         {
             datas = new List<CreatMapData>()
         };
-        JsonData jsonData = JsonMapper.ToObject(new StreamReader(Application.streamingAssetsPath + "/mapsv2.json").ReadToEnd());
+        JsonData jsonData = JsonMapper.ToObject(File.ReadAllText(Application.streamingAssetsPath + "/mapsv2.json"));
 
         for (int i = 0; i < jsonData["data"].Count; i++)
         {

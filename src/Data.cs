@@ -118,6 +118,7 @@ public class Data
 			// s1 is set to empty so callers never see null for it from this lookup.
 			wordObj.s1 = "";
 		}
+		reader.Close();
 
 		return wordObj;
 	}
@@ -184,6 +185,7 @@ public class Data
 				temp.chinese.Add(s2[i]);
 			}
 		}
+		datas.Close();
 		return temp;
 	}
 

@@ -43,30 +43,35 @@ public class GameSound : MonoBehaviour {
 	}
 
 	virtual public void PlayWaitClip(PlayEndDelegate playEnd){
-		if (audioSource.clip == waitClip) {
+		if (audioSource.clip == waitClip && audioSource.isPlaying) {
 			return;
 		}
+		StopAllCoroutines();
 		audioSource.clip = waitClip;
 		StartCoroutine (PlaySound(playEnd));
 	}
 
 	virtual public void PlaySecondClip(PlayEndDelegate playEnd){
+		StopAllCoroutines();
 		audioSource.clip = secondClip;
 		StartCoroutine (PlaySound(playEnd));
 	}
 
     public void PlayStartClip(PlayEndDelegate playEnd)
     {
+        StopAllCoroutines();
         audioSource.clip = startClip;
         StartCoroutine(PlaySound(playEnd));
     }
 
     virtual public void PlayWinClip(PlayEndDelegate playEnd){
+		StopAllCoroutines();
 		audioSource.clip = winClip;
 		StartCoroutine (PlaySound(playEnd));
 	}
 
 	virtual public void PlayLoseClip(PlayEndDelegate playEnd){
+		StopAllCoroutines();
 		audioSource.clip = loseClip;
 		StartCoroutine(PlaySound(playEnd));
 	}
@@ -80,6 +85,7 @@ public class GameSound : MonoBehaviour {
 	}
 
 	virtual public void Stop(){
+		StopAllCoroutines();
 		audioSource.Stop ();
 	}
 

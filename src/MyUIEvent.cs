@@ -107,8 +107,8 @@ public class MyUIEvent : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
         {
 
             DG.Tweening.Sequence animator = DG.Tweening.DOTween.Sequence();
-            // Moves only x; y stays where it was when the animation started.
-            animator.Append(GetComponent<RectTransform>().DOAnchorPos(new Vector2(targetPosition.x, GetComponent<RectTransform>().anchoredPosition.y), 0.2f));
+            // Moves only x, so a y move running at the same time keeps its own axis.
+            animator.Append(GetComponent<RectTransform>().DOAnchorPosX(targetPosition.x, 0.2f));
             animator.AppendCallback(() =>
             {
                 // isShow is set only when the x move finishes, so with only moveY or changeScale
@@ -121,7 +121,7 @@ public class MyUIEvent : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
         if (moveY)
         {
             DG.Tweening.Sequence animator = DG.Tweening.DOTween.Sequence();
-            animator.Append(GetComponent<RectTransform>().DOAnchorPos(new Vector2(GetComponent<RectTransform>().anchoredPosition.x, targetPosition.y), 0.2f));
+            animator.Append(GetComponent<RectTransform>().DOAnchorPosY(targetPosition.y, 0.2f));
         }
         //修改大小
         if (changeScale)

@@ -14,6 +14,7 @@ public class SQLTest : MonoBehaviour
         {
             Debug.Log(tRead.GetString(tRead.GetOrdinal("sentences")));
         }
+        tRead.Close();
 
 
     }

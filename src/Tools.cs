@@ -519,7 +519,7 @@ public class Tools
             return str;
         }
         byte[] bs = SevenZipHelper.Compress(Encoding.UTF8.GetBytes(str));
-        System.IO.Stream stream1 = new FileStream(Application.streamingAssetsPath + "/" + "123", FileMode.OpenOrCreate);
+        System.IO.Stream stream1 = new FileStream(Application.persistentDataPath + "/" + "123", FileMode.Create);
         stream1.Write(bs, 0, bs.Length);
         stream1.Close();
 

@@ -95,9 +95,9 @@ public class WebTools
                 yield return w_1;
                 if (w_1.error == null)
                 {
-                    // The local version file is read back through WWW so its text can be compared
-                    // with the server reply; the path is used as given.
-                    WWW w_2 = new WWW(Constants.path_SSound_eval + "/SSound_Version.json");
+                    // The local version file is read back through WWW, as a file URL, so its text
+                    // can be compared with the server reply.
+                    WWW w_2 = new WWW("file://" + Constants.path_SSound_eval + "/SSound_Version.json");
                     yield return w_2;
                     // The comparison is exact text equality. Any difference, even in whitespace,
                     // deletes "eval" and so forces the full package download below.
@@ -972,9 +972,8 @@ public class WebTools
                 try
                 {
                     // A missing "link" key throws inside LitJson and only logs, so the question is
-                    // still delivered without a link. ToJson keeps the JSON quotes around the link
-                    // string.
-                    examinationTopicDate.link = data2["link"].ToJson();
+                    // still delivered without a link.
+                    examinationTopicDate.link = data2["link"].ToString();
                 }
                 catch (Exception)
                 {
@@ -1154,6 +1153,10 @@ public class WebTools
         else if (errorCode == -1)
         {
             action?.Invoke(true, null);
+        }
+        else
+        {
+            action?.Invoke(false, null);
         }
     }
 
