@@ -387,8 +387,9 @@ public class QuestionManager : UnityUISingleton<QuestionManager>
     {
         Debug.Log("攻击成功结果：" + jsonData.ToJson());
 
-        // blood may come as a float, so it is parsed as float and truncated, e.g. 37.8 becomes 37.
-        int update_blood = (int)float.Parse(jsonData["blood"].ToJson());
+        // blood may come as a float (with a point, whatever the device's locale), so it is parsed
+        // as float and truncated, e.g. 37.8 becomes 37.
+        int update_blood = (int)float.Parse(jsonData["blood"].ToJson(), System.Globalization.CultureInfo.InvariantCulture);
         bool isCapture = bool.Parse(jsonData["is_capture"].ToJson());
         int GemCount = int.Parse(jsonData["gem_amount"].ToJson());
 

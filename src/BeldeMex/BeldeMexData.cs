@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using DG.Tweening;
@@ -138,9 +139,9 @@ namespace BeldeMex
                 IsBase = false;
             string[] leftString = cData[3].Split('|');
             HP = int.Parse(leftString[0]);
-            // Current HP may arrive as a decimal and is truncated toward zero, so "37.9" becomes
-            // 37.
-            PresentHP = (int)float.Parse(leftString[1]);
+            // Current HP may arrive as a decimal (with a point, whatever the device's locale) and
+            // is truncated toward zero, so "37.9" becomes 37.
+            PresentHP = (int)float.Parse(leftString[1], CultureInfo.InvariantCulture);
             IsAttack = false;
             // Buffs stays null when the fifth field is absent or empty.
             if (cData.Length>4 && !string.IsNullOrEmpty(cData[4]))

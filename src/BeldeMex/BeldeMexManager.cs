@@ -164,10 +164,12 @@ namespace BeldeMex
             yield return new WaitForSeconds(0.2f);
 
             // If the version cannot be fetched, no bundle is checked or loaded and the store is
-            // not initialised. Execution goes straight to the callback.
+            // not initialised. The error hint shows and the map is not loaded.
             if (request.isNetworkError || request.isHttpError)
             {
                 Debug.Log(request.error);
+                ErroHint?.SetActive(true);
+                yield break;
             }
             else
             {
@@ -298,7 +300,6 @@ namespace BeldeMex
                 if (_load >= 10)
                 {
                     ErroHint?.SetActive(true);
-                    action?.Invoke();
                     yield break;
                 }
 
@@ -363,7 +364,6 @@ namespace BeldeMex
                 if (_load >= 10)
                 {
                     ErroHint?.SetActive(true);
-                    action?.Invoke();
                     yield break;
                 }
 
@@ -407,6 +407,8 @@ namespace BeldeMex
                     {
                         //加载素材数据
                         Props = AssetBundle.LoadFromFile(Path_Prop);
+                        // A corrupt or partial file loads as null without throwing.
+                        if (Props == null) throw new InvalidDataException(Path_Prop);
                     }
                     catch (Exception)
                     {
@@ -428,7 +430,6 @@ namespace BeldeMex
                 if (_load >= 10)
                 {
                     ErroHint?.SetActive(true);
-                    action?.Invoke();
                     yield break;
                 }
 
@@ -590,6 +591,13 @@ namespace BeldeMex
             // StartGame run.
             var request = UnityWebRequest.Get(Constants.Uri_Base);
             yield return request.SendWebRequest();
+            // Without the base list no tile can be read: the error hint shows and the map is not
+            // loaded.
+            if (request.isNetworkError || request.isHttpError)
+            {
+                ErroHint?.SetActive(true);
+                yield break;
+            }
 
             var t = JsonUtility.FromJson<CoordinateData>(request.downloadHandler.text);
             baseList = new List<string>();

@@ -283,9 +283,9 @@ namespace BeldeMex
             }
             // Compares against half the screen height because the canvas local origin is at its
             // centre; if the top would go past that edge it is pushed down by the overflow.
-            if (Screen.currentResolution.height * 0.5f - pos2.y < rect.sizeDelta.y)
+            if (Screen.height * 0.5f - pos2.y < rect.sizeDelta.y)
             {
-                offset -= new Vector2(0, rect.sizeDelta.y - (Screen.currentResolution.height * 0.5f - pos2.y));
+                offset -= new Vector2(0, rect.sizeDelta.y - (Screen.height * 0.5f - pos2.y));
             }
             pos2 += offset;
             this.transform.position = this.m_Canvas.transform.TransformPoint(pos2);

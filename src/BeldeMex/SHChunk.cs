@@ -239,7 +239,7 @@ namespace BeldeMex
 
                         for (int i = 0; i < arrt.Length; i++)
                         {
-                            if (showData.ComponentID.Contains(int.Parse(arrt[i])))
+                            if (showData.ComponentID?.Contains(int.Parse(arrt[i])) == true)
                             {
                                 // Add throws if the same buff object appears twice in Buffs.
                                 bcManager.Add(item, showData.ComponentID.IndexOf(int.Parse(arrt[i])));
@@ -540,6 +540,7 @@ namespace BeldeMex
                     {
                         //删除bcManager中的组件ID
                         showData.ComponentID.RemoveAt(bcManager[item]);
+                        foreach (var other in bcManager.Keys.ToList()) if (bcManager[other] > bcManager[item]) bcManager[other]--;
                     }
                     else
                     {

@@ -291,9 +291,9 @@ namespace BeldeMex
 
                         // Once the pointer leaves the edges, the move tips hide and the new
                         // position is sent if it moved far enough.
+                        if (!IsMove) MoveShow();
                         if (!IsMove && Vector3.Distance(transform.position, Posnew) >= MaxChenge)
                         {
-                            MoveShow();
                             ChangePos();
                         }
                     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using BeldeMex;
 using ProgramServer;
@@ -60,6 +61,24 @@ namespace Program.Tests
             }
             Assert.All(Logged(me), a => Assert.Equal(("人教版", "一年级", 2), (a.EditionName, a.GradeName, a.Subject)));
             Assert.Equal(new[] { 2001, 2002 }, Logged(me).Select(a => a.TitleId).OrderBy(t => t));
+        }
+
+        [Fact]
+        public void HpWithADecimalPointReadsTheSameUnderACommaLocale()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a device that writes 1,5
+            try
+            {
+                EnterHomeland(p => { MathGrade1(p); Server.State.Homeland.Map.Plots[4].PresentHP = 100.4; });
+                Assert.Equal(100, Tile(4).showData.PresentHP);
+                SelectionLoaded();
+                AttackTile(4);
+                Answer();
+                Assert.True(Until(() => Active(Result + "/closeButton")));
+                Assert.Equal(50, Tile(4).showData.PresentHP);   // the reply's 50.4
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]

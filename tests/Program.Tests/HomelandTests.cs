@@ -108,6 +108,32 @@ namespace Program.Tests
                 Assert.Contains("\"module\":\"1.0.1\"", File.ReadAllText(version));
             }
             finally { lock (Server.State) Server.State.Homeland.Versions["module"] = "1.0.0"; }
+            string props = Path.Combine(DataDir, "BeldeMex/props.ab");
+            File.WriteAllText(props, "partial");   // a download cut short: fetched again
+            Reenter();
+            Assert.NotEqual("partial", File.ReadAllText(props));
+        }
+
+        [Fact]
+        public void AServerOutOfReachWhileLoadingShowsTheErrorHint()
+        {
+            EnterHomeland();
+            string server = Environment.GetEnvironmentVariable("GAME_SERVER");
+            void Reach(bool on) => Environment.SetEnvironmentVariable("GAME_SERVER", on ? server : "http://127.0.0.1:1");
+            // the version request fails (the server is back for what follows); then the base list's, after the bundles
+            foreach (var (off, back) in new[] { ("", "Cannot connect to destination host"), ("素材更新完毕", null) })
+            {
+                Application.LogCallback log = (text, trace, type) => { if (text == off) Reach(false); if (text == back) Reach(true); };
+                Reach(off != "");
+                Application.logMessageReceived += log;
+                try
+                {
+                    UnityEngine.SceneManagement.SceneManager.LoadScene("BeldeMex");
+                    EngineHost.Frame(0.05f);
+                    Assert.True(Until(() => Active("Canvas/ErroHint")));
+                }
+                finally { Application.logMessageReceived -= log; Reach(true); }
+            }
         }
 
         [Fact]

@@ -157,6 +157,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void APlotTakenWithTwoBuffsKeepsOnlyItsOwnComponents()
+        {
+            Enter(p => SetPlot(p, "27_1|2|2|1|1_me_200|200_01&60|02&60"));   // a tree, a sprout and a shield
+            PhotonStandIn.ReceiveRpc(Comp<PhotonView>("PhotonManager").ViewID, "ChunkOwnerChange", "900001", Cell(27));
+            Assert.True(Until(() => Tile(27).UserID == "900001"));
+            Assert.Equal(new[] { "tree" }, Components(27));
+        }
+
+        [Fact]
         public void APlotTakenWithALordCardCountsOnce()
         {
             Enter(p => p.Bag[(1, 4)] = 1);
