@@ -30,10 +30,9 @@ public class MyOpenBook : MyBase
         {
             StartCoroutine(WebTools.GetCourseOpening(Data.loginData.data.account, delegate (bool result, ListData<CourseOpeningRecordData> info)
             {
+                UnityUISingleton<MyInfo>.Instance.CloseLoading();
                 if (result)
                 {
-                    // The loading overlay is hidden only on success.
-                    UnityUISingleton<MyInfo>.Instance.CloseLoading();
                     courseOpeningData = info;
                     if (courseOpeningData == null || courseOpeningData.data == null || courseOpeningData.data.Count <= 0)
                     {

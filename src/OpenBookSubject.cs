@@ -116,11 +116,13 @@ public class OpenBookSubject : MonoBehaviour
             gameObject.SetActive(true);
             List<GradeData> openGrades;
             PharseData openPharse;
-            // If the subject already has unlocked grades, the row adopts that stage, edition and
-            // highest grade and locks.
+            // If the subject already has unlocked grades, the row adopts that stage (with all its
+            // editions, so the unlocked one is listed), edition and highest grade and locks.
             if (subjectData.TryGetOpenGrades(out openGrades, out editionData, out openPharse))
             {
                 pharseData = openPharse;
+                enableOpenVersion.Clear();
+                enableOpenVersion.AddRange(openPharse.list);
                 var GRADEID = openGrades.Max(g => g.gradeId);
                 // With GRADEID as the maximum, this picks the first grade equal to it.
                 gradeData = openGrades.Find(g => g.gradeId >= GRADEID);
@@ -173,7 +175,8 @@ public class OpenBookSubject : MonoBehaviour
     public void SetGradeDp()
     {
         var value = 0;
-        gradeData = null;
+        // A locked row keeps its unlocked grade; an editable one starts from no grade.
+        if (stateSwitch) gradeData = null;
         var gradeOptions = new List<string>();
         var disableOptions = new List<int>();
         // Grades above maxGradeID stay listed but disabled, keeping indices aligned with
@@ -202,9 +205,9 @@ public class OpenBookSubject : MonoBehaviour
         gradeDp.ClearDisableOptions();
         gradeDp.AddOptions(gradeOptions);
         gradeDp.onValueChanged.AddListener(OnGradeDpEvent);
-        // With disabled entries the first enabled grade is chosen; if all are disabled value stays
-        // -1 and gradeData stays null.
-        if (disableOptions.Count > 0)
+        // With disabled entries an editable row takes the first enabled grade; if all are disabled
+        // value stays -1 and gradeData stays null.
+        if (stateSwitch && disableOptions.Count > 0)
         {
             value = -1;
             gradeDp.AddDisableOptions(disableOptions);

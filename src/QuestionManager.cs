@@ -361,9 +361,10 @@ public class QuestionManager : UnityUISingleton<QuestionManager>
                    }
                    else
                    {
-                       UnityUISingleton<AttackResultCtrl>.Instance.SetCloseBtnState(true);
                        Debug.Log("出现错误！！！" + info);
                    }
+                   // Whatever the reply, the result panel's close button is given back.
+                   UnityUISingleton<AttackResultCtrl>.Instance.SetCloseBtnState(true);
                }));
     }
 

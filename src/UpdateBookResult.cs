@@ -64,8 +64,12 @@ public class UpdateBookResult : MonoBehaviour
                             var str = "";
                             if (acc != null)
                             {
-                                // Only request failures clear isSucess here; every server refusal
-                                // code, unknown ones included, still ends on the success panel.
+                                // Every server refusal code, unknown ones included, clears
+                                // isSucess, so the run ends on the error panel.
+                                if (acc.open != 1)
+                                {
+                                    isSucess = false;
+                                }
                                 switch (acc.open)
                                 {
                                     case 0:

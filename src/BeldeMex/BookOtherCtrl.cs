@@ -134,7 +134,6 @@ namespace BeldeMex
         private void CreateBook(int subjectId, int pharseId, int editionId, GradeData gradeData, string editionName)
         {
             Transform bookTransform = Instantiate(bookPrefab, bookPrefab.parent);
-            bookTfList.Add(bookTransform.gameObject);
             BookOtherItem item = bookTransform.GetComponent<BookOtherItem>();
             item.Init(subjectId, pharseId, editionId, gradeData, editionName);
             bookOtherItemList.Add(item);

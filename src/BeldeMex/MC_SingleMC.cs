@@ -105,9 +105,9 @@ namespace BeldeMex
 			}
 			answerText.text += "正确答案：" + string.Join(" ", nums);
 
-            // This reads rightLink from otherTopicData, although this screen is filled through
-            // SetTopicData.
-            if (otherTopicData.rightLink != null && otherTopicData.rightLink.Length > 0 && options.GetSelfAnswer() != null && options.GetSelfAnswer() != "")
+            // This screen is filled through SetTopicData, which carries no answer link, so
+            // otherTopicData is unset here and no link is shown.
+            if (otherTopicData?.rightLink != null && otherTopicData.rightLink.Length > 0 && options.GetSelfAnswer() != null && options.GetSelfAnswer() != "")
             {
                 ShowUrl(otherTopicData.rightLink.Replace("\"", ""));
             }

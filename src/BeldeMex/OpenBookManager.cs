@@ -226,10 +226,9 @@ namespace BeldeMex
             foreach (var item in Constants.SubjectDic)
             {
                 Debug.Log(item.Key.ToString() + "  ---------------------  " + item.Value);
-                // Find returns null for a subject missing from the course data, and the call on
-                // that null result throws.
+                // A subject missing from the course data has nothing to unlock and is skipped.
                 if (Data.IsExitsSubject(item.Key)
-                    && !AllCourseData.data.Find(sub => sub.subjectId == (int)item.Key).TryGetOpenGrades(out List<GradeData> _, out EditionData _, out PharseData _))
+                    && AllCourseData.data.Find(sub => sub.subjectId == (int)item.Key)?.TryGetOpenGrades(out List<GradeData> _, out EditionData _, out PharseData _) == false)
                 {
                     // The first owned subject with no open grade hands over to the first-book flow
                     // and skips building subject buttons.

@@ -213,9 +213,9 @@ namespace BeldeMex
             units = null;
             if (otherConfigData != null && otherConfigData.other != null && otherConfigData.other.Count > 0)
             {
-                // SingleOrDefault throws if the same subject id is stored under more than one
-                // phase or edition pair.
-                OtherOptionalConfigStruct subData = otherConfigData.other.Where(sub => sub.subjectId == subjectID).SingleOrDefault();
+                // The same subject id may be stored under more than one phase or edition pair; one
+                // of them is picked at random.
+                OtherOptionalConfigStruct subData = otherConfigData.other.Where(sub => sub.subjectId == subjectID).OrderBy(sub => UnityEngine.Random.value).FirstOrDefault();
                 if (subData != null && subData.list != null && subData.list.Count > 0)
                 {
                     OtherSelectBookData bookData = subData.list[UnityEngine.Random.Range(0, subData.list.Count)];

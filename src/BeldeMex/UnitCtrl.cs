@@ -59,6 +59,8 @@ namespace BeldeMex
         /// </summary>
         public void Refresh()
         {
+            // An earlier book's pending fetch is stopped, so its rows never join this book's list.
+            StopAllCoroutines();
             // Old rows are destroyed before rebuilding so repeated refreshes do not pile up.
             if (units.Count > 0)
             {
@@ -75,6 +77,7 @@ namespace BeldeMex
             // count showing.
             unitCountText.text = "";
             OtherBook otherBook = Singleton<OtherInfoManager>.Instance.GetOtherBook(UnityUISingleton<OptionalBookManager>.Instance.SubjectID, UnityUISingleton<OptionalBookManager>.Instance.PharseId, UnityUISingleton<OptionalBookManager>.Instance.EditionId, UnityUISingleton<OptionalBookManager>.Instance.GradeId);
+            int subjectId = UnityUISingleton<OptionalBookManager>.Instance.SubjectID, pharseId = UnityUISingleton<OptionalBookManager>.Instance.PharseId, editionId = UnityUISingleton<OptionalBookManager>.Instance.EditionId, gradeId = UnityUISingleton<OptionalBookManager>.Instance.GradeId;
             if (otherBook == null)
             {
                 // If the view closes before the fetch returns, Close stops this coroutine and no
@@ -88,9 +91,8 @@ namespace BeldeMex
                         {
                             CreateUnit(unit.id, unit.name, unit.unit, data.bookid);
                         }
-                        // The cache entry is stored under the book that is current when the
-                        // callback runs.
-                        Singleton<OtherInfoManager>.Instance.AddOtherBook(UnityUISingleton<OptionalBookManager>.Instance.SubjectID, UnityUISingleton<OptionalBookManager>.Instance.PharseId, UnityUISingleton<OptionalBookManager>.Instance.EditionId, UnityUISingleton<OptionalBookManager>.Instance.GradeId,data.bookid, data.units);
+                        // The cache entry is stored under the book the fetch was made for.
+                        Singleton<OtherInfoManager>.Instance.AddOtherBook(subjectId, pharseId, editionId, gradeId,data.bookid, data.units);
                         unitCountText.text = "单元：" + data.units.Count;
                     }
                 }));

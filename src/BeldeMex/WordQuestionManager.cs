@@ -252,16 +252,15 @@ namespace BeldeMex
                         if (_useBook!=null)
                         {
                             WordLearnedInUnit _unit = _useBook.units.Find(u => u.unit == unitWordStruct.unitname);
-                            // A unit with no learned record counts as having words, even if its
-                            // own word list is empty.
-                            if (_unit == null)
+                            // A unit with no learned record (or no learned word list) counts as
+                            // having words, even if its own word list is empty.
+                            if (_unit == null || _unit.words == null)
                             {
                                 result = true;
                                 return result;
                             }
                             else
                             {
-                                // Here _unit.words is not null-checked, unlike in GetWord.
                                 List<string> nowUnitWords = new List<string>(unitWordStruct.words.Except(_unit.words.Select(w => w.word)));
                                 if (nowUnitWords != null && nowUnitWords.Count > 0)
                                 {

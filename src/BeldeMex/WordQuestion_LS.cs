@@ -228,6 +228,7 @@ namespace BeldeMex
                 emptyTf.GetChild(1).gameObject.SetActive(false);
                 _tmp.GetChild(1).gameObject.SetActive(true);
                 emptyTfDic[emptyTf] = null;
+                okBtn.interactable = IsDone();
             }
         }
 

@@ -81,14 +81,14 @@ namespace BeldeMex
                 recordTime = wordScore.word.Length / 5;
             }
             recordTimer = 0;
-            // With no microphone the panel closes and a tip is shown, but StartRecord below is
-            // still called.
+            // With no microphone the panel closes, a tip is shown and no recording starts.
             if (Microphone.devices.Length == 0)
             {
                 Close();
                 UnityUISingleton<SHTipManager>.Instance.Show();
                 UnityUISingleton<SHTipManager>.Instance.SetTipContent("提示", "没有检测到麦克风");
                 UnityUISingleton<SHTipManager>.Instance.SetTipButtons(false, null, true, UnityUISingleton<SHTipManager>.Instance.Close);
+                return;
             }
             PKAiEngineManager.Get.StartRecord(Tools.RemoveSentensSymbol(wordScore.word), RecordType.WORD, recordTime, StartTimer);
         }

@@ -186,5 +186,14 @@ namespace Program.Tests
             Assert.Empty(OtherQuestionBankManager.Instance.otherConfigData.other);
             Assert.False(Shown(Quiz));
         }
+
+        [Fact]
+        public void ASubjectSavedUnderTwoStagesStillGivesAQuestion()
+        {
+            EnterHomeland(p => { MathGrade1(p); var u = Server.State.ShelfOf(p.Account).Units; u[(2, 2, 4)] = u[(2, 1, 4)].DeepClone().AsArray(); });
+            SelectionLoaded();
+            AttackTile(14);
+            Assert.True(Until(() => Shown(OtherMC)));
+        }
     }
 }

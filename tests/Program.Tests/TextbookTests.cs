@@ -188,6 +188,43 @@ namespace Program.Tests
             Do($"select {Change}/Rows/ENGLISH/versionDp 1");
             Assert.Contains("【英语】修改失败：修改次数用完", ChangeResult());
             Assert.Equal(1, ShelfOf(account).Opened[3].Edition);
+            Assert.True(Active("Canvas/OpenBook/UpdateBookResult/errorObj"));
+            Do("call Canvas/OpenBook/UpdateBookResult UpdateBookResult.OnOkBtnClicked");
+            Assert.True(Shown(Change)); // a refused change leaves the change screen open
+        }
+
+        [Fact]
+        public void TheFirstUnlockScreenShowsTheBooksAlreadyOpen()
+        {
+            var account = Student("ENGLISH", "MATH", "CHINESE");
+            lock (Server.State) Server.State.Users[account].Grade = "七年级";
+            Books(st => st.OpenBook(account, 3, 2, 3, 7)); // 初中 人教版 七年级, while the stage list starts at 小学
+            Books(st => st.OpenBook(account, 2, 1, 4, 3));
+            EnterHomeland(account: account);
+            Assert.True(Until(() => Shows(First + "/Rows/CHINESE")));
+            Assert.Equal(("人教版", "七年级"), (Text(First + "/Rows/ENGLISH/versionDp/Label"), Text(First + "/Rows/ENGLISH/gradeDp/Label")));
+            Assert.Equal("三年级", Text(First + "/Rows/MATH/gradeDp/Label"));
+        }
+
+        [Fact]
+        public void TheUnitsShownAreThoseOfTheLastBookPicked()
+        {
+            var account = Student("ENGLISH");
+            lock (Server.State) Server.State.Users[account].Grade = "五年级";
+            Books(st => st.OpenBook(account, 3, 1, 1, 4));
+            EnterHomeland(account: account);
+            Assert.True(Until(() => Shows(Chooser + "/Subjects/3")));
+            Do("click Canvas/UIContentManager/taskBtnTf");
+            string units = Chooser + "/otherContent/Units/";
+            foreach (int round in new[] { 1, 2 })
+            {
+                Do($"click {Card}#1");
+                if (round == 2) Assert.True(Until(() => Shows(units + "1033")));
+                Do($"click {Card}#2"); // first round: while the first book's units are still on their way
+                Assert.True(Until(() => Shows(units + "1042")));
+                Wait(0.5f);
+                Assert.Equal(("人教版PEP四年级", "单元：2", false), (Text(units + "bookNameText"), Text(units + "unitCountText"), Shows(units + "1031")));
+            }
         }
 
         [Fact]
