@@ -185,8 +185,8 @@ public class MyWrongTopics : MyBase
                 wrongPharseDataDic = new Dictionary<int, ListData<WrongPharseData>>();
             }
             // The key is checked again because two requests for the same subject can both return
-            // before either is stored.
-            if (!wrongPharseDataDic.ContainsKey(value))
+            // before either is stored; a failed reply is not stored, so the next visit asks again.
+            if (result && !wrongPharseDataDic.ContainsKey(value))
             {
                 wrongPharseDataDic.Add(value, info);
             }

@@ -246,6 +246,9 @@ public class MyWrongWords : MyBase
         else
         {
             Debug.Log("not set unitdp");
+            // A grade without units hides the previous grade's unit list and asks for the grade's words.
+            unitDp.gameObject.SetActive(false);
+            GetWebData();
         }
     }
 

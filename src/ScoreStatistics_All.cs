@@ -89,8 +89,9 @@ public class ScoreStatistics_All : MonoBehaviour
         obj.GetChild(1).GetComponentInChildren<TextMeshProUGUI>().text = data.accuracy + "%";
         obj.GetChild(2).GetComponentInChildren<TextMeshProUGUI>().text = data.total.ToString();
         obj.GetChild(3).GetComponentInChildren<TextMeshProUGUI>().text = data.correct_num.ToString(); ;
-        // Each new row is placed at childCount - 2 of the clone itself, not of the parent.
-        obj.SetSiblingIndex(obj.childCount - 2);
+        // Each new row goes just before the parent's last child as it was before this clone, so
+        // rows keep the sorted order.
+        obj.SetSiblingIndex(obj.parent.childCount - 2);
         obj.GetComponent<Button>().onClick.AddListener(() =>
         {
             Debug.Log("查看" + data.date + "的数据");

@@ -150,7 +150,8 @@ static class Records
         // The page the wrong-question browser opens with, before any filter (MyWrongTopics.InitWebView).
         s.Map("https://learning.example/static/game/loading.html", r => Html("<p>加载中…</p>"));
 
-        // E4: the books of the words answered wrong in the range: edition > grade > unit.
+        // E4: the books of the words answered wrong in the range: edition > grade > unit (a word of
+        // no unit, unit 0, lists its grade only).
         s.MapBase("wrong/wordTopics", r =>
         {
             var fail = Log(st, f => r[f], true, out var log);
@@ -161,7 +162,7 @@ static class Records
                 grade = e.GroupBy(a => (a.Grade, a.GradeName)).Select(g => new
                 {
                     grade_id = g.Key.Grade, grade_name = g.Key.GradeName,
-                    unit = g.GroupBy(a => (a.Unit, a.UnitName)).Select(u => new { unit_id = u.Key.Unit, unit_name = u.Key.UnitName }),
+                    unit = g.Where(a => a.Unit != 0).GroupBy(a => (a.Unit, a.UnitName)).Select(u => new { unit_id = u.Key.Unit, unit_name = u.Key.UnitName }),
                 }),
             }));
         });

@@ -11,7 +11,7 @@ public sealed class Answer
     public long Time;
     /// <summary>Constants.Subject: 1 语文, 2 数学, 3 英语.</summary>
     public int Subject = 3;
-    /// <summary>The course tree's ids and names of the book's edition, grade and unit.</summary>
+    /// <summary>The course tree's ids and names of the book's edition, grade and unit (0: none).</summary>
     public int Edition, Grade, Unit;
     public string EditionName = "", GradeName = "", UnitName = "";
     /// <summary>The word (word drills); null for a question.</summary>

@@ -75,7 +75,7 @@ namespace Program.Tests
         public void ScoreStatisticsShowTodayAndDrillDownToAnotherDay()
         {
             const string Score = Report + "/ScoreStatistics";
-            Open(Question("Q1", true, 2), Question("Q2", true, difficulty: 1), Question("Q3", false, difficulty: 2));
+            Open(Question("Q1", true, 2), Question("Q2", true, difficulty: 1), Question("Q3", false, difficulty: 2), Question("Q4", false, 1));
             Do($"click {Report}/Tags/ScoreTag");
             Assert.True(Until(() => RowTexts(Score + "/OneDay/List").Count == 2));
             Assert.Equal("50%", Text(Score + "/OneDay/accuracyText"));
@@ -83,8 +83,9 @@ namespace Program.Tests
             Assert.Equal(new[] { "2", "0%", "1", "0" }, RowTexts(Score + "/OneDay/List")[1]);
 
             Do($"click {Score}/moreBtnObj");
-            Assert.True(Until(() => RowTexts(Score + "/All/List").Count == 2));
+            Assert.True(Until(() => RowTexts(Score + "/All/List").Count == 3));
             Assert.Equal(new[] { Day(2), "100%", "1", "1" }, RowTexts(Score + "/All/List")[0]);
+            Assert.Equal(new[] { Day(2), Day(1), Day(0) }, RowTexts(Score + "/All/List").Select(r => r[0]));
             Do($"click {Score}/All/List/prefab(Clone)");
             Assert.True(Until(() => Text(Score + "/OneDay/totalText") == "1"));
             Assert.False(Active(Score + "/All"));
@@ -114,7 +115,9 @@ namespace Program.Tests
         [Fact]
         public void TheWrongWordBookFiltersByEditionGradeAndUnit()
         {
-            Open(Word("apple", false), Word("pear", false), Word("apple", true), Word("kiwi", false, unit: 32), Word("lion", false, edition: 2, unit: 41));
+            var wolf = Word("wolf", false, edition: 2, unit: 50);
+            wolf.Unit = 0;   // grade 5, no unit
+            Open(Word("apple", false), Word("pear", false), Word("apple", true), Word("kiwi", false, unit: 32), Word("lion", false, edition: 2, unit: 41), wolf);
             Tab("WrongWordsTag");
             Assert.Equal(new[] { "人教版", "外研版" }, Options(Words + "/versionDp"));
             Assert.True(Until(() => WordList("not_master").SequenceEqual(new[] { "pear", "kiwi" })));
@@ -129,7 +132,14 @@ namespace Program.Tests
 
             // A new edition asks for the whole edition again, not for the unit chosen before.
             Do($"select {Words}/versionDp 1");
+            Assert.True(Until(() => WordList("not_master").SequenceEqual(new[] { "lion", "wolf" })));
+
+            // A grade with no units after one with units: its own words, and no unit list left over.
+            Do($"select {Words}/gradeDp 1");
             Assert.True(Until(() => WordList("not_master").SequenceEqual(new[] { "lion" })));
+            Do($"select {Words}/gradeDp 2");
+            Assert.True(Until(() => WordList("not_master").SequenceEqual(new[] { "wolf" })));
+            Assert.False(Active(Words + "/unitDp"));
         }
 
         [Fact]
@@ -191,11 +201,21 @@ namespace Program.Tests
             Application.logMessageReceived += onLog;
             try
             {
-                Open(Word("apple", false));
+                Open(Word("apple", false), Question("Q1", false));
                 Do($"click {Info}/Tags/LearnRecordTag");
                 Assert.True(Until(() => RowTexts(Report + "/Progress/List").Count > 0));
                 Wait(1);
                 Assert.Single(RowTexts(Report + "/Progress/List"));
+                Do($"click {Report}/Tags/TopicCountTag");
+                Do($"click {Report}/Tags/TopicCountTag");
+                var chart = Obj(Report + "/TopicCount/chart").GetComponent<BarChart>();
+                Assert.True(Until(() => chart.xAxisData.Count > 0));
+                Do($"click {Report}/Tags/KnowledgeTag");
+                Do($"click {Report}/Tags/KnowledgeTag");
+                Assert.True(Until(() => RowTexts(Report + "/Knowledge/List").Count > 0));
+                Wait(1);
+                Assert.Single(chart.xAxisData);
+                Assert.Single(RowTexts(Report + "/Knowledge/List"));
                 Assert.Empty(errors);
             }
             finally { Application.logMessageReceived -= onLog; }
