@@ -578,8 +578,9 @@ public class PKGameHallCtrl : MonoBehaviourPunCallbacks
         // then replaces the list with a new shuffled one.
         words.Clear();
         GetBookWords();
-        // words[0] throws when the chosen books contain no words at all; nothing before this line
-        // guards against an empty list.
+        // With no words, GAME_CONSTANTS keeps the empty string set in SetRoomBaseProperties, and
+        // CreateRoom then stops with its hint.
+        if (words.Count <= 0) return;
         string result = words[0];
         for (int i = 1; i < words.Count; i++)
         {
@@ -597,6 +598,7 @@ public class PKGameHallCtrl : MonoBehaviourPunCallbacks
     private void SetRacingGameProperties()
     {
         GetBookWords();
+        if (words.Count <= 0) return;
         string result = words[0];
         for (int i = 1; i < words.Count; i++)
         {
@@ -704,6 +706,14 @@ public class PKGameHallCtrl : MonoBehaviourPunCallbacks
             {
                 return;
             }
+        }
+        else if (words.Count <= 0)//赛车和导弹：所选课本中没有单词
+        {
+            dialogBox.Show("提示", "当前选择的课本中没有【单词】，请重新选择", (i) =>
+            {
+                dialogBox.Close();
+            }, "确定");
+            return;
         }
 
         Debug.Log("准备创建房间：" + PhotonNetwork.CurrentLobby.Name + "   "+ PKManager.Instance.IsHave_Dialogue + "  "+ PKManager.Instance.IsHave_Paragraph + "  " + PKManager.Instance.IsHave_Word);

@@ -163,9 +163,8 @@ public class PKGameJoinRoomCtrl : MonoBehaviour
     {
         for (int i = 0; i < rooms.Count; i++)
         {
-            // Matching uses EndsWith, not equality, so a cached name that merely ends with the
-            // incoming name is also replaced.
-            if (rooms[i].Name.EndsWith(roomInfo.Name))
+            // Matching uses the whole name, so only the same room is replaced.
+            if (rooms[i].Name.Equals(roomInfo.Name))
             {
                 rooms[i] = roomInfo;
                 Debug.Log("改变房间属性");
@@ -203,10 +202,10 @@ public class PKGameJoinRoomCtrl : MonoBehaviour
     /// </summary>
     void SortByType()
     {
-        // With an empty cache the old buckets are kept as they were, not cleared.
+        // The old buckets are cleared first, so an emptied cache leaves no rows behind.
+        roomListType?.Clear();
         if ((rooms != null) && (rooms.Count > 0))
         {
-            roomListType?.Clear();
 
             foreach (RoomInfo roomInfo in rooms)
             {

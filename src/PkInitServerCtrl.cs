@@ -83,12 +83,13 @@ public class PkInitServerCtrl : MonoBehaviour
             this.dialogBox.Show("提示", "请先选择世界", (int i) => { dialogBox.Close(); }, "确定");
             return;
         }
-        // Only warns when the chosen world differs from the last one entered; while isHint stays
-        // true this check blocks entry into any other world.
+        // Only warns when the chosen world differs from the last one entered, and only once: the
+        // next press goes on to the server, which decides.
         if (this.isHint && this.wordListData.latest_login != null && this.wordListData.latest_login.id != -1 && this.wordListData.latest_login.id != this.wordId)
         {
              UnityEngine.Debug.Log("最后一次登录：" + this.wordListData.latest_login.id);
              this.dialogBox.Show("提示", "与上一次进入的世界不同", (int i) => { dialogBox.Close(); }, "确定");
+            this.isHint = false;
             return;
         }
         StartCoroutine(WebTools.InitWord(this.wordId, (bool b , int Idx) =>

@@ -97,6 +97,36 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BooksWithoutWordsMakeNoRoomButAHint()
+        {
+            EnterHall(NewPKUser("HIGHVIP"));
+            foreach (var game in new[] { "PKCar", "MissileDefense" })
+            {
+                Do($"click {Hall}/selectGamePanelObj/Games/{game}");
+                Do($"click {Hall}/joinRoomCtrl/Btn_Create");
+                Do($"select {Hall}/createRoomCtrl/bookDropdown 2");   // English_PEP_5: a unit with no words
+                Do($"click {Hall}/createRoomCtrl/Btn_OK");
+                Wait(0.2f);
+                Assert.Equal("当前选择的课本中没有【单词】，请重新选择", Text(Hall + "/dialogBox/text"));
+                Assert.False(PhotonNetwork.InRoom);
+                Do($"call {Hall}/dialogBox DialogBox.Choose 0");
+            }
+        }
+
+        [Fact]
+        public void TheLastRoomClosingEmptiesTheList()
+        {
+            PhotonStandIn.AddRoom("等我_9000021765000000", 2, 1, new Hashtable { { "TYPE", "PK Car" }, { "USERNAME", "小刚" }, { "ROOM_STATUS", 1 }, { Constants.GAME_ISSTART, false }, { Constants.GAME_ISEND, false } }, "AIPK");
+            EnterHall(NewPKUser("HIGHVIP"));
+            Do($"click {Hall}/selectGamePanelObj/Games/PKCar");
+            Wait(0.5f);   // the game's lobby is joined again
+            Assert.Single(Rows(Hall + "/joinRoomCtrl/Rooms"));
+            PhotonStandIn.RemovePlayer("等我_9000021765000000", 1);
+            Wait(0.2f);
+            Assert.Empty(Rows(Hall + "/joinRoomCtrl/Rooms"));
+        }
+
+        [Fact]
         public void TheRoomListJoinsAWaitingRoomAndRefusesAFullOne()
         {
             Hashtable Props(string host, int status) => new Hashtable
@@ -154,6 +184,22 @@ namespace Program.Tests
                 Assert.Equal(me, Tile(BeldeMex.BeldeMexManager.base_id).UserID);
             }
             finally { Constants.WorldBase_url = null; Data.IsInBeldeMex = false; Data.BeldeMex_LoginID = -1; }
+        }
+
+        [Fact]
+        public void AnotherWorldThanTheLastIsWarnedOnceThenLeftToTheServer()
+        {
+            string me = NewPKUser("ENGLISH");
+            lock (Server.State) Server.State.WorldOf[me] = 1;
+            EnterHall(me);
+            Do($"click {Hall}/selectGamePanelObj/Games/BeldeMex");
+            Assert.True(Until(() => Active(Hall + "/pkServerCtrl")));
+            Press(Rows(Hall + "/pkServerCtrl/Worlds")[1]);
+            Do($"click {Hall}/pkServerCtrl/Btn_Enter");
+            Assert.Equal("与上一次进入的世界不同", Text(Hall + "/pkServerCtrl/dialogBox/text"));
+            Do($"call {Hall}/pkServerCtrl/dialogBox DialogBox.Choose 0");
+            Do($"click {Hall}/pkServerCtrl/Btn_Enter");
+            Assert.True(Until(() => Text(Hall + "/pkServerCtrl/dialogBox/text") == "用户之前已经选择世界，且此次选择的世界与其不符"));
         }
 
         [Fact]
