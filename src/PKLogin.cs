@@ -182,6 +182,7 @@ public class PKLogin : MonoBehaviour
         if (postData.error != null)
         {
             Debug.Log(postData.error);
+            loadingImage.SetActive(false);
             SetHint("网路错误", true);
             LogManager.WebLog(postData.url, from, postData.error);
         }

@@ -69,9 +69,9 @@ public class PKUpdate : MonoBehaviour
         {
             Debug.Log(www.text);
             PkVerData = JsonUtility.FromJson<PKVersion>(JsonMapper.ToObject(www.text)["data"]["version"].ToJson());
-            int appver = DisVer(Application.version);//本地版本
-            int Ver = DisVer(PkVerData.version);//最新版
-            int MinVer = DisVer(PkVerData.miniVer);//最低版本
+            Version appver = DisVer(Application.version);//本地版本
+            Version Ver = DisVer(PkVerData.version);//最新版
+            Version MinVer = DisVer(PkVerData.miniVer);//最低版本
 
             if (appver.Equals(Ver))//最新
             {
@@ -136,9 +136,9 @@ public class PKUpdate : MonoBehaviour
 
     }
 
-    int DisVer(string ver)
+    Version DisVer(string ver)
     {
-        return int.Parse(string.Join("", ver.Split('.')));
+        return new Version(ver);
     }
 
     public void UpdateGame()

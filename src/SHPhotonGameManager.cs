@@ -497,7 +497,7 @@ public class SHPhotonGameManager : MonoBehaviourPunCallbacks
     {
         string _msg = message;
         int _msgIndex;
-        if (int.TryParse(message, out _msgIndex))
+        if (int.TryParse(message, out _msgIndex) && _msgIndex >= 0 && _msgIndex < Constants.BeldeMexDiaList.Count)
         {
             _msg = Constants.BeldeMexDiaList[_msgIndex];
         }

@@ -42,6 +42,18 @@ public class SignUpPanelCtrl : MonoBehaviour
     List<string> gradeList = new List<string>() { "一年级","二年级","三年级","四年级","五年级","六年级","七年级","八年级","九年级","高一","高二","高三"};
 
 
+    void OnEnable()
+    {
+        // A countdown cut off when the panel was closed starts again, so the code button frees itself.
+        if (isCodeclick) StartCoroutine(AutoQuit());
+    }
+
+    void OnDisable()
+    {
+        // Closing the panel stops a sign-up request with its coroutine, so the button takes the next one.
+        isclick = false;
+    }
+
     void Start()
     {
         // Address data must be loaded before InitDropdown, which reads provinceDatas to build the

@@ -96,6 +96,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ANetworkErrorOnLoginTakesTheSpinnerAway()
+        {
+            Start();
+            Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:1");   // no server there
+            try
+            {
+                LogInAs("100001", "abc12345");
+                Assert.True(Until(() => Text(Login + "/Bar_Hint") == "网路错误"));
+                Assert.False(Active(Login + "/loadingImage"));
+            }
+            finally { Environment.SetEnvironmentVariable("GAME_SERVER", Server.BaseUrl); }
+        }
+
+        [Fact]
         public void ThreeFailedLoginsLockInputForThirtySeconds()
         {
             var (account, _) = Register();
@@ -187,8 +201,19 @@ namespace Program.Tests
                 Assert.True(Active("Canvas/PKUpdate/Btn_Close"));
                 Do("click Canvas/PKUpdate/Btn_Close");
                 Assert.False(Active("Canvas/PKUpdate/UpdateBar"));
+
+                EngineHost.Reset();   // 1.2.10 is older than 1.3.0, part by part
+                Environment.SetEnvironmentVariable("UNITY_APP_VERSION", "1.2.10");
+                lock (Server.State) Server.State.Version["version"] = "1.3.0";
+                Start();
+                Assert.True(Until(() => Active("Canvas/PKUpdate/UpdateBar")));
+                Assert.True(Active("Canvas/PKUpdate/Btn_Update"));
             }
-            finally { lock (Server.State) { Server.State.Version["version"] = "1.0.0"; Server.State.Version["link"] = "-1"; } }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_APP_VERSION", null);
+                lock (Server.State) { Server.State.Version["version"] = "1.0.0"; Server.State.Version["link"] = "-1"; }
+            }
         }
 
         [Fact]
