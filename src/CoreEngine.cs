@@ -718,7 +718,6 @@ public class CoreEngine : MonoBehaviour {
         }
         else {
             UpdateUserCardTime();
-            UpdateUserAiEngine();
             if (!Constants.isAiEngine) {
                 Logout();
             }
@@ -766,8 +765,8 @@ public class CoreEngine : MonoBehaviour {
     /// Logout must finish only when the non-AI engine is in use.
     /// </summary>
     private void CloseOtherprocess() {
-        // Only UpdateUserAiEngine sets this flag; WantToQuit starts that call for every account
-        // but the sales one.
+        // Only UpdateUserAiEngine sets this flag, and WantToQuit never starts that call, so the
+        // code shown never gets past this check.
         if (!isUpdateUserAiEngine) {
             return;
         }
