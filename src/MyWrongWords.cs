@@ -241,15 +241,14 @@ public class MyWrongWords : MyBase
                     GetWebData();
                 }
             });
-            GetWebData();
         }
         else
         {
             Debug.Log("not set unitdp");
-            // A grade without units hides the previous grade's unit list and asks for the grade's words.
+            // A grade without units hides the previous grade's unit list.
             unitDp.gameObject.SetActive(false);
-            GetWebData();
         }
+        GetWebData();
     }
 
     private void GetWebData()

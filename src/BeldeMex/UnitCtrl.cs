@@ -76,8 +76,8 @@ namespace BeldeMex
             // Cleared until units arrive, so a pending fetch never leaves the previous book's
             // count showing.
             unitCountText.text = "";
-            OtherBook otherBook = Singleton<OtherInfoManager>.Instance.GetOtherBook(UnityUISingleton<OptionalBookManager>.Instance.SubjectID, UnityUISingleton<OptionalBookManager>.Instance.PharseId, UnityUISingleton<OptionalBookManager>.Instance.EditionId, UnityUISingleton<OptionalBookManager>.Instance.GradeId);
             int subjectId = UnityUISingleton<OptionalBookManager>.Instance.SubjectID, pharseId = UnityUISingleton<OptionalBookManager>.Instance.PharseId, editionId = UnityUISingleton<OptionalBookManager>.Instance.EditionId, gradeId = UnityUISingleton<OptionalBookManager>.Instance.GradeId;
+            OtherBook otherBook = Singleton<OtherInfoManager>.Instance.GetOtherBook(subjectId, pharseId, editionId, gradeId);
             if (otherBook == null)
             {
                 // If the view closes before the fetch returns, Close stops this coroutine and no
