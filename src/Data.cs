@@ -264,6 +264,7 @@ public class Data
 				temp.lines.Add(ttl);
 			}
 		}
+		datas.Close();
 		return temp;
 	}
 
