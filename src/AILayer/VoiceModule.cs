@@ -143,12 +143,12 @@ namespace AILayer
         {
             if (_waitCover == null)
             {
-                GameObject obj = GameObject.Find("Canvas");
+                GameObject canvas = GameObject.Find("Canvas");
                 string address = Constants.pathPrefabRes + "WaitCover";
                 _waitCover = Instantiate(Resources.Load<GameObject>(address));
                 // Passing false keeps the prefab's local layout under the Canvas. Putting it last
                 // draws it over the rest of the canvas.
-                _waitCover.transform.SetParent(obj.transform, false);
+                _waitCover.transform.SetParent(canvas.transform, false);
                 _waitCover.transform.SetAsLastSibling();
                 _waitCover.SetActive(false);
             }
@@ -316,10 +316,10 @@ namespace AILayer
                     time = Tools.GetRecordTime(listSentence[0], false);
                     for (int i = 0; i < listSentence.Count; i++)
                     {
-                        float temp = Tools.GetRecordTime(listSentence[i], false);
-                        if (temp > time)
+                        float sentenceTime = Tools.GetRecordTime(listSentence[i], false);
+                        if (sentenceTime > time)
                         {
-                            time = temp;
+                            time = sentenceTime;
                         }
                     }
                 }
