@@ -85,10 +85,10 @@ public class PKAiEngineManager : MonoBehaviour
             Overall = 0;
         else
         {
-            JsonData _data = JsonMapper.ToObject(result);
+            JsonData data = JsonMapper.ToObject(result);
 
             // Any errId sets the score to 0.
-            if (_data.ContainsKey("errId"))
+            if (data.ContainsKey("errId"))
             {
                 Overall = 0;
             }
@@ -96,13 +96,13 @@ public class PKAiEngineManager : MonoBehaviour
             {
                 // Only word and sentence results change Overall, read from "pron" and "overall"
                 // respectively. Other coreTypes keep the previous value.
-                switch (_data["params"]["request"]["coreType"].ToString())
+                switch (data["params"]["request"]["coreType"].ToString())
                 {
                     case "en.word.score":
-                        Overall = int.Parse(_data["result"]["pron"].ToString());
+                        Overall = int.Parse(data["result"]["pron"].ToString());
                         break;
                     case "en.sent.score":
-                        Overall = int.Parse(_data["result"]["overall"].ToString());
+                        Overall = int.Parse(data["result"]["overall"].ToString());
                         break;
                 }
             }
