@@ -50,9 +50,6 @@ public class AudioController : MonoBehaviour
         // it strips every slash, backslash and dot.
         string name = Regex.Replace(wordName, @"[:'?""]", " ");
         name = Regex.Replace(name, @"[\/...]", "");
-        
-        string path = Constants.pathWordAudio+name;
-
 
         // Returns null when the word bundle is not loaded yet or the name has no matching clip.
         soundClip = AssetbundleManager.WordBundle?.LoadAsset<AudioClip>(name);
