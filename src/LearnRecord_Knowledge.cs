@@ -137,8 +137,8 @@ public class LearnRecord_Knowledge : MyBase
 
         if(values.Length >= 1)
         {
-            int _temp = (int)TypeDescriptor.GetConverter(typeof(int)).ConvertTo(values[0], typeof(int));
-            if (_temp == subjectID) return;//若科目相同
+            int newSubjectID = (int)TypeDescriptor.GetConverter(typeof(int)).ConvertTo(values[0], typeof(int));
+            if (newSubjectID == subjectID) return;//若科目相同
 
             if (subKnowledgeObjsDic != null && subKnowledgeObjsDic.ContainsKey(subjectID))
             {
@@ -146,7 +146,7 @@ public class LearnRecord_Knowledge : MyBase
                 SetSubjectObjsState(subjectID, false);
             }
             //刷新科目
-            subjectID = _temp;
+            subjectID = newSubjectID;
         }
     }
 

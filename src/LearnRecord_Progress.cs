@@ -109,9 +109,9 @@ public class LearnRecord_Progress : MyBase
         progressTF.GetChild(3).GetComponentInChildren<TextMeshProUGUI>().text = progress.notMaster.ToString();
         // usetime is in seconds. For example, 3725 gives 01 : 02 : 05.
         int hour = progress.usetime / 3600;
-        int minuite = (progress.usetime - hour * 3600) / 60;
+        int minute = (progress.usetime - hour * 3600) / 60;
         int second = progress.usetime % 60;
-        progressTF.GetChild(4).GetComponentInChildren<TextMeshProUGUI>().text = hour.ToString("00") + " : " + minuite.ToString("00") + " : " + second.ToString("00");
+        progressTF.GetChild(4).GetComponentInChildren<TextMeshProUGUI>().text = hour.ToString("00") + " : " + minute.ToString("00") + " : " + second.ToString("00");
 
         if (subjectProgressObjDic == null)
         {
