@@ -23,7 +23,7 @@ public class MyUIEvent : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
     [SerializeField] bool isResetWhenExit = true;
     [SerializeField] Vector2 targetScale;//目标大小
 
-    Vector2 defaultPositon;//默认位置
+    Vector2 defaultPosition;//默认位置
     Vector2 defaultScale;//默认大小
     bool isShow;
     bool isReset;
@@ -31,7 +31,7 @@ public class MyUIEvent : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
     private void Awake()
     {
         //保存初始配置数据
-        defaultPositon = GetComponent<RectTransform>().anchoredPosition;
+        defaultPosition = GetComponent<RectTransform>().anchoredPosition;
         defaultScale = GetComponent<RectTransform>().localScale;
     }
 
@@ -144,7 +144,7 @@ public class MyUIEvent : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
         isReset = true;
         DG.Tweening.Sequence animator = DG.Tweening.DOTween.Sequence();
         // Always goes back to the saved position, even when only the scale had changed.
-        animator.Append(GetComponent<RectTransform>().DOAnchorPos(defaultPositon, 0.2f));
+        animator.Append(GetComponent<RectTransform>().DOAnchorPos(defaultPosition, 0.2f));
         animator.AppendCallback(() =>
         {
             isShow = false; isReset = false;
@@ -152,8 +152,8 @@ public class MyUIEvent : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
         });
         if (changeScale)
         {
-            DG.Tweening.Sequence scalAmimator = DG.Tweening.DOTween.Sequence();
-            scalAmimator.Append(GetComponent<RectTransform>().DOScale(defaultScale, 0.2f));
+            DG.Tweening.Sequence scaleAnimator = DG.Tweening.DOTween.Sequence();
+            scaleAnimator.Append(GetComponent<RectTransform>().DOScale(defaultScale, 0.2f));
         }
     }
 
