@@ -8,7 +8,7 @@ public class FlyingCell : MonoBehaviour
     Vector3 firstpos;
     Vector3 secondpos;
     float t = 0.0f;
-    bool test;
+    bool goingBack;
     // Start is called before the first frame update
     void Start()
     {
@@ -28,12 +28,12 @@ public class FlyingCell : MonoBehaviour
     /// </summary>
     void FixedUpdate()
     {
-        if (!test)
+        if (!goingBack)
         {
             t = t + Time.fixedDeltaTime * speed;
             if (t >= 1)
             {
-                test = true;
+                goingBack = true;
             }
         }
         else
@@ -41,7 +41,7 @@ public class FlyingCell : MonoBehaviour
             t = t - Time.fixedDeltaTime * speed;
             if (t <= 0)
             {
-                test = false;
+                goingBack = false;
             }
         }
 
