@@ -68,14 +68,14 @@ public class OpenBookManager : UnityUISingleton<OpenBookManager>
 	}
 
 
-	public void UpdateOpenBook(int subjectdID)
+	public void UpdateOpenBook(int subjectID)
 	{
 		Show();
 		UpdateOpen.gameObject.SetActive(true);
 		if(OptionalBookManager.Instance.AllCourseData != null)
 		{
 			updateOpen.Init(OptionalBookManager.Instance.AllCourseData.data);
-			updateOpen.SetChangeSubject(subjectdID);
+			updateOpen.SetChangeSubject(subjectID);
 		}
 	}
 

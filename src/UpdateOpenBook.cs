@@ -116,12 +116,12 @@ public class UpdateOpenBook : MonoBehaviour
 
         obj.name = Constants.SubjectDic[sub];
 
-        UpdateBookSubject updatemng = obj.GetComponent<UpdateBookSubject>();
+        UpdateBookSubject updateBookSubject = obj.GetComponent<UpdateBookSubject>();
 
-        updatemng.Init(subject);
+        updateBookSubject.Init(subject);
 
         // Add throws if two subjects map to the same Constants.Subject.
-        updateBookSubjects.Add(sub, updatemng);
+        updateBookSubjects.Add(sub, updateBookSubject);
     }
 
     /// <summary>
