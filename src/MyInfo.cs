@@ -61,7 +61,7 @@ public class MyInfo : UnityUISingleton<MyInfo>
         noDataObj.SetActive(false);
     }
 
-    public void OnTagButtonClicked(TagButton _tag)
+    public void OnTagButtonClicked(TagButton target)
     {
         // Tag clicks are ignored while loading is shown.
         if (loadingObj.activeSelf)
@@ -69,7 +69,7 @@ public class MyInfo : UnityUISingleton<MyInfo>
             return;
         }
 
-        Tag = _tag;
+        Tag = target;
         Tag.SelectTag();
         Tag.panel.Show();
     }

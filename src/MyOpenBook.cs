@@ -72,15 +72,15 @@ public class MyOpenBook : MyBase
 
     void CreateOpeningBook(CourseOpeningRecordData.CourseOpeningBook book)
     {
-        Transform tmp = Instantiate(prefab, prefab.parent);
-        tmp.gameObject.SetActive(true);
+        Transform bookItem = Instantiate(prefab, prefab.parent);
+        bookItem.gameObject.SetActive(true);
 
-        tmp.GetComponent<MyOpenBookItem>().Init(book, ChangeOpeningEvent);
+        bookItem.GetComponent<MyOpenBookItem>().Init(book, ChangeOpeningEvent);
         if (courseObjs == null)
         {
             courseObjs = new List<GameObject>();
         }
-        courseObjs.Add(tmp.gameObject);
+        courseObjs.Add(bookItem.gameObject);
     }
 
     void ChangeOpeningEvent(CourseOpeningRecordData.CourseOpeningBook book)

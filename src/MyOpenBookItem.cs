@@ -30,9 +30,9 @@ public class MyOpenBookItem : MonoBehaviour
         gradePrefab.gameObject.SetActive(false);
         foreach (string str in openingBook.grade)
         {
-            Component tmp = Instantiate(gradePrefab, gradePrefab.parent);
-            tmp.GetComponentInChildren<TextMeshProUGUI>().text = str;
-            tmp.gameObject.SetActive(true);
+            Component gradeLabel = Instantiate(gradePrefab, gradePrefab.parent);
+            gradeLabel.GetComponentInChildren<TextMeshProUGUI>().text = str;
+            gradeLabel.gameObject.SetActive(true);
         }
         // Rebuilds the layout after the grade labels are added.
         StartCoroutine(Tools.UpdateLayout(GetComponent<RectTransform>(), null));
