@@ -463,8 +463,8 @@ public class MyWrongTopics : MyBase
             dateText.text = beginTime.ToShortDateString() + "~" + valueStr;
         }
 
-        // When a fetch is pending only the loading overlay is shown; presumably base.Show starts
-        // GetData when IsGetData is set.
+        // When a fetch is pending only the loading overlay is shown here; base.Show then starts
+        // GetData, since IsGetData is set.
         if (IsGetData)
         {
             UnityUISingleton<MyInfo>.Instance.ShowLoading();
