@@ -1,9 +1,6 @@
 // Namespaces the files import but take nothing from, and the one type named from them.
-namespace LT.Framework { }
-namespace NetWork.WebAPI { }
 namespace ARUnityKit.Support.Math { }
 namespace AudioSystem { }
-namespace GameFrame.UI { }
 
 namespace AIAndroid
 {

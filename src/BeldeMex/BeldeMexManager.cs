@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using DG.Tweening;
-using GameFrame.UI;
 using LitJson;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,6 +1,4 @@
 using DG.Tweening;
-using LT.Framework;
-using NetWork.WebAPI;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
