@@ -104,9 +104,9 @@ namespace BeldeMex
             mapAllData = new Dictionary<string, MapData>();
 
             var res = Resources.Load<TextAsset>("MapData");
-            MapRoot temp = JsonUtility.FromJson<MapRoot>(res.ToString());
+            MapRoot mapRoot = JsonUtility.FromJson<MapRoot>(res.ToString());
 
-            foreach (var t in temp.datas)
+            foreach (var t in mapRoot.datas)
             {
                 if (!mapAllData.ContainsKey(t.ID.ToString()))
                     mapAllData.Add(t.ID.ToString(), t);
@@ -243,16 +243,16 @@ namespace BeldeMex
                     {
                         Debug.Log("加载目录资源");
                         var CatalogAB = AssetBundle.LoadFromFile(Path_Catalog);
-                        var catalogData = CatalogAB.LoadAsset<TextAsset>("catalogdata").ToString();
-                        var PropCatalogData = CatalogAB.LoadAsset<TextAsset>("propcatalog").ToString();
-                        var catalog = JsonUtility.FromJson<PropCatalogJson>(PropCatalogData);
-                        var top = JsonUtility.FromJson<CatalogJson>(catalogData);
+                        var catalogText = CatalogAB.LoadAsset<TextAsset>("catalogdata").ToString();
+                        var propCatalogText = CatalogAB.LoadAsset<TextAsset>("propcatalog").ToString();
+                        var propCatalog = JsonUtility.FromJson<PropCatalogJson>(propCatalogText);
+                        var catalog = JsonUtility.FromJson<CatalogJson>(catalogText);
 
                         {
                             // The dictionaries are keyed by Type, then ID. A repeated Type/ID pair
                             // keeps its first entry and ignores the rest.
                             CatalogData = new Dictionary<int, Dictionary<int, CatalogData>>();
-                            foreach (var _d in top.data)
+                            foreach (var _d in catalog.data)
                             {
                                 if (!CatalogData.ContainsKey(_d.Type))
                                     CatalogData.Add(_d.Type, new Dictionary<int, CatalogData>());
@@ -264,7 +264,7 @@ namespace BeldeMex
 
                         {
                             this.PropCatalogData = new Dictionary<int, Dictionary<int, PropData>>();
-                            foreach (var _d in catalog.data)
+                            foreach (var _d in propCatalog.data)
                             {
                                 if (!this.PropCatalogData.ContainsKey(_d.Type))
                                     this.PropCatalogData.Add(_d.Type, new Dictionary<int, PropData>());
@@ -480,13 +480,13 @@ namespace BeldeMex
         {
             // The enum value is the outer key of CatalogData.
             var CatalogKey = (int) catalog;
-            CatalogData CatalogData = null;
+            CatalogData catalogData = null;
             if (this.CatalogData.ContainsKey(CatalogKey))
-                CatalogData = this.CatalogData[CatalogKey][id];
+                catalogData = this.CatalogData[CatalogKey][id];
 
-            if (CatalogData != null)
+            if (catalogData != null)
             {
-                var m = Modules.LoadAsset<GameObject>(CatalogData.AbName);
+                var m = Modules.LoadAsset<GameObject>(catalogData.AbName);
                 return m;
             }
 
@@ -514,13 +514,13 @@ namespace BeldeMex
         public string GetExplain(Catalog catalog, int id)
         {
             var CatalogKey = (int) catalog;
-            CatalogData CatalogData = null;
+            CatalogData catalogData = null;
             if (this.CatalogData.ContainsKey(CatalogKey))
-                CatalogData = this.CatalogData[CatalogKey][id];
+                catalogData = this.CatalogData[CatalogKey][id];
 
-            if (CatalogData != null)
+            if (catalogData != null)
             {
-                var Emo = CatalogData.Explain;
+                var Emo = catalogData.Explain;
                 return Emo;
             }
 
@@ -538,22 +538,22 @@ namespace BeldeMex
         public Sprite GetShow(Catalog catalog, int id)
         {
             var CatalogKey = (int) catalog;
-            CatalogData CatalogData = null;
+            CatalogData catalogData = null;
             if (this.CatalogData.ContainsKey(CatalogKey))
-                CatalogData = this.CatalogData[CatalogKey][id];
+                catalogData = this.CatalogData[CatalogKey][id];
 
-            if (CatalogData != null)
+            if (catalogData != null)
             {
                 // Preview sprites share the module's asset name with "_icon" appended. For
                 // example, "tree" becomes "tree_icon".
-                var abName = CatalogData.AbName + "_icon";
+                var abName = catalogData.AbName + "_icon";
                 var sp = Modules.LoadAsset<Sprite>(abName);
                 if (sp == null)
                 {
                     // When the sprite is missing, every asset name in the module bundle is logged
                     // to help find the mismatch.
-                    foreach (var VARIABLE in Modules.LoadAllAssets()) 
-                        Debug.Log(VARIABLE.name);
+                    foreach (var asset in Modules.LoadAllAssets()) 
+                        Debug.Log(asset.name);
 
                     Debug.Log("不包含：" + abName);
                 }
@@ -598,9 +598,9 @@ namespace BeldeMex
                 yield break;
             }
 
-            var t = JsonUtility.FromJson<CoordinateData>(request.downloadHandler.text);
+            var bases = JsonUtility.FromJson<CoordinateData>(request.downloadHandler.text);
             baseList = new List<string>();
-            foreach (var id in t.data) baseList.Add(id.ToString());
+            foreach (var id in bases.data) baseList.Add(id.ToString());
 
             yield return new WaitForSeconds(0.2f);
             action?.Invoke();
@@ -651,11 +651,11 @@ namespace BeldeMex
         // 首次登录，向服务器拿数据
         IEnumerator LoadMap(Action action = null)
         {
-            WWWForm from = new WWWForm();
+            WWWForm form = new WWWForm();
             // selfID is set in Start before this coroutine starts, so the account is known here.
-            from.AddField("account", selfID);
+            form.AddField("account", selfID);
 
-            UnityWebRequest postData = UnityWebRequest.Post(Constants.base_url + Constants.MapInit, from);
+            UnityWebRequest postData = UnityWebRequest.Post(Constants.base_url + Constants.MapInit, form);
             //with form data
             Debug.Log(postData.url + "?" + selfID);
             yield return postData.SendWebRequest();
@@ -692,26 +692,26 @@ namespace BeldeMex
                 }
                 else
                 {
-                    var tools = Tools.unlzma(postData.downloadHandler.data);
-                    Debug.Log("地图数据：" + tools);
+                    var mapText = Tools.unlzma(postData.downloadHandler.data);
+                    Debug.Log("地图数据：" + mapText);
 
-                    var temp = JsonMapper.ToObject(tools);
+                    var mapJson = JsonMapper.ToObject(mapText);
                     //前期准备
-                    MyChunkCount = int.Parse(temp["block"].ToJson());
+                    MyChunkCount = int.Parse(mapJson["block"].ToJson());
                     Debug.Log("土地数量：" + MyChunkCount);
 
                     // 是否是重生
-                    isRebirth = bool.Parse(temp["tip"].ToJson()); //重生标志位
+                    isRebirth = bool.Parse(mapJson["tip"].ToJson()); //重生标志位
 
-                    base_id = int.Parse(temp["base_id"].ToJson()); //城堡ID
-                    DisMapData(JsonUtility.FromJson<MapDataRoot>(tools)); //读取地图
+                    base_id = int.Parse(mapJson["base_id"].ToJson()); //城堡ID
+                    DisMapData(JsonUtility.FromJson<MapDataRoot>(mapText)); //读取地图
                     //地图大小
-                    PlayerInitPos = new Vector3(float.Parse(temp["focus"][0].ToJson()) / 100f, 10, //10米高空
-                        float.Parse(temp["focus"][1].ToJson()) / 100f);
+                    PlayerInitPos = new Vector3(float.Parse(mapJson["focus"][0].ToJson()) / 100f, 10, //10米高空
+                        float.Parse(mapJson["focus"][1].ToJson()) / 100f);
 
                     // row holds the map size in tiles. It sets the player's movement bounds.
-                    XCount = int.Parse(temp["row"][0].ToJson());
-                    YCount = int.Parse(temp["row"][1].ToJson());
+                    XCount = int.Parse(mapJson["row"][0].ToJson());
+                    YCount = int.Parse(mapJson["row"][1].ToJson());
                     SHPlayerManager.Get.InitMaxMinXY(XCount, YCount);
 
                     Plan.DOFillAmount(1f, 1f);
@@ -749,10 +749,10 @@ namespace BeldeMex
             else
             {
                 //解压
-                var tools = Tools.unlzma(postData.downloadHandler.data);
-                Debug.Log("地图数据：" + tools);
+                var mapText = Tools.unlzma(postData.downloadHandler.data);
+                Debug.Log("地图数据：" + mapText);
 
-                var datas = JsonUtility.FromJson<MapDataRoot>(tools);
+                var datas = JsonUtility.FromJson<MapDataRoot>(mapText);
 
                 // The success flag passed here is always true, because the error branch does not
                 // invoke the callback.
@@ -780,14 +780,14 @@ namespace BeldeMex
         IEnumerator LoadNewMap(int x, int y, Action action = null)
         {
             // 发送移动消息
-            WWWForm from = new WWWForm();
-            from.AddField("x", x);
-            from.AddField("y", y);
-            from.AddField("account", Data.loginData.data.account);
+            WWWForm form = new WWWForm();
+            form.AddField("x", x);
+            form.AddField("y", y);
+            form.AddField("account", Data.loginData.data.account);
 
-            UnityWebRequest postData = UnityWebRequest.Post(Constants.base_url + Constants.MapMove, from);
+            UnityWebRequest postData = UnityWebRequest.Post(Constants.base_url + Constants.MapMove, form);
 
-            byte[] postBytes = from.data;
+            byte[] postBytes = form.data;
             string postContent = Encoding.UTF8.GetString(postBytes, 0, postBytes.Length);
 
             Debug.Log(postData.url + "?" + postContent);
@@ -817,10 +817,10 @@ namespace BeldeMex
                 else
                 {
                     //解压
-                    var tools = Tools.unlzma(postData.downloadHandler.data);
-                    Debug.Log("地图数据：" + tools);
+                    var mapText = Tools.unlzma(postData.downloadHandler.data);
+                    Debug.Log("地图数据：" + mapText);
 
-                    var datas = JsonUtility.FromJson<MapDataRoot>(tools);
+                    var datas = JsonUtility.FromJson<MapDataRoot>(mapText);
 
                     DisMapData(datas);
 
@@ -847,10 +847,10 @@ namespace BeldeMex
             else
             {
                 //解压
-                var tools = Tools.unlzma(postData.downloadHandler.data);
-                Debug.Log("地图数据：" + tools);
+                var mapText = Tools.unlzma(postData.downloadHandler.data);
+                Debug.Log("地图数据：" + mapText);
 
-                var datas = JsonUtility.FromJson<MapDataRoot>(tools);
+                var datas = JsonUtility.FromJson<MapDataRoot>(mapText);
 
                 DisMapData(datas);
 
@@ -877,17 +877,17 @@ namespace BeldeMex
 
             allPlayersChunks.Clear();
 
-            var temp = new List<string>();
+            var ids = new List<string>();
 
             var storage = new List<SHChunk>(); //仓库用来存放池中数据
 
-            foreach (var td in datas.areas)
+            foreach (var area in datas.areas)
             {
-                var data = new ChunkData(td);
+                var data = new ChunkData(area);
                 // Add throws on a repeated tile ID, because the dictionary was cleared just
                 // before.
                 allChunks.Add(data.ID, data);
-                temp.Add(data.ID);
+                ids.Add(data.ID);
 
                 // Flags must be registered for every owner before the SetFlag loop below looks
                 // them up.
@@ -903,29 +903,29 @@ namespace BeldeMex
             showChunks.Clear();
 
             //创建范围
-            foreach (var newArea in temp)
+            foreach (var newArea in ids)
             {
-                SHChunk _c;
+                SHChunk chunk;
                 if (storage.Count > 0)
                 {
-                    _c = storage[0];
+                    chunk = storage[0];
                     storage.RemoveAt(0);
                 }
                 else
                 {
-                    _c = Instantiate(Chunk, Map).transform.GetComponent<SHChunk>();
+                    chunk = Instantiate(Chunk, Map).transform.GetComponent<SHChunk>();
                 }
 
-                showChunks.Add(newArea, _c);
+                showChunks.Add(newArea, chunk);
                 var data = GetChunk(newArea);
 
                 // Each tile is also filed under its owner. An empty owner ID still gets its own
                 // list.
-                _c.SetData(GetChunk(newArea)); //初始化内容
+                chunk.SetData(GetChunk(newArea)); //初始化内容
 
                 if (!allPlayersChunks.ContainsKey(data.UserID)) allPlayersChunks.Add(data.UserID, new List<SHChunk>());
 
-                allPlayersChunks[data.UserID].Add(_c);
+                allPlayersChunks[data.UserID].Add(chunk);
             }
             foreach (var s in storage) Destroy(s.gameObject); // tiles the new map does not reuse leave the map
 
@@ -973,10 +973,10 @@ namespace BeldeMex
             if (allPlayersChunks.ContainsKey(userID))
                 for (var i = 0; i < allPlayersChunks[userID].Count; i++)
                 {
-                    var temp = allPlayersChunks[userID][i];
-                    if (temp.ID == id)
+                    var chunk = allPlayersChunks[userID][i];
+                    if (chunk.ID == id)
                     {
-                        allPlayersChunks[userID].Remove(temp);
+                        allPlayersChunks[userID].Remove(chunk);
                         return;
                     }
                 }
@@ -1605,11 +1605,11 @@ namespace BeldeMex
         /// </summary>
         public static IEnumerator BeldeMexHb()
         {
-            WWWForm from = new WWWForm();
-            from.AddField("account", Data.loginData.data.account);
-            from.AddField("login_id", Data.BeldeMex_LoginID);
+            WWWForm form = new WWWForm();
+            form.AddField("account", Data.loginData.data.account);
+            form.AddField("login_id", Data.BeldeMex_LoginID);
 
-            WWW postData = new WWW(Constants.base_url + Constants.BeldeMexHbUrl, from);
+            WWW postData = new WWW(Constants.base_url + Constants.BeldeMexHbUrl, form);
             Debug.Log($"{postData.url}?account={Data.loginData.data.account}&login_id={Data.BeldeMex_LoginID}");
 
             while (true)
@@ -1628,7 +1628,7 @@ namespace BeldeMex
                 yield return new WaitForSeconds(5 * 60);
                 // A new request must be created each cycle, because a finished request cannot be
                 // sent again. The form is reused.
-                postData = new WWW(Constants.base_url + Constants.BeldeMexHbUrl, from);
+                postData = new WWW(Constants.base_url + Constants.BeldeMexHbUrl, form);
             }
         }
 
