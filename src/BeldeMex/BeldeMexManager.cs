@@ -486,8 +486,7 @@ namespace BeldeMex
 
             if (catalogData != null)
             {
-                var m = Modules.LoadAsset<GameObject>(catalogData.AbName);
-                return m;
+                return Modules.LoadAsset<GameObject>(catalogData.AbName);
             }
 
             return null;
@@ -520,8 +519,7 @@ namespace BeldeMex
 
             if (catalogData != null)
             {
-                var Emo = catalogData.Explain;
-                return Emo;
+                return catalogData.Explain;
             }
 
             // "NUL" is returned when the catalog type is unknown, so callers get a string rather
