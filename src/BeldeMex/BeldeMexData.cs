@@ -137,11 +137,11 @@ namespace BeldeMex
             }
             else
                 IsBase = false;
-            string[] leftString = cData[3].Split('|');
-            HP = int.Parse(leftString[0]);
+            string[] hpParts = cData[3].Split('|');
+            HP = int.Parse(hpParts[0]);
             // Current HP may arrive as a decimal (with a point, whatever the device's locale) and
             // is truncated toward zero, so "37.9" becomes 37.
-            PresentHP = (int)float.Parse(leftString[1], CultureInfo.InvariantCulture);
+            PresentHP = (int)float.Parse(hpParts[1], CultureInfo.InvariantCulture);
             IsAttack = false;
             // Buffs stays null when the fifth field is absent or empty.
             if (cData.Length>4 && !string.IsNullOrEmpty(cData[4]))

@@ -222,9 +222,9 @@ namespace BeldeMex
             while (buff.OverTime > 0)
             {
                 int hour = buff.OverTime / 3600;
-                int minite = (buff.OverTime - 3600 * hour) / 60;
-                int second = buff.OverTime - 3600 * hour - minite * 60;
-                string time = $"\n<size=18>剩余时间：{hour.ToString("00")} : {minite.ToString("00")} : {second.ToString("00")}</size>";
+                int minute = (buff.OverTime - 3600 * hour) / 60;
+                int second = buff.OverTime - 3600 * hour - minute * 60;
+                string time = $"\n<size=18>剩余时间：{hour.ToString("00")} : {minute.ToString("00")} : {second.ToString("00")}</size>";
                 buffTf.GetComponent<DevionGames.UIWidgets.TooltipTrigger>().SetContent(buff.Name, buff.Explain + time, buff.ID);
                 yield return new WaitForSeconds(1);
             }

@@ -525,8 +525,8 @@ namespace BeldeMex
             {
                 // JudeChunk returns 3 when JudeArea gives 2, otherwise 0/1/2 for
                 // own/enemy/unowned, showing a tip for each.
-                int data = JudeChunk(chunkData);
-                if (data == BackData.AreaTarget)
+                int target = JudeChunk(chunkData);
+                if (target == BackData.AreaTarget)
                 {
                     StopInit(false);
                     IDs.Clear();
@@ -558,7 +558,7 @@ namespace BeldeMex
                 else
                 {
                     // In every other mismatch JudeChunk has already set a tip.
-                    if (data == 3)
+                    if (target == 3)
                     {
                         ShowTip("不能对不接壤的领地使用");
                     }
@@ -575,27 +575,27 @@ namespace BeldeMex
         /// <returns></returns>
         private int JudeChunk(ChunkData chunkData)
         {
-            int data = 3;
+            int target = 3;
             if (BeldeMexManager.Get.JudeArea(chunkData.ID) != 2)
             {
                 if (chunkData.IsNeutral)
                 {
-                    data = 2;
+                    target = 2;
 
                     ShowTip("不能对无主的领地使用");
                 }
                 else if (chunkData.UserID.Equals(Data.loginData.data.account))
                 {
-                    data = 0;
+                    target = 0;
                     ShowTip("不能对自己的领地使用");
                 }
                 else
                 {
-                    data = 1;
+                    target = 1;
                     ShowTip("不能对别人的领地使用");
                 }
             }
-            return data;
+            return target;
         }
 
         /// <summary>

@@ -235,14 +235,14 @@ namespace BeldeMex
                     {
                         // CID lists component ids joined by '_', e.g. "12_40"; only the first id
                         // already on the tile is linked to the buff.
-                        string[] arrt = item.CID.Split('_');
+                        string[] cids = item.CID.Split('_');
 
-                        for (int i = 0; i < arrt.Length; i++)
+                        for (int i = 0; i < cids.Length; i++)
                         {
-                            if (showData.ComponentID?.Contains(int.Parse(arrt[i])) == true)
+                            if (showData.ComponentID?.Contains(int.Parse(cids[i])) == true)
                             {
                                 // Add throws if the same buff object appears twice in Buffs.
-                                bcManager.Add(item, showData.ComponentID.IndexOf(int.Parse(arrt[i])));
+                                bcManager.Add(item, showData.ComponentID.IndexOf(int.Parse(cids[i])));
                                 break;
                             }
                         }
@@ -462,10 +462,10 @@ namespace BeldeMex
                 {
                     Debug.Log("buff: " + item.ID);
                 }
-                SHBuff item1 = showData.Buffs.Where(obj => obj.ID == buffID).FirstOrDefault();
-                if (item1 != null)
+                SHBuff buff = showData.Buffs.Where(obj => obj.ID == buffID).FirstOrDefault();
+                if (buff != null)
                 {
-                    return item1.ID + "&" + item1.OverTime;
+                    return buff.ID + "&" + buff.OverTime;
                 }
             }
 
@@ -481,11 +481,11 @@ namespace BeldeMex
             // Duplicate buff ids are ignored, so re-adding an active buff does not reset its time.
             if (string.IsNullOrEmpty(buff)) return;
 
-            SHBuff temp = new SHBuff(buff);
+            SHBuff newBuff = new SHBuff(buff);
 
             if (hasBuff)
             {
-                if (showData.Buffs.Any(obj => obj.ID == temp.ID))
+                if (showData.Buffs.Any(obj => obj.ID == newBuff.ID))
                     return;//buff已经添加
             }
             else
@@ -497,20 +497,20 @@ namespace BeldeMex
                 if (showData.ComponentID == null) showData.ComponentID = new List<int>();
             }
 
-            showData.Buffs.Add(temp);
+            showData.Buffs.Add(newBuff);
 
             hasBuff = true;
 
-            if (temp.BuffState == 0)
+            if (newBuff.BuffState == 0)
                 NoShow = true;
 
             //添加组件
-            if (!string.IsNullOrEmpty(temp.CID))
+            if (!string.IsNullOrEmpty(newBuff.CID))
             {
-                var arrt = temp.CID.Split('_');
-                for (int i = 0; i < arrt.Length; i++)
+                var cids = newBuff.CID.Split('_');
+                for (int i = 0; i < cids.Length; i++)
                 {
-                    int id = int.Parse(arrt[i]);
+                    int id = int.Parse(cids[i]);
 
                     // A component already on the tile is shared, not created twice; the buff then
                     // points at the existing index.
@@ -521,8 +521,8 @@ namespace BeldeMex
                     }
 
                     //存储数据
-                    if (!bcManager.ContainsKey(temp))
-                        bcManager.Add(temp, showData.ComponentID.IndexOf(id));
+                    if (!bcManager.ContainsKey(newBuff))
+                        bcManager.Add(newBuff, showData.ComponentID.IndexOf(id));
                 }
             }
         }

@@ -157,9 +157,9 @@ namespace BeldeMex
                 // Splits seconds into h:m:s, e.g. 3725 gives 01:02:05.
                 int hour = buffDics[id] / 3600;
                 int minutes = (buffDics[id] - 3600 * hour) / 60;
-                int nomind = buffDics[id] - 3600 * hour - minutes * 60;
+                int seconds = buffDics[id] - 3600 * hour - minutes * 60;
 
-                buffIconTip[id].SetContent(propDataDics[id] == null ? id : propDataDics[id].BuffName, (propDataDics[id] == null ?   "" : propDataDics[id].BuffExplain )+ "\n<size=18>剩余时间：" + hour.ToString("00") + " : " + minutes.ToString("00") + " : " + nomind.ToString("00") + "</size>", id );
+                buffIconTip[id].SetContent(propDataDics[id] == null ? id : propDataDics[id].BuffName, (propDataDics[id] == null ?   "" : propDataDics[id].BuffExplain )+ "\n<size=18>剩余时间：" + hour.ToString("00") + " : " + minutes.ToString("00") + " : " + seconds.ToString("00") + "</size>", id );
 
                 //设置Buff倒计时显示
             }
