@@ -111,9 +111,9 @@ namespace BeldeMex
                 {
                     // An info string that parses as an integer is a status code; -1 means no saved
                     // configuration, and other integers are ignored.
-                    if (int.TryParse(info, out int int_info))//为int类型
+                    if (int.TryParse(info, out int code))//为int类型
                     {
-                        if (int_info == -1)
+                        if (code == -1)
                         {
                             Debug.Log("没有相关配置");
                         }

@@ -105,9 +105,9 @@ namespace BeldeMex
                     Debug.Log("获取单词记录结果：" + info);
                     // A plain integer reply is a status code rather than data; -1 means no config
                     // or the word test is off, and wordLearnedList is left unchanged.
-                    if (int.TryParse(info,out int numsult))
+                    if (int.TryParse(info,out int code))
                     {
-                        if (numsult == -1)
+                        if (code == -1)
                         {
                             Debug.Log("没有相关配置或未开启单词课本测试");
                         }

@@ -173,8 +173,8 @@ namespace BeldeMex
         private void InitSolid()
         {
             //完成对应数量的随机生成
-            List<char> _tmpList = Tools.GetRandomList<char>(new List<char>(wordScore.word.ToCharArray()));
-            foreach (var letter in _tmpList)
+            List<char> _shuffled = Tools.GetRandomList<char>(new List<char>(wordScore.word.ToCharArray()));
+            foreach (var letter in _shuffled)
             {
                 if (letter == ' ')
                 {
@@ -223,10 +223,10 @@ namespace BeldeMex
             // When the slot's value is null, only the slot is hidden here, because there is no
             // letter button to show again.
             emptyTf.GetChild(1).gameObject.SetActive(false);
-            if (emptyTfDic.TryGetValue(emptyTf, out Transform _tmp))
+            if (emptyTfDic.TryGetValue(emptyTf, out Transform _solidTf))
             {
                 emptyTf.GetChild(1).gameObject.SetActive(false);
-                _tmp.GetChild(1).gameObject.SetActive(true);
+                _solidTf.GetChild(1).gameObject.SetActive(true);
                 emptyTfDic[emptyTf] = null;
                 okBtn.interactable = IsDone();
             }
@@ -260,7 +260,7 @@ namespace BeldeMex
                 return;
             }
             solidTf.GetChild(1).gameObject.SetActive(false);
-            Transform _tmpTf = null;
+            Transform _emptyTf = null;
             //获取最近的一个空位
             foreach (var tfKey in emptyTfDic)
             {
@@ -270,15 +270,15 @@ namespace BeldeMex
                 }
                 if (tfKey.Value == null)
                 {
-                    _tmpTf = tfKey.Key;
+                    _emptyTf = tfKey.Key;
                     break;
                 }
             }
             // This assumes an empty slot exists. That holds while the buttons and the non-space
             // slots stay one-to-one, because each button hides itself once it has been used.
-            _tmpTf.GetChild(1).GetComponentInChildren<Text>().text = solidTf.name;
-            _tmpTf.GetChild(1).gameObject.SetActive(true);
-            emptyTfDic[_tmpTf] = solidTf;
+            _emptyTf.GetChild(1).GetComponentInChildren<Text>().text = solidTf.name;
+            _emptyTf.GetChild(1).gameObject.SetActive(true);
+            emptyTfDic[_emptyTf] = solidTf;
 
             //答案初选
             okBtn.interactable = IsDone();

@@ -72,24 +72,24 @@ namespace BeldeMex
             {
                 // IndexOf returns the first match, so a word object that appears twice in the list
                 // would produce a duplicate key, and Add would throw.
-                string _tmp = Tools.NumberToChar(_words.IndexOf(_item) + 1);
+                string _label = Tools.NumberToChar(_words.IndexOf(_item) + 1);
                 if (_item.word == _rightWord.word)
                 {
-                    answer = _tmp;
+                    answer = _label;
                 }
                 // Each option shows the first non-empty field of c1, c2 and c3. An option with all
                 // three empty is left out of the text but still keeps its label.
                 if (!string.IsNullOrEmpty(_item.c1))
                 {
-                    contentsList.Add(_tmp, _item.c1.Replace("\n", "").Trim() + "\n\n");
+                    contentsList.Add(_label, _item.c1.Replace("\n", "").Trim() + "\n\n");
                 }
                 else if (!string.IsNullOrEmpty(_item.c2))
                 {
-                    contentsList.Add(_tmp, _item.c2.Replace("\n", "").Trim() + "\n\n");
+                    contentsList.Add(_label, _item.c2.Replace("\n", "").Trim() + "\n\n");
                 }
                 else if (!string.IsNullOrEmpty(_item.c3))
                 {
-                    contentsList.Add(_tmp, _item.c3.Replace("\n", "").Trim() + "\n\n");
+                    contentsList.Add(_label, _item.c3.Replace("\n", "").Trim() + "\n\n");
                 }
             }
             SetContentText();
@@ -133,12 +133,12 @@ namespace BeldeMex
 
             foreach (WordData.WordObj _item in _words)
             {
-                string _tmp = Tools.NumberToChar(_words.IndexOf(_item) + 1);
+                string _label = Tools.NumberToChar(_words.IndexOf(_item) + 1);
                 if (_item.word == _rightWord.word)
                 {
-                    answer = _tmp;
+                    answer = _label;
                 }
-                contentsList.Add(_tmp, _item.word + "\n\n");
+                contentsList.Add(_label, _item.word + "\n\n");
             }
 
             SetContentText();
