@@ -1141,8 +1141,8 @@ namespace BeldeMex
 
             Show.SetActive(false);
 
-            // Codes 0, 1 and 2 from JudeArea select the dialogue. Any other value only hides Show.
-            var code = JudeArea(id);
+            // Codes 0, 1 and 2 from JudgeArea select the dialogue. Any other value only hides Show.
+            var code = JudgeArea(id);
 
             switch (code)
             {
@@ -1167,7 +1167,7 @@ namespace BeldeMex
         /// </summary>
         /// <param name="id"></param>
         /// <returns>0.自己的土地 1.邻近自己的土地 2.其他</returns>
-        public int JudeArea(string id)
+        public int JudgeArea(string id)
         {
             var chunk = GetChunk(id);
             if (chunk != null)
@@ -1480,7 +1480,7 @@ namespace BeldeMex
         /// <summary>
         /// 关闭展示
         /// </summary>
-        private void ClsoeShowArea()
+        private void CloseShowArea()
         {
             // Only the previous player's tiles still in the current lists are cleared.
             if (!string.IsNullOrEmpty(ShowUser))
@@ -1515,7 +1515,7 @@ namespace BeldeMex
         /// </summary>
         public void ShowPlayerArea(string UserID)
         {
-            ClsoeShowArea();
+            CloseShowArea();
 
             ShowUser = UserID;
 

@@ -103,12 +103,12 @@ namespace BeldeMex
 
         public Sprite GetBookSprite(int subjectId, int pharseId, int editionId, int id)
         {
-            return FingBookOtherItem(subjectId, pharseId, editionId, id)?.GetSprite();
+            return FindBookOtherItem(subjectId, pharseId, editionId, id)?.GetSprite();
         }
 
         public void SelectBook(int subjectId, int pharseId, int editionId, int id, bool isSelect)
         {
-            FingBookOtherItem(subjectId, pharseId, editionId, id)?.ShowSelectSign(isSelect);
+            FindBookOtherItem(subjectId, pharseId, editionId, id)?.ShowSelectSign(isSelect);
         }
 
         /// <summary>
@@ -209,10 +209,10 @@ namespace BeldeMex
         /// <summary>
         /// 查找指定年级的课本项
         /// </summary>
-        private BookOtherItem FingBookOtherItem(int subjectId, int pharseId, int editionId, int gradId)
+        private BookOtherItem FindBookOtherItem(int subjectId, int pharseId, int editionId, int gradeId)
         {
             // SingleOrDefault throws if two items share the same four IDs.
-            return bookOtherItemList.Where(obj => obj.subjectId == subjectId && obj.pharseId == pharseId && obj.editionId == editionId && obj.gradeData.gradeId == gradId).SingleOrDefault();
+            return bookOtherItemList.Where(obj => obj.subjectId == subjectId && obj.pharseId == pharseId && obj.editionId == editionId && obj.gradeData.gradeId == gradeId).SingleOrDefault();
         }
 
         /// <summary>

@@ -115,7 +115,7 @@ namespace BeldeMex
         {
             if (!string.IsNullOrEmpty(ChunkID))
             {
-                CancleAttackState();
+                CancelAttackState();
             }
             ChunkID = _chunkID;
             SetChunkInfo(ChunkID);
@@ -127,7 +127,7 @@ namespace BeldeMex
             // cancels it.
             if (!string.IsNullOrEmpty(ChunkID) && ChunkID != _chunkID)
             {
-                CancleAttackState();
+                CancelAttackState();
             }
             ChunkID = _chunkID;
             SetChunkInfo(ChunkID);
@@ -141,7 +141,7 @@ namespace BeldeMex
         {
             if (!string.IsNullOrEmpty(ChunkID))
             {
-                CancleAttackState();
+                CancelAttackState();
             }
             ChunkID = _chunkID;
             SetChunkInfo(ChunkID, false);
@@ -150,7 +150,7 @@ namespace BeldeMex
         /// <summary>
         /// Uses the current ChunkID, so it must run before ChunkID is replaced.
         /// </summary>
-        void CancleAttackState()
+        void CancelAttackState()
         {
             // Tells the network and the local map that this player stopped attacking the plot.
             SHPhotonGameManager.Instance.SendMyAttackAction(ChunkID, false);

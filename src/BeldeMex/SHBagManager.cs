@@ -410,8 +410,8 @@ namespace BeldeMex
                                 break;
                             case 4://领主符
 
-                                int areaState = BeldeMexManager.Get.JudeArea(chunkData.ID);
-                                // JudeArea returning 1 is taken as bordering; the lord card is
+                                int areaState = BeldeMexManager.Get.JudgeArea(chunkData.ID);
+                                // JudgeArea returning 1 is taken as bordering; the lord card is
                                 // only sent then.
                                 if (areaState == 1)
                                 {
@@ -523,9 +523,9 @@ namespace BeldeMex
             }
             else if (BackData.Type == 2) //红色。。。道具类型
             {
-                // JudeChunk returns 3 when JudeArea gives 2, otherwise 0/1/2 for
+                // JudgeChunk returns 3 when JudgeArea gives 2, otherwise 0/1/2 for
                 // own/enemy/unowned, showing a tip for each.
-                int target = JudeChunk(chunkData);
+                int target = JudgeChunk(chunkData);
                 if (target == BackData.AreaTarget)
                 {
                     StopInit(false);
@@ -557,7 +557,7 @@ namespace BeldeMex
                 }
                 else
                 {
-                    // In every other mismatch JudeChunk has already set a tip.
+                    // In every other mismatch JudgeChunk has already set a tip.
                     if (target == 3)
                     {
                         ShowTip("不能对不接壤的领地使用");
@@ -573,10 +573,10 @@ namespace BeldeMex
         /// </summary>
         /// <param name="chunkData"></param>
         /// <returns></returns>
-        private int JudeChunk(ChunkData chunkData)
+        private int JudgeChunk(ChunkData chunkData)
         {
             int target = 3;
-            if (BeldeMexManager.Get.JudeArea(chunkData.ID) != 2)
+            if (BeldeMexManager.Get.JudgeArea(chunkData.ID) != 2)
             {
                 if (chunkData.IsNeutral)
                 {
