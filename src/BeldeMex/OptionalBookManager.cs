@@ -130,7 +130,7 @@ namespace BeldeMex
                             foreach (var config in otherConfigData.other)
                             {
                                 //英语配置
-                                if (config.subjectId == 3)
+                                if (config.subjectId == (int)Constants.Subject.English)
                                 {
                                     //获取英语配置词库
                                     WordQuestionManager.Instance.GetSourceWords(config);

@@ -113,7 +113,7 @@ namespace BeldeMex
                     if (subject.list != null && subject.list.Count > 0)
                     {
                         //英语
-                        if (subject.subjectId == 3)
+                        if (subject.subjectId == (int)Constants.Subject.English)
                         {
                             Debug.Log("有英语科目");
                             isEnglish = true;

@@ -33,7 +33,7 @@ namespace BeldeMex
         {
             // Only refreshes when subject 3 is configured; otherwise the previous working set is
             // left as it was.
-            if (UnitySingle<OtherQuestionBankManager>.Instance.IsHasSubject(3, out OtherOptionalConfigStruct otherData))
+            if (UnitySingle<OtherQuestionBankManager>.Instance.IsHasSubject((int)Constants.Subject.English, out OtherOptionalConfigStruct otherData))
             {
                 GetSourceWords(otherData);
             }
