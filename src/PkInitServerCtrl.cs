@@ -13,8 +13,8 @@ public class PkInitServerCtrl : MonoBehaviour
     public TextMeshProUGUI lastEnterTip;
     public TextMeshProUGUI selectEnterTip;
     private Transform selectTf;
-    private WordListData wordListData;
-    private int wordId;
+    private WordListData worldListData;
+    private int worldId;
     private string worldUrl;
     private bool isHint = true;
     private List<Button> serverObjList;
@@ -23,32 +23,32 @@ public class PkInitServerCtrl : MonoBehaviour
         this.serverObj.gameObject.SetActive(false);
     }
 
-    public void Init(WordListData pWordListData)
+    public void Init(WordListData pWorldListData)
     {
         // -1 means no world chosen; InitWord refuses to continue while it holds.
-        this.wordId = -1;
+        this.worldId = -1;
         this.worldUrl = "";
-        this.wordListData = pWordListData;
+        this.worldListData = pWorldListData;
         // Rows from a previous call are destroyed before the new list is built, so repeated Init
         // calls do not duplicate rows.
         this.InitList();
         this.lastEnterTip.text = "";
         this.selectEnterTip.text = "";
-        if(wordListData.latest_login != null)
+        if(worldListData.latest_login != null)
         {
-              this.lastEnterTip.text = "最近登录：" + wordListData.latest_login.name + "(" + wordListData.latest_login.id + ")";
-              this.selectEnterTip.text = "默认选择世界：" + wordListData.latest_login.name + "(" + wordListData.latest_login.id + ")";
-              this.wordId = wordListData.latest_login.id;
-              this.worldUrl = wordListData.latest_login.host;
+              this.lastEnterTip.text = "最近登录：" + worldListData.latest_login.name + "(" + worldListData.latest_login.id + ")";
+              this.selectEnterTip.text = "默认选择世界：" + worldListData.latest_login.name + "(" + worldListData.latest_login.id + ")";
+              this.worldId = worldListData.latest_login.id;
+              this.worldUrl = worldListData.latest_login.host;
         }
-        foreach (WordListStruct item in wordListData.list)
+        foreach (WordListStruct item in worldListData.list)
         {
             Button pButton = UnityEngine.Object.Instantiate<Button>(this.serverObj, this.serverObj.transform.parent);
             ((TextMeshProUGUI)pButton.GetComponentInChildren<TextMeshProUGUI>()).text = item.name;
             // The child at allow + 2 is switched on, so allow = 0 shows child 2 and allow = 1
             // shows child 3.
             pButton.transform.GetChild(item.allow + 2).gameObject.SetActive(true);
-            if (wordListData.latest_login != null && wordListData.latest_login.id == item.id)
+            if (worldListData.latest_login != null && worldListData.latest_login.id == item.id)
             {
                 this.selectTf = pButton.transform;
                 
@@ -62,9 +62,9 @@ public class PkInitServerCtrl : MonoBehaviour
             pButton.gameObject.SetActive(true);
             pButton.onClick.AddListener(() =>
             {
-                this.wordId = item.id;
+                this.worldId = item.id;
                 this.worldUrl = item.host;
-                UnityEngine.Debug.Log("更改Id:" + this.wordId);
+                UnityEngine.Debug.Log("更改Id:" + this.worldId);
                 this.selectEnterTip.text = "选择世界：" + item.name + "(" + item.id + ")";
                 if (this.selectTf != null)
                 {
@@ -78,21 +78,21 @@ public class PkInitServerCtrl : MonoBehaviour
 
     public void InitWord()
     {
-        if(wordId == -1)
+        if(worldId == -1)
         {
             this.dialogBox.Show("提示", "请先选择世界", (int i) => { dialogBox.Close(); }, "确定");
             return;
         }
         // Only warns when the chosen world differs from the last one entered, and only once: the
         // next press goes on to the server, which decides.
-        if (this.isHint && this.wordListData.latest_login != null && this.wordListData.latest_login.id != -1 && this.wordListData.latest_login.id != this.wordId)
+        if (this.isHint && this.worldListData.latest_login != null && this.worldListData.latest_login.id != -1 && this.worldListData.latest_login.id != this.worldId)
         {
-             UnityEngine.Debug.Log("最后一次登录：" + this.wordListData.latest_login.id);
+             UnityEngine.Debug.Log("最后一次登录：" + this.worldListData.latest_login.id);
              this.dialogBox.Show("提示", "与上一次进入的世界不同", (int i) => { dialogBox.Close(); }, "确定");
             this.isHint = false;
             return;
         }
-        StartCoroutine(WebTools.InitWord(this.wordId, (bool b , int Idx) =>
+        StartCoroutine(WebTools.InitWord(this.worldId, (bool b , int Idx) =>
         {
             if (b)
             {
@@ -115,7 +115,7 @@ public class PkInitServerCtrl : MonoBehaviour
                         {
                             if (b1)
                             {
-                                PKGameHallCtrl.Hall.EnterBeldeMex(this.wordId, this.worldUrl);
+                                PKGameHallCtrl.Hall.EnterBeldeMex(this.worldId, this.worldUrl);
                             }
                             else
                             {
@@ -130,7 +130,7 @@ public class PkInitServerCtrl : MonoBehaviour
                         {
                             if (b1)
                             {
-                                PKGameHallCtrl.Hall.EnterBeldeMex(this.wordId, this.worldUrl);
+                                PKGameHallCtrl.Hall.EnterBeldeMex(this.worldId, this.worldUrl);
                             }
                             else
                             {
