@@ -43,8 +43,8 @@ public class PkInitServerCtrl : MonoBehaviour
         }
         foreach (WordListStruct item in worldListData.list)
         {
-            Button pButton = UnityEngine.Object.Instantiate<Button>(this.serverObj, this.serverObj.transform.parent);
-            ((TextMeshProUGUI)pButton.GetComponentInChildren<TextMeshProUGUI>()).text = item.name;
+            Button pButton = Instantiate(this.serverObj, this.serverObj.transform.parent);
+            pButton.GetComponentInChildren<TextMeshProUGUI>().text = item.name;
             // The child at allow + 2 is switched on, so allow = 0 shows child 2 and allow = 1
             // shows child 3.
             pButton.transform.GetChild(item.allow + 2).gameObject.SetActive(true);
@@ -55,7 +55,7 @@ public class PkInitServerCtrl : MonoBehaviour
                 // Child 1 is the selection mark; only one row has it on at a time because a click
                 // turns off the previous row's mark.
                 this.selectTf.GetChild(1).gameObject.SetActive(true);
-                this.selectTf.GetChild(pButton.transform.childCount -1).gameObject.SetActive(this.transform);
+                this.selectTf.GetChild(pButton.transform.childCount -1).gameObject.SetActive(true);
             }
             serverObjList.Add(pButton);
             // Each row is shown; the template stays hidden.
