@@ -31,8 +31,8 @@ public class PointToPlayerDia : MonoBehaviour
             dialogueCtrl.Show(account);
             playerList.Close();
         });
-        // CloseAll runs after a message is sent and resets the search to an empty, open state.
-        dialogueCtrl.SetSendMesageEvent(CloseAll);
+        // OpenSearch runs after a message is sent and resets the search to an empty, open state.
+        dialogueCtrl.SetSendMesageEvent(OpenSearch);
     }
     // Start is called before the first frame update
     void Start()
@@ -90,14 +90,14 @@ public class PointToPlayerDia : MonoBehaviour
                 return;
             }
 
-            CloseAll();
+            OpenSearch();
         }
     }
 
     /// <summary>
-    /// Despite its name, this opens the search input and clears its text.
+    /// Opens the search input and clears its text.
     /// </summary>
-    void CloseAll()
+    void OpenSearch()
     {
         maskObj.gameObject.SetActive(true);
         playerList.Close();
@@ -120,13 +120,13 @@ public class PointToPlayerDia : MonoBehaviour
     /// </summary>
     public void StartCDTime()
     {
-        CloseAll();
+        OpenSearch();
         PlayerDiaMessageManager.Instance.IsCDTime = true;
         cdImage.gameObject.SetActive(true);
         cdImage.fillAmount = 1;
-        Sequence quence= DOTween.Sequence();
-        quence.Append(cdImage.DOFillAmount(0, PlayerDiaMessageManager.Instance.cdTime));
-        quence.AppendCallback(() =>
+        Sequence sequence= DOTween.Sequence();
+        sequence.Append(cdImage.DOFillAmount(0, PlayerDiaMessageManager.Instance.cdTime));
+        sequence.AppendCallback(() =>
         {
             cdImage.gameObject.SetActive(false);
             PlayerDiaMessageManager.Instance.IsCDTime = false;
