@@ -291,8 +291,8 @@ public class SignUpPanelCtrl : MonoBehaviour
             Debug.Log(postData.text);
             // Only the last line of the response is parsed as JSON, so any lines before it are
             // skipped.
-            string[] nowStr = postData.text.Split('\n');
-            int code = int.Parse(JsonMapper.ToObject(nowStr[nowStr.Length - 1])["errorinfo"]["errorid"].ToString());
+            string[] lines = postData.text.Split('\n');
+            int code = int.Parse(JsonMapper.ToObject(lines[lines.Length - 1])["errorinfo"]["errorid"].ToString());
             if (code == 1)
             {
                 Debug.Log("获取成功");
@@ -482,19 +482,19 @@ public class SignUpPanelCtrl : MonoBehaviour
         // duplicate submits meanwhile.
         isclick = true;
 
-        WWWForm Data = new WWWForm();
+        WWWForm form = new WWWForm();
         string timeStamp = Tools.GetTimeStamp(true);
 
-        Data.AddField("safekey", Tools.UserMd5(Constants.TKsecretid + timeStamp), Encoding.UTF8);
-        Data.AddField("timestamp", timeStamp, Encoding.UTF8);
-        Data.AddField("phone", phone.text, Encoding.UTF8);
-        Data.AddField("code", code.text, Encoding.UTF8);
-        Data.AddField("name", userName.text, Encoding.UTF8);
-        Data.AddField("grade", gradeList[gradeIdx], Encoding.UTF8);
-        Data.AddField("password", password.text, Encoding.UTF8);
-        Data.AddField("province", addressData.provinceDatas[provinceIdx].provinceName, Encoding.UTF8);
+        form.AddField("safekey", Tools.UserMd5(Constants.TKsecretid + timeStamp), Encoding.UTF8);
+        form.AddField("timestamp", timeStamp, Encoding.UTF8);
+        form.AddField("phone", phone.text, Encoding.UTF8);
+        form.AddField("code", code.text, Encoding.UTF8);
+        form.AddField("name", userName.text, Encoding.UTF8);
+        form.AddField("grade", gradeList[gradeIdx], Encoding.UTF8);
+        form.AddField("password", password.text, Encoding.UTF8);
+        form.AddField("province", addressData.provinceDatas[provinceIdx].provinceName, Encoding.UTF8);
 
-        Data.AddField("city", addressData.provinceDatas[provinceIdx].cityDatas[cityIdx].cityName, Encoding.UTF8);
+        form.AddField("city", addressData.provinceDatas[provinceIdx].cityDatas[cityIdx].cityName, Encoding.UTF8);
         
         string countyName = "";
         // countyIdx is 0 for cities without counties, so the county is read only when the list has
@@ -503,9 +503,9 @@ public class SignUpPanelCtrl : MonoBehaviour
         {
             countyName = addressData.provinceDatas[provinceIdx].cityDatas[cityIdx].countyList[countyIdx];  
         }
-        Data.AddField("county", countyName, Encoding.UTF8);
+        form.AddField("county", countyName, Encoding.UTF8);
 
-        StartCoroutine(SenPost(Data, Constants.SignupURL));
+        StartCoroutine(SenPost(form, Constants.SignupURL));
     }
     /// <summary>
     /// Static, so the flags are shared by every instance and persist across reloads of this panel
@@ -528,10 +528,10 @@ public class SignUpPanelCtrl : MonoBehaviour
         else
         {
             Debug.Log(postData.text);
-            string[] nowStr = postData.text.Split('\n');
+            string[] lines = postData.text.Split('\n');
             // As in GetCode, only the last response line is parsed as JSON.
-            JsonData temp = JsonMapper.ToObject(nowStr[nowStr.Length - 1]);
-            int errorid = int.Parse(temp["errorinfo"]["errorid"].ToString());
+            JsonData resultData = JsonMapper.ToObject(lines[lines.Length - 1]);
+            int errorid = int.Parse(resultData["errorinfo"]["errorid"].ToString());
 
             if (errorid == 1)
             {
@@ -539,11 +539,11 @@ public class SignUpPanelCtrl : MonoBehaviour
                 // The account and password returned by the server are copied into the login panel
                 // so the user can log in directly.
                 pKLogin.IsPassWord = true;
-                pKLogin.userName.text = temp["data"]["account"].ToString();
-                pKLogin.passWord.text = temp["data"]["password"].ToString();
+                pKLogin.userName.text = resultData["data"]["account"].ToString();
+                pKLogin.passWord.text = resultData["data"]["password"].ToString();
                 yesHint.gameObject.SetActive(true);
                 yesHint.transform.GetChild(0).GetChild(0).GetComponent<Text>().text =
-                    "√恭喜您，注册成功\n您的账号为：" + temp["data"]["account"].ToString() + "\n您可以使用账号或手机号登录";
+                    "√恭喜您，注册成功\n您的账号为：" + resultData["data"]["account"].ToString() + "\n您可以使用账号或手机号登录";
             }
             else if (errorid == 11 || errorid == 12)
             {
