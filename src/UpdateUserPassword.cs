@@ -116,8 +116,8 @@ public class UpdateUserPassword : MonoBehaviour
         else
         {
             Debug.Log(postData.text);
-            var index = postData.text.Split('\n');
-            int errorID = int.Parse(JsonMapper.ToObject(index[index.Length - 1])["errorinfo"]["errorid"].ToString());
+            var lines = postData.text.Split('\n');
+            int errorID = int.Parse(JsonMapper.ToObject(lines[lines.Length - 1])["errorinfo"]["errorid"].ToString());
             if (errorID == 1)
             {
                 SetHint("修改成功");
@@ -187,10 +187,10 @@ public class UpdateUserPassword : MonoBehaviour
         char[] strArr = pStr.ToCharArray();
 
         //如果包含字母，flag=true
-        foreach (char arr in strArr)
+        foreach (char ch in strArr)
         {
 
-            if (Char.IsLetter(arr))
+            if (Char.IsLetter(ch))
             {
                 bResult++;
                 Debug.Log("包含字母");
@@ -198,9 +198,9 @@ public class UpdateUserPassword : MonoBehaviour
             }
         }
 
-        foreach (char arr in strArr)
+        foreach (char ch in strArr)
         {
-            if (Char.IsNumber(arr))
+            if (Char.IsNumber(ch))
             {
                 bResult++;
                 Debug.Log("包含数字");
@@ -254,8 +254,8 @@ public class UpdateUserPassword : MonoBehaviour
         else
         {
             Debug.Log(postData.text);
-            var index = postData.text.Split('\n');
-            int errorID = int.Parse(JsonMapper.ToObject(index[index.Length - 1])["errorinfo"]["errorid"].ToString());
+            var lines = postData.text.Split('\n');
+            int errorID = int.Parse(JsonMapper.ToObject(lines[lines.Length - 1])["errorinfo"]["errorid"].ToString());
             if (errorID == 1)
             {
                 SetHint("修改成功");
