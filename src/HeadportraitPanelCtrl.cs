@@ -116,17 +116,17 @@ public class HeadportraitPanelCtrl : MonoBehaviour
         // bottom-left corner. Example: reference width 1080, screen width 2160 gives a factor of
         // 2. A 400x400 rect with pivot 0.5 at (1080,1200) becomes x 680, y 800, 800x800. The width
         // ratio scales both axes.
-        var worldCorners = RectTransformUtility.WorldToScreenPoint(Camera.main, rect.gameObject.transform.position);
+        var screenPoint = RectTransformUtility.WorldToScreenPoint(Camera.main, rect.gameObject.transform.position);
 
         // Needs an object named "Canvas" with a CanvasScaler in the scene.
         var mRootCanvas = GameObject.Find("Canvas").GetComponent<Canvas>();
-        var anchor = mRootCanvas.GetComponent<CanvasScaler>();
+        var scaler = mRootCanvas.GetComponent<CanvasScaler>();
 
-        var x = worldCorners.x - rect.sizeDelta.x * rect.pivot.x * (Screen.width / anchor.referenceResolution.x);
-        var y = worldCorners.y - rect.sizeDelta.y * rect.pivot.y * (Screen.width / anchor.referenceResolution.x);
+        var x = screenPoint.x - rect.sizeDelta.x * rect.pivot.x * (Screen.width / scaler.referenceResolution.x);
+        var y = screenPoint.y - rect.sizeDelta.y * rect.pivot.y * (Screen.width / scaler.referenceResolution.x);
 
-        targetRect = new Rect(x, y, rect.sizeDelta.x * (Screen.width / anchor.referenceResolution.x),
-            rect.sizeDelta.y * (Screen.width / anchor.referenceResolution.x));
+        targetRect = new Rect(x, y, rect.sizeDelta.x * (Screen.width / scaler.referenceResolution.x),
+            rect.sizeDelta.y * (Screen.width / scaler.referenceResolution.x));
 
         Debug.Log(string.Format("x:{0}, y:{1}, width:{2}, height:{3}", targetRect.x, targetRect.y, targetRect.width,
             targetRect.height));
