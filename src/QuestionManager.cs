@@ -61,9 +61,9 @@ public class QuestionManager : UnityUISingleton<QuestionManager>
                 return;
             }
             int subjectid = _subjectIDs[Random.Range(0, _subjectIDs.Count)];
-            // Subject 3 is English: a word drill takes priority, and otherwise the question bank
-            // is used only if it was ticked.
-            if (subjectid == 3)
+            // For English a word drill takes priority, and otherwise the question bank is used
+            // only if it was ticked.
+            if (subjectid == (int)Constants.Subject.English)
             {
                 Debug.Log("随机英语科目");
                 if (UnityUISingleton<OptionalBookManager>.Instance.IsHasWordType() && UnitySingle<WordQuestionManager>.Instance.IsHaveWord())
