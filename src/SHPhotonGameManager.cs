@@ -75,7 +75,7 @@ public class SHPhotonGameManager : MonoBehaviourPunCallbacks
     public bool IsUserOnLine(string account)
     {
         var player = FindPlayer(account);
-        return player != null ? true : false;
+        return player != null;
     }
 
     //===========================================观察者==================================================================================
