@@ -69,7 +69,7 @@ public class PKHallManager : MonoBehaviour
             need = ComData.Count - need;
             for (int i = 0; i < need; i++)
             {
-                _ = Instantiate(Pre_Game, p_tran);
+                Instantiate(Pre_Game, p_tran);
             }
         }
 
@@ -111,7 +111,7 @@ public class PKHallManager : MonoBehaviour
             {
                 if (HisBar.childCount - 1 < i)
                 {
-                    _ = Instantiate(HisBar.GetChild(0).gameObject, HisBar);
+                    Instantiate(HisBar.GetChild(0).gameObject, HisBar);
                 }
                 Transform item = HisBar.GetChild(i);
                 item.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().sprite = IconData[name];

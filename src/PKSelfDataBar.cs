@@ -20,7 +20,7 @@ public class PKSelfDataBar : MonoBehaviour
     {
         _head.SetHead(WebTools.UserPortrait, Data.loginData.data.username);
             
-        data_Name_CN.text = Data.loginData.data.username;;
+        data_Name_CN.text = Data.loginData.data.username;
         // Fields without backing data show dash placeholders.
         data_Name_EN.text = "---";
         data_ID.text = Data.loginData.data.account;
