@@ -338,7 +338,7 @@ public class PKGameHallCtrl : MonoBehaviourPunCallbacks
             //房间中的玩家ID列表[player1Account,player1Name,player2Account,player2Name,.....]
             {ROOM_PLAYEIDS, "" },
             //游戏状态，0表不可以匹配，1可以匹配
-            {ROOM_STATUS, 0},
+            {ROOM_STATUS, (int)GameManager.RoomStatus.CREATING},
             //游戏开始时间
             {ROOM_STARTTIME, 0 },
             //游戏结束事件
