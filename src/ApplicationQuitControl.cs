@@ -1,4 +1,3 @@
-using AudioSystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

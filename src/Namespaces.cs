@@ -1,6 +1,4 @@
-// Namespaces the files import but take nothing from, and the one type named from them.
-namespace ARUnityKit.Support.Math { }
-namespace AudioSystem { }
+// The one type the files name from the AIAndroid namespace.
 
 namespace AIAndroid
 {

@@ -1,4 +1,3 @@
-using ARUnityKit.Support.Math;
 using System;
 using System.Collections.Generic;
 using System.IO;
