@@ -71,10 +71,8 @@ public class Data
 	public static WordData.WordObj FindMasterWordByMySQL(string pWord)
 	{
 		// The word is bound as a parameter, so it goes as it is (no quote doubling).
-		string newWord = pWord;
-
 		var reader =
-			Singleton<MySqlAcces>.Instance.Select("basicmodule_pep", new[] {"word"}, new[] {"="}, new[] {newWord}).CreateDataReader();
+			Singleton<MySqlAcces>.Instance.Select("basicmodule_pep", new[] {"word"}, new[] {"="}, new[] {pWord}).CreateDataReader();
 		WordData.WordObj wordObj = new WordData.WordObj();
 		// When no row matches, an empty WordObj with null fields is returned rather than null.
 		if(reader.Read())
@@ -125,7 +123,7 @@ public class Data
 
 	public static void LoadMasterWordsData()
 	{
-		masterWords = UnityEngine.JsonUtility.FromJson<WordData>(((UnityEngine.TextAsset) UnityEngine.Resources.Load(Constants.pathDataFromResource + "MasterWordList")).ToString());
+		masterWords = JsonUtility.FromJson<WordData>(((TextAsset) Resources.Load(Constants.pathDataFromResource + "MasterWordList")).ToString());
 
 	}
 
@@ -134,10 +132,10 @@ public class Data
 		List<WordData.WordObj> words = new List<WordData.WordObj>();
 		// Indices come from 0 up to the list count; the Contains check drops repeats, so fewer
 		// than count words may come back.
-		List<int> index = Tools.CreateRandom(count, 0, masterWords.wordlist.Count);
-		foreach(var num in index)
-			if(!words.Contains(masterWords.wordlist[num]))
-				words.Add(masterWords.wordlist[num]);
+		List<int> indices = Tools.CreateRandom(count, 0, masterWords.wordlist.Count);
+		foreach(var index in indices)
+			if(!words.Contains(masterWords.wordlist[index]))
+				words.Add(masterWords.wordlist[index]);
 
 		return words;
 	}
@@ -177,12 +175,12 @@ public class Data
 			temp.chinese = new List<string>();
 			// Sentences and translations are pipe-separated and paired by index; a chinese column
 			// with fewer parts throws IndexOutOfRange.
-			string[] s1 = datas.GetString(datas.GetOrdinal("sentences")).Split('|');
-			string[] s2 = datas.GetString(datas.GetOrdinal("chinese")).Split('|');
-			for(int i = 0; i < s1.Length; i++)
+			string[] sentences = datas.GetString(datas.GetOrdinal("sentences")).Split('|');
+			string[] chinese = datas.GetString(datas.GetOrdinal("chinese")).Split('|');
+			for(int i = 0; i < sentences.Length; i++)
 			{
-				temp.sentences.Add(s1[i]);
-				temp.chinese.Add(s2[i]);
+				temp.sentences.Add(sentences[i]);
+				temp.chinese.Add(chinese[i]);
 			}
 		}
 		datas.Close();
@@ -245,23 +243,23 @@ public class Data
 		{
 			temp.id = datas.GetString(datas.GetOrdinal("id"));
 			temp.speakers = new List<string>();
-			string[] s1 = datas.GetString(datas.GetOrdinal("speakers")).Split('|');
-			for(int i = 0; i < s1.Length; i++)
+			string[] speakers = datas.GetString(datas.GetOrdinal("speakers")).Split('|');
+			for(int i = 0; i < speakers.Length; i++)
 			{
-				temp.speakers.Add(s1[i]);
+				temp.speakers.Add(speakers[i]);
 			}
 			temp.lines = new List<Lines>();
 			// Each line is "speaker_english_chinese" joined by pipes, e.g. "0_Hello_你好" gives s=0;
 			// an underscore inside the text shifts the parts.
-			string[] sta = datas.GetString(datas.GetOrdinal("lines")).Split('|');
-			foreach(var tempL in sta)
+			string[] lineTexts = datas.GetString(datas.GetOrdinal("lines")).Split('|');
+			foreach(var lineText in lineTexts)
 			{
-				string[] sta1 = tempL.Split('_');
-				Lines ttl = new Lines();
-				ttl.s = int.Parse(sta1[0]);
-				ttl.line = sta1[1];
-				ttl.chinese = sta1[2];
-				temp.lines.Add(ttl);
+				string[] parts = lineText.Split('_');
+				Lines dialogueLine = new Lines();
+				dialogueLine.s = int.Parse(parts[0]);
+				dialogueLine.line = parts[1];
+				dialogueLine.chinese = parts[2];
+				temp.lines.Add(dialogueLine);
 			}
 		}
 		datas.Close();
