@@ -217,7 +217,7 @@ public class Data
 		return temp;
 	}
 
-	public static string FingVersionName(string pVersion, int pGrade)
+	public static string FindVersionName(string pVersion, int pGrade)
 	{
 		string tempName = "";
 		var datas = DevelopEngine.MonoSingleton<OperatingDB>.Instance.db.Select("CourseData", new string[] { "version", "grades" }, new string[] { pVersion, pGrade.ToString() });
