@@ -23,7 +23,7 @@ public class OtherInfoManager : Singleton<OtherInfoManager>
         return result;
     }
 
-    public void AddPlayerInfoInfo(LoginData.ClassmateObj player)
+    public void AddPlayerInfo(LoginData.ClassmateObj player)
     {
         if (players == null)
         {

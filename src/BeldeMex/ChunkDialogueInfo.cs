@@ -126,7 +126,7 @@ namespace BeldeMex
                         {
                             player.avatarTexture = WebTools.GetHeadTexture(avatar);
                         }
-                        Singleton<OtherInfoManager>.Instance.AddPlayerInfoInfo(player);
+                        Singleton<OtherInfoManager>.Instance.AddPlayerInfo(player);
                         ownerText.text = player.username;
                         ownerImage.transform.parent.gameObject.SetActive(true);
                         ownerImage.texture = player.avatarTexture;
