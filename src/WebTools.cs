@@ -43,17 +43,17 @@ public class WebTools
             // The reply may have extra lines before the JSON, so only the last line after
             // splitting on '\n' is parsed. A trailing newline would leave an empty last element
             // for the parser.
-            string[]strArray = postData.text.Split('\n');
-            JsonData data2 = JsonMapper.ToObject(strArray[strArray.Length - 1]);
+            string[] replyLines = postData.text.Split('\n');
+            JsonData data = JsonMapper.ToObject(replyLines[replyLines.Length - 1]);
             // errorid 1 means success here. On success the callback receives the whole raw reply,
             // not just the parsed last line.
-            if (int.Parse(data2["errorinfo"]["errorid"].ToString()) == 1)
+            if (int.Parse(data["errorinfo"]["errorid"].ToString()) == 1)
             {
                 action?.Invoke(true, postData.text);
             }
             else
             {
-                action?.Invoke(false, data2["errorinfo"]["error"].ToJson());
+                action?.Invoke(false, data["errorinfo"]["error"].ToJson());
             }
         }
     }
@@ -91,21 +91,21 @@ public class WebTools
             }
             else
             {
-                WWW w_1 = new WWW(Constants.Url_SSound_Version);
-                yield return w_1;
-                if (w_1.error == null)
+                WWW serverVersion = new WWW(Constants.Url_SSound_Version);
+                yield return serverVersion;
+                if (serverVersion.error == null)
                 {
                     // The local version file is read back through WWW, as a file URL, so its text
                     // can be compared with the server reply.
-                    WWW w_2 = new WWW("file://" + Constants.path_SSound_eval + "/SSound_Version.json");
-                    yield return w_2;
+                    WWW localVersion = new WWW("file://" + Constants.path_SSound_eval + "/SSound_Version.json");
+                    yield return localVersion;
                     // The comparison is exact text equality. Any difference, even in whitespace,
                     // deletes "eval" and so forces the full package download below.
-                    if (!w_1.text.Equals(w_2.text))
+                    if (!serverVersion.text.Equals(localVersion.text))
                     {
                         fileInfo_Version.Delete();
                         Stream stream = fileInfo_Version.Create();
-                        stream.Write(w_1.bytes, 0, w_1.bytes.Length);
+                        stream.Write(serverVersion.bytes, 0, serverVersion.bytes.Length);
                         stream.Flush();
                         stream.Close();
                         stream.Dispose();
@@ -121,7 +121,7 @@ public class WebTools
                 }
                 else
                 {
-                    Debug.Log(w_1.error);
+                    Debug.Log(serverVersion.error);
                 }
             }
             // This runs after the version step whatever that step did. A fresh install, with no
@@ -129,17 +129,17 @@ public class WebTools
             if (!Directory.Exists(Constants.path_SSound_eval + "/eval"))
             {
                 Debug.Log("正在下载先声离线包");
-                WWW w_1 = new WWW(Constants.Url_SSound_zip);
-                yield return w_1;
-                if (w_1.error != null)
+                WWW zipDownload = new WWW(Constants.Url_SSound_zip);
+                yield return zipDownload;
+                if (zipDownload.error != null)
                 {
-                    Debug.Log(w_1.error);
+                    Debug.Log(zipDownload.error);
                 }
                 else
                 {
-                    byte[] srtBytes = w_1.bytes;
+                    byte[] zipBytes = zipDownload.bytes;
                     Debug.Log("离线包下载完毕");
-                    File.WriteAllBytes(Constants.path_SSound_eval + "/SSound.zip", srtBytes);
+                    File.WriteAllBytes(Constants.path_SSound_eval + "/SSound.zip", zipBytes);
                     // The zip is written to disk before extracting, then deleted whether or not
                     // UnzipFile succeeded, because its return value is not checked.
                     UnzipFile(Constants.path_SSound_eval + "/SSound.zip", Constants.path_SSound_eval);
@@ -594,12 +594,12 @@ public class WebTools
         else
         {
             Debug.Log(postData.text);
-            JsonData data2 = JsonMapper.ToObject(postData.text);
-            int code = int.Parse(data2["code"].ToString());
+            JsonData data = JsonMapper.ToObject(postData.text);
+            int code = int.Parse(data["code"].ToString());
             if (code == 200)
             {
                 Debug.Log("查询成功");
-                string version = data2["data"]["version"]["version"].ToJson();
+                string version = data["data"]["version"]["version"].ToJson();
                 action?.Invoke(version, true);
             }
             else
@@ -959,34 +959,34 @@ public class WebTools
         else
         {
             Debug.Log("获取一道题目：" + postData.text);
-            JsonData data2 = JsonMapper.ToObject(postData.text);
-            int sum = int.Parse(data2["code"].ToJson());
+            JsonData data = JsonMapper.ToObject(postData.text);
+            int code = int.Parse(data["code"].ToJson());
             
-            if (sum == 300 || sum == 500)
+            if (code == 300 || code == 500)
             {
-                SHPhotonGameManager.Instance.WebCodeJudge(sum);
+                SHPhotonGameManager.Instance.WebCodeJudge(code);
             }
-            else if (sum == 1)
+            else if (code == 1)
             {
-                ExaminationTopicDate examinationTopicDate = Tools.JsonToClass<ExaminationTopicDate>(data2["data"].ToJson());
+                ExaminationTopicDate examinationTopicDate = Tools.JsonToClass<ExaminationTopicDate>(data["data"].ToJson());
                 try
                 {
                     // A missing "link" key throws inside LitJson and only logs, so the question is
                     // still delivered without a link.
-                    examinationTopicDate.link = data2["link"].ToString();
+                    examinationTopicDate.link = data["link"].ToString();
                 }
                 catch (Exception)
                 {
                     Debug.Log("未获取到题目URL");
                 }
-                action?.Invoke(true, examinationTopicDate, sum);
+                action?.Invoke(true, examinationTopicDate, code);
             }
             else
             {
-                LogManager.WebLog(postData.url, form, sum.ToString());
+                LogManager.WebLog(postData.url, form, code.ToString());
                 Debug.Log(Encoding.UTF8.GetString(form.data, 0, form.data.Length));
-                Debug.Log("获取一道题目失败: " + sum);
-                action?.Invoke(false, null, sum);
+                Debug.Log("获取一道题目失败: " + code);
+                action?.Invoke(false, null, code);
             }
         }
     }
@@ -1016,33 +1016,33 @@ public class WebTools
         else
         {
             Debug.Log("获取一道其他科目题目：" + uwr.downloadHandler.text);
-            JsonData data2 = JsonMapper.ToObject(uwr.downloadHandler.text);
-            int sum = int.Parse(data2["code"].ToJson());
-            if (sum == 300 || sum == 500)
+            JsonData data = JsonMapper.ToObject(uwr.downloadHandler.text);
+            int code = int.Parse(data["code"].ToJson());
+            if (code == 300 || code == 500)
             {
-                SHPhotonGameManager.Instance.WebCodeJudge(sum);
+                SHPhotonGameManager.Instance.WebCodeJudge(code);
             }
-            else if (sum == 200)
+            else if (code == 200)
             {
-                ExaminationOtherTopicDate examinationTopicDate = Tools.JsonToClass<ExaminationOtherTopicDate>(data2["data"].ToJson());
+                ExaminationOtherTopicDate examinationTopicDate = Tools.JsonToClass<ExaminationOtherTopicDate>(data["data"].ToJson());
                 try
                 {
                     // ToString is used here, so these links have no surrounding quotes. A missing
                     // "link" also skips "rightLink".
-                    examinationTopicDate.link = data2["link"].ToString();
-                    examinationTopicDate.rightLink = data2["rightLink"].ToString();
+                    examinationTopicDate.link = data["link"].ToString();
+                    examinationTopicDate.rightLink = data["rightLink"].ToString();
                 }
                 catch (Exception)
                 {
                     Debug.Log("未获取到题目URL");
                 }
-                action?.Invoke(true, examinationTopicDate, sum);
+                action?.Invoke(true, examinationTopicDate, code);
             }
             else
             {
                 Debug.Log(Encoding.UTF8.GetString(form.data, 0, form.data.Length));
-                Debug.Log("获取一道题目失败: " + sum);
-                action?.Invoke(false, null, sum);
+                Debug.Log("获取一道题目失败: " + code);
+                action?.Invoke(false, null, code);
             }
         }
     }
@@ -1069,8 +1069,8 @@ public class WebTools
         }
         else
         {
-            JsonData data2 = JsonMapper.ToObject(postData.text);
-            int code = int.Parse(data2["code"].ToString());
+            JsonData data = JsonMapper.ToObject(postData.text);
+            int code = int.Parse(data["code"].ToString());
             if (code == 1)
             {
                 action?.Invoke(true);
@@ -1613,8 +1613,8 @@ public class WebTools
             }
             else if (errorCode == 1)
             {
-                T haha = JsonUtility.FromJson<T>(postData.text);
-                action?.Invoke(true, "成功", haha);
+                T result = JsonUtility.FromJson<T>(postData.text);
+                action?.Invoke(true, "成功", result);
             }
             else
             {
@@ -1662,8 +1662,8 @@ public class WebTools
             }
             else if (errorCode == 200)
             {
-                T haha = JsonUtility.FromJson<T>(postData.text);
-                action?.Invoke(true, "成功", haha);
+                T result = JsonUtility.FromJson<T>(postData.text);
+                action?.Invoke(true, "成功", result);
             }
             else
             {
