@@ -1208,7 +1208,7 @@ public class WebTools
     /// </summary>
     /// <param name="action"></param>
     /// <returns></returns>
-    public static IEnumerator GetWordsLeared(Action<bool, string> action)
+    public static IEnumerator GetWordsLearned(Action<bool, string> action)
     {
         WWWForm form = new WWWForm();
         form.AddField("account", Data.loginData.data.account, Encoding.UTF8);
@@ -1585,10 +1585,10 @@ public class WebTools
     /// <typeparam name="T"></typeparam>
     /// <param name="action"></param>
     /// <returns></returns>
-    public static IEnumerator GetWebDataWithoutForm<T>(string url,Action<bool, string, T> action,bool isAccout=false)
+    public static IEnumerator GetWebDataWithoutForm<T>(string url,Action<bool, string, T> action,bool isAccount=false)
     {
         WWW postData;
-        if (isAccout)
+        if (isAccount)
         {
             WWWForm form = new WWWForm();
             form.AddField("account", Data.loginData.data.account, Encoding.UTF8);
@@ -1630,13 +1630,13 @@ public class WebTools
     /// </summary>
     /// <typeparam name="T"></typeparam>
     /// <param name="url"></param>
-    /// <param name="isAccout"></param>
+    /// <param name="isAccount"></param>
     /// <returns></returns>
-    public static IEnumerator GetWebDataForm<T>(string url, Action<bool, string, T> action, bool isAccout = false)
+    public static IEnumerator GetWebDataForm<T>(string url, Action<bool, string, T> action, bool isAccount = false)
     {
         WWW postData;
 
-        if (isAccout)
+        if (isAccount)
         {
             WWWForm form = new WWWForm();
             form.AddField("account", Data.loginData.data.account);

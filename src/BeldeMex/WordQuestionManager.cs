@@ -98,7 +98,7 @@ namespace BeldeMex
         public void GetLearnedWords()
         {
             Debug.Log("获取单词记录");
-            StartCoroutine(WebTools.GetWordsLeared((result, info) =>
+            StartCoroutine(WebTools.GetWordsLearned((result, info) =>
             {
                 if (result)
                 {
