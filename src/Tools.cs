@@ -36,13 +36,12 @@ public class Tools
     //Md5加密
     public static string UserMd5(string str)
     {
-        string cl = str;
         StringBuilder pwd = new StringBuilder();
         MD5 md5 = MD5.Create();
-        byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(cl));//ComputeHash方法是用来计算无符号字节值的数组的Hash值
-        for (int i = 0; i < s.Length; i++)
+        byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(str));//ComputeHash方法是用来计算无符号字节值的数组的Hash值
+        for (int i = 0; i < hash.Length; i++)
         {
-            pwd.Append(s[i].ToString("x2"));
+            pwd.Append(hash[i].ToString("x2"));
         }
         return pwd.ToString();
     }
@@ -159,7 +158,6 @@ public class Tools
     {
         // Works on a copy, so inputList is left unchanged. Removing by value drops an equal
         // element, so duplicates still come out once each.
-        List<T> testList = new List<T>();
         T[] tmpAry = new T[inputList.Count];
         inputList.CopyTo(tmpAry);
         List<T> listVal = new List<T>();
@@ -174,10 +172,8 @@ public class Tools
             T value = listVal[index];
             listVal.Remove(value);
             newList.Add(value);
-
-            testList.Add(value);
         }
-        return testList;
+        return newList;
     }
 
     //范围乱序
@@ -248,10 +244,6 @@ public class Tools
         LayoutRebuilder.ForceRebuildLayoutImmediate(rect);
         yield return new WaitForEndOfFrame();
 
-        var ls = rect.localScale;
-        var w = rect.rect.width;
-        var h = rect.rect.height;
-
         LayoutRebuilder.ForceRebuildLayoutImmediate(rect);
         yield return new WaitForEndOfFrame();
 
@@ -292,10 +284,10 @@ public class Tools
         // address wins. The result is empty if none match and null only for unsupported IPv6.
         foreach (System.Net.NetworkInformation.NetworkInterface item in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
         {
-            System.Net.NetworkInformation.NetworkInterfaceType _type1 = System.Net.NetworkInformation.NetworkInterfaceType.Wireless80211;
-            System.Net.NetworkInformation.NetworkInterfaceType _type2 = System.Net.NetworkInformation.NetworkInterfaceType.Ethernet;
+            System.Net.NetworkInformation.NetworkInterfaceType wireless = System.Net.NetworkInformation.NetworkInterfaceType.Wireless80211;
+            System.Net.NetworkInformation.NetworkInterfaceType ethernet = System.Net.NetworkInformation.NetworkInterfaceType.Ethernet;
 
-            if ((item.NetworkInterfaceType == _type1 || item.NetworkInterfaceType == _type2) && item.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up)
+            if ((item.NetworkInterfaceType == wireless || item.NetworkInterfaceType == ethernet) && item.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up)
             {
 
                 foreach (System.Net.NetworkInformation.UnicastIPAddressInformation ip in item.GetIPProperties().UnicastAddresses)
@@ -443,9 +435,9 @@ public class Tools
         g = byte.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber),
         b = byte.Parse(hex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
 
-        float R = (float)r / 255f;
-        float G = (float)g / 255f;
-        float B = (float)b / 255f;
+        float R = r / 255f;
+        float G = g / 255f;
+        float B = b / 255f;
 
         return new Color(R, G, B);
     }
@@ -472,11 +464,11 @@ public class Tools
         base64Str = base64Str.Replace("data:image/png;base64,", "").Replace("data:image/jgp;base64,", "")
         .Replace("data:image/jpg;base64,", "").Replace("data:image/jpeg;base64,", "").Replace("data:image/jepg;base64,", "")
         .Replace("<img>", "").Replace("</img>", "");
-        byte[] arr2 = Convert.FromBase64String(base64Str);
+        byte[] imageBytes = Convert.FromBase64String(base64Str);
         // LoadImage resizes the texture to the image, so 200×200 is only the starting size. Pivot
         // Vector2.zero is the bottom-left corner.
         Texture2D pNewTexture = new Texture2D(200, 200);
-        pNewTexture.LoadImage(arr2);
+        pNewTexture.LoadImage(imageBytes);
         Sprite pIconSprite = Sprite.Create(pNewTexture, new Rect(0, 0, pNewTexture.width, pNewTexture.height), Vector2.zero);
         return pIconSprite;
     }
@@ -518,9 +510,9 @@ public class Tools
             return str;
         }
         byte[] bs = SevenZipHelper.Compress(Encoding.UTF8.GetBytes(str));
-        System.IO.Stream stream1 = new FileStream(Application.persistentDataPath + "/" + "123", FileMode.Create);
-        stream1.Write(bs, 0, bs.Length);
-        stream1.Close();
+        System.IO.Stream stream = new FileStream(Application.persistentDataPath + "/" + "123", FileMode.Create);
+        stream.Write(bs, 0, bs.Length);
+        stream.Close();
 
         return Convert.ToBase64String(bs);
     }
