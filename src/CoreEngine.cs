@@ -63,19 +63,19 @@ public class CoreEngine : MonoBehaviour {
                     string recType = result["result"]["res"].ToString();
                     Debug.Log(recType);
                     int scoreTotal;
-                    int scoreAllCount, i;
+                    int detailIndex, i;
                     switch (recType) {
                         case "eng.wrd.G4.P2.N1.0.2":
                             Chivox.WordGrade = (int)(float.Parse(result["result"]["pron"].ToString()));
 
                             Chivox.Charalist.Clear();
                             //detail有多个
-                            for (scoreAllCount = 0; scoreAllCount < result["result"]["details"].Count; scoreAllCount++) {
-                                if (((IDictionary)result["result"]["details"][scoreAllCount]).Contains("phone")) {
+                            for (detailIndex = 0; detailIndex < result["result"]["details"].Count; detailIndex++) {
+                                if (((IDictionary)result["result"]["details"][detailIndex]).Contains("phone")) {
                                     //第i个音素
-                                    for (i = 0; i < result["result"]["details"][scoreAllCount]["phone"].Count; i++) {
-                                        string Ipa = result["result"]["details"][scoreAllCount]["phone"][i]["char"].ToString();
-                                        int ipaScore = (int)(float.Parse(result["result"]["details"][scoreAllCount]["phone"][i]["score"].ToString()));
+                                    for (i = 0; i < result["result"]["details"][detailIndex]["phone"].Count; i++) {
+                                        string Ipa = result["result"]["details"][detailIndex]["phone"][i]["char"].ToString();
+                                        int ipaScore = (int)(float.Parse(result["result"]["details"][detailIndex]["phone"][i]["score"].ToString()));
                                         ipaList.Add(Ipa);
                                         wordScoreList.Add(ipaScore);
                                         // char 和 score 结合
@@ -99,13 +99,13 @@ public class CoreEngine : MonoBehaviour {
                             Chivox.Charalist.Clear();
 
                             //detail有多个
-                            for (scoreAllCount = 0; scoreAllCount < result["result"]["details"].Count; scoreAllCount++) {
-                                if (((IDictionary)result["result"]["details"][scoreAllCount]).Contains("score")) {
+                            for (detailIndex = 0; detailIndex < result["result"]["details"].Count; detailIndex++) {
+                                if (((IDictionary)result["result"]["details"][detailIndex]).Contains("score")) {
                                     // 取char 和score 结合
-                                    Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][scoreAllCount]["rawchar"].ToString(), (int)(float.Parse(result["result"]["details"][scoreAllCount]["score"].ToString()))));
+                                    Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][detailIndex]["rawchar"].ToString(), (int)(float.Parse(result["result"]["details"][detailIndex]["score"].ToString()))));
                                 }
                                 else {
-                                    Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][scoreAllCount]["rawchar"].ToString(), -1));
+                                    Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][detailIndex]["rawchar"].ToString(), -1));
                                 }
                             }
 
@@ -137,22 +137,22 @@ public class CoreEngine : MonoBehaviour {
                             Chivox.Charalist.Clear();
                             Chivox.SensScoreList.Clear();
                             //detail有多个
-                            for (scoreAllCount = 0; scoreAllCount < result["result"]["details"].Count; scoreAllCount++) {
-                                for (int wordCount = 0; wordCount < result["result"]["details"][scoreAllCount]["words"].Count; wordCount++) {
-                                    Debug.Log(result["result"]["details"][scoreAllCount]["words"][wordCount]["text"].ToString());
-                                    if (((IDictionary)result["result"]["details"][scoreAllCount]["words"][wordCount]).Contains("score")) {
+                            for (detailIndex = 0; detailIndex < result["result"]["details"].Count; detailIndex++) {
+                                for (int wordIndex = 0; wordIndex < result["result"]["details"][detailIndex]["words"].Count; wordIndex++) {
+                                    Debug.Log(result["result"]["details"][detailIndex]["words"][wordIndex]["text"].ToString());
+                                    if (((IDictionary)result["result"]["details"][detailIndex]["words"][wordIndex]).Contains("score")) {
                                         // 取char 和score 结合
-                                        Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][scoreAllCount]["words"][wordCount]["text"].ToString(), (int)(float.Parse(result["result"]["details"][scoreAllCount]["words"][wordCount]["score"].ToString()))));
+                                        Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][detailIndex]["words"][wordIndex]["text"].ToString(), (int)(float.Parse(result["result"]["details"][detailIndex]["words"][wordIndex]["score"].ToString()))));
                                     }
                                     else {
-                                        Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][scoreAllCount]["words"][wordCount]["text"].ToString(), -1));
+                                        Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][detailIndex]["words"][wordIndex]["text"].ToString(), -1));
                                     }
                                 }
 
                                 // Sentence texts are dictionary keys, so a repeated sentence keeps
                                 // only the score of its first occurrence.
-                                if (!Chivox.SensScoreList.ContainsKey(result["result"]["details"][scoreAllCount]["text"].ToString())) {
-                                    Chivox.SensScoreList.Add(result["result"]["details"][scoreAllCount]["text"].ToString(), (int)(float.Parse(result["result"]["details"][scoreAllCount]["score"].ToString())));
+                                if (!Chivox.SensScoreList.ContainsKey(result["result"]["details"][detailIndex]["text"].ToString())) {
+                                    Chivox.SensScoreList.Add(result["result"]["details"][detailIndex]["text"].ToString(), (int)(float.Parse(result["result"]["details"][detailIndex]["score"].ToString())));
                                 }
                             }
 
@@ -174,12 +174,12 @@ public class CoreEngine : MonoBehaviour {
                             Chivox.WordGrade = Int32.Parse(result["result"]["overall"].ToString());
                             Chivox.Charalist.Clear();
                             //detail有多个
-                            for (int scoreAllCount = 0; scoreAllCount < result["result"]["details"].Count; scoreAllCount++) {
-                                if (((IDictionary)result["result"]["details"][scoreAllCount]).Contains("phone")) {
+                            for (int detailIndex = 0; detailIndex < result["result"]["details"].Count; detailIndex++) {
+                                if (((IDictionary)result["result"]["details"][detailIndex]).Contains("phone")) {
                                     //第i个音素
-                                    for (int i = 0; i < result["result"]["details"][scoreAllCount]["phone"].Count; i++) {
-                                        string Ipa = result["result"]["details"][scoreAllCount]["phone"][i]["char"].ToString();
-                                        int ipaScore = Int32.Parse(result["result"]["details"][scoreAllCount]["phone"][i]["score"].ToString());
+                                    for (int i = 0; i < result["result"]["details"][detailIndex]["phone"].Count; i++) {
+                                        string Ipa = result["result"]["details"][detailIndex]["phone"][i]["char"].ToString();
+                                        int ipaScore = Int32.Parse(result["result"]["details"][detailIndex]["phone"][i]["score"].ToString());
                                         // Renames a few phoneme symbols from this engine to the
                                         // keys used elsewhere, such as Constants.ipaChart in
                                         // SetIpaBar.
@@ -230,14 +230,14 @@ public class CoreEngine : MonoBehaviour {
                             // "Hi","Tom" gives Hi, ",", " ", Tom with scores for the words and -1
                             // for the comma and the space.
                             for (int j = 0; j < refText.Length; j++) {
-                                WordBankData.WordBankObj.CharaObj newCharaObj2;
+                                WordBankData.WordBankObj.CharaObj charaObj;
                                 if (sentenceScoreList.Count != 0) {
                                     // ToCharArray throws when the next detail is longer than what
                                     // is left of refText, so details must match refText in order
                                     // and length.
                                     char[] chars = refText.ToCharArray(j, sentenceScoreList[0].chara.Length);
                                     if (string.Join("", chars).ToLower().Equals(sentenceScoreList[0].chara.ToLower())) {
-                                        newCharaObj2 = sentenceScoreList[0];
+                                        charaObj = sentenceScoreList[0];
                                         // Jumps past the matched span; the loop's own j++ moves to
                                         // the first character after it, hence the -1.
                                         j = j + sentenceScoreList[0].chara.Length - 1;
@@ -248,15 +248,15 @@ public class CoreEngine : MonoBehaviour {
                                         sentenceScoreList.RemoveAt(0);
                                     }
                                     else {
-                                        char notSymbolChar2 = refText[j];
-                                        newCharaObj2 = new WordBankData.WordBankObj.CharaObj(notSymbolChar2.ToString(), -1);
+                                        char unmatchedChar = refText[j];
+                                        charaObj = new WordBankData.WordBankObj.CharaObj(unmatchedChar.ToString(), -1);
                                     }
                                 }
                                 else {
-                                    char notSymbolChar2 = refText[j];
-                                    newCharaObj2 = new WordBankData.WordBankObj.CharaObj(notSymbolChar2.ToString(), -1);
+                                    char unmatchedChar = refText[j];
+                                    charaObj = new WordBankData.WordBankObj.CharaObj(unmatchedChar.ToString(), -1);
                                 }
-                                Chivox.Charalist.Add(newCharaObj2);
+                                Chivox.Charalist.Add(charaObj);
                             }
 
                             if (voiceModule) {
@@ -289,18 +289,18 @@ public class CoreEngine : MonoBehaviour {
                             Chivox.Accuracy = (int)float.Parse(result["result"]["pron"].ToString());
                             Chivox.FluencyOverall = (int)float.Parse(result["result"]["fluency"].ToString());
                             //detail有多个
-                            for (int scoreAllCount = 0; scoreAllCount < result["result"]["details"].Count; scoreAllCount++) {
-                                for (int j = 0; j < result["result"]["details"][scoreAllCount]["snt_details"].Count; j++) {
-                                    if (((IDictionary)result["result"]["details"][scoreAllCount]["snt_details"][j]).Contains("score")) {
+                            for (int detailIndex = 0; detailIndex < result["result"]["details"].Count; detailIndex++) {
+                                for (int j = 0; j < result["result"]["details"][detailIndex]["snt_details"].Count; j++) {
+                                    if (((IDictionary)result["result"]["details"][detailIndex]["snt_details"][j]).Contains("score")) {
                                         // 取char 和score 结合
-                                        Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][scoreAllCount]["snt_details"][j]["char"].ToString(), (int)(float.Parse(result["result"]["details"][scoreAllCount]["snt_details"][j]["score"].ToString()))));
+                                        Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][detailIndex]["snt_details"][j]["char"].ToString(), (int)(float.Parse(result["result"]["details"][detailIndex]["snt_details"][j]["score"].ToString()))));
                                     }
                                     else {
-                                        Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][scoreAllCount]["snt_details"][j]["char"].ToString(), -1));
+                                        Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][detailIndex]["snt_details"][j]["char"].ToString(), -1));
                                     }
                                 }
-                                if (!Chivox.SensScoreList.ContainsKey(result["result"]["details"][scoreAllCount]["text"].ToString())) {
-                                    Chivox.SensScoreList.Add(result["result"]["details"][scoreAllCount]["text"].ToString(), (int)(float.Parse(result["result"]["details"][scoreAllCount]["score"].ToString())));
+                                if (!Chivox.SensScoreList.ContainsKey(result["result"]["details"][detailIndex]["text"].ToString())) {
+                                    Chivox.SensScoreList.Add(result["result"]["details"][detailIndex]["text"].ToString(), (int)(float.Parse(result["result"]["details"][detailIndex]["score"].ToString())));
                                 }
                             }
 
@@ -504,12 +504,12 @@ public class CoreEngine : MonoBehaviour {
                     Chivox.WordGrade = Int32.Parse(result["result"]["overall"].ToString());
                     Chivox.Charalist.Clear();
                     //detail有多个
-                    for (int scoreAllCount = 0; scoreAllCount < result["result"]["details"].Count; scoreAllCount++) {
-                        if (((IDictionary)result["result"]["details"][scoreAllCount]).Contains("phone")) {
+                    for (int detailIndex = 0; detailIndex < result["result"]["details"].Count; detailIndex++) {
+                        if (((IDictionary)result["result"]["details"][detailIndex]).Contains("phone")) {
                             //第i个音素
-                            for (int i = 0; i < result["result"]["details"][scoreAllCount]["phone"].Count; i++) {
-                                string Ipa = result["result"]["details"][scoreAllCount]["phone"][i]["char"].ToString();
-                                int ipaScore = Int32.Parse(result["result"]["details"][scoreAllCount]["phone"][i]["score"].ToString());
+                            for (int i = 0; i < result["result"]["details"][detailIndex]["phone"].Count; i++) {
+                                string Ipa = result["result"]["details"][detailIndex]["phone"][i]["char"].ToString();
+                                int ipaScore = Int32.Parse(result["result"]["details"][detailIndex]["phone"][i]["score"].ToString());
                                 // SetIpaDic maps engine phoneme symbols to the app's symbols;
                                 // symbols that are not in it pass through unchanged.
                                 if (Constants.SetIpaDic.ContainsKey(Ipa)) Ipa = Constants.SetIpaDic[Ipa];
@@ -543,12 +543,12 @@ public class CoreEngine : MonoBehaviour {
                     // Same alignment as the other sentence path: details are matched to refText in
                     // order, and unmatched characters get score -1.
                     for (int j = 0; j < refText.Length; j++) {
-                        WordBankData.WordBankObj.CharaObj newCharaObj2;
+                        WordBankData.WordBankObj.CharaObj charaObj;
                         if (sentenceScoreList.Count != 0) {
                             // Throws when the next detail is longer than the rest of refText.
                             char[] chars = refText.ToCharArray(j, sentenceScoreList[0].chara.Length);
                             if (string.Join("", chars).ToLower().Equals(sentenceScoreList[0].chara.ToLower())) {
-                                newCharaObj2 = sentenceScoreList[0];
+                                charaObj = sentenceScoreList[0];
                                 // Skips the matched span; minus one because the loop increments j
                                 // again.
                                 j = j + sentenceScoreList[0].chara.Length - 1;
@@ -556,15 +556,15 @@ public class CoreEngine : MonoBehaviour {
                                 sentenceScoreList.RemoveAt(0);
                             }
                             else {
-                                char notSymbolChar2 = refText[j];
-                                newCharaObj2 = new WordBankData.WordBankObj.CharaObj(notSymbolChar2.ToString(), -1);
+                                char unmatchedChar = refText[j];
+                                charaObj = new WordBankData.WordBankObj.CharaObj(unmatchedChar.ToString(), -1);
                             }
                         }
                         else {
-                            char notSymbolChar2 = refText[j];
-                            newCharaObj2 = new WordBankData.WordBankObj.CharaObj(notSymbolChar2.ToString(), -1);
+                            char unmatchedChar = refText[j];
+                            charaObj = new WordBankData.WordBankObj.CharaObj(unmatchedChar.ToString(), -1);
                         }
-                        Chivox.Charalist.Add(newCharaObj2);
+                        Chivox.Charalist.Add(charaObj);
                     }
 
                     if (voiceModule) {
@@ -593,18 +593,18 @@ public class CoreEngine : MonoBehaviour {
                     Chivox.Accuracy = (int)float.Parse(result["result"]["pron"].ToString());
                     Chivox.FluencyOverall = (int)float.Parse(result["result"]["fluency"].ToString());
                     //detail有多个
-                    for (int scoreAllCount = 0; scoreAllCount < result["result"]["details"].Count; scoreAllCount++) {
-                        for (int j = 0; j < result["result"]["details"][scoreAllCount]["snt_details"].Count; j++) {
-                            if (((IDictionary)result["result"]["details"][scoreAllCount]["snt_details"][j]).Contains("score")) {
+                    for (int detailIndex = 0; detailIndex < result["result"]["details"].Count; detailIndex++) {
+                        for (int j = 0; j < result["result"]["details"][detailIndex]["snt_details"].Count; j++) {
+                            if (((IDictionary)result["result"]["details"][detailIndex]["snt_details"][j]).Contains("score")) {
                                 // 取char 和score 结合
-                                Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][scoreAllCount]["snt_details"][j]["char"].ToString(), (int)(float.Parse(result["result"]["details"][scoreAllCount]["snt_details"][j]["score"].ToString()))));
+                                Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][detailIndex]["snt_details"][j]["char"].ToString(), (int)(float.Parse(result["result"]["details"][detailIndex]["snt_details"][j]["score"].ToString()))));
                             }
                             else {
-                                Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][scoreAllCount]["snt_details"][j]["char"].ToString(), -1));
+                                Chivox.Charalist.Add(new WordBankData.WordBankObj.CharaObj(result["result"]["details"][detailIndex]["snt_details"][j]["char"].ToString(), -1));
                             }
                         }
-                        if (!Chivox.SensScoreList.ContainsKey(result["result"]["details"][scoreAllCount]["text"].ToString())) {
-                            Chivox.SensScoreList.Add(result["result"]["details"][scoreAllCount]["text"].ToString(), (int)(float.Parse(result["result"]["details"][scoreAllCount]["score"].ToString())));
+                        if (!Chivox.SensScoreList.ContainsKey(result["result"]["details"][detailIndex]["text"].ToString())) {
+                            Chivox.SensScoreList.Add(result["result"]["details"][detailIndex]["text"].ToString(), (int)(float.Parse(result["result"]["details"][detailIndex]["score"].ToString())));
                         }
                     }
 
