@@ -852,10 +852,10 @@ public class CoreEngine : MonoBehaviour {
         foreach (WordBankData.WordBankObj.CharaObj chara in wordObj.ipaList) {
             // 数据多条
             ChartData2D set = new ChartData2D();
-            // Slot 0 holds the score and slot 6 holds the rest up to wordScoreMax; for example, a
-            // score of 70 with a max of 100 gives 70 and 30.
+            // Slot 0 holds the score and the empty slot holds the rest up to wordScoreMax; for
+            // example, a score of 70 with a max of 100 gives 70 and 30.
             set[0, 1] = chara.score;
-            set[6, 1] = Constants.wordScoreMax - chara.score;
+            set[Constants.emptyChartIndex, 1] = Constants.wordScoreMax - chara.score;
 
             // ipa图克隆
             GameObject ipaObj = Instantiate(iPAPanel);
@@ -870,8 +870,7 @@ public class CoreEngine : MonoBehaviour {
                 Debug.Log("不存在的音标------>" + chara.chara);
             }
             // The check above only logs; a symbol that is missing from ipaChart still throws here.
-            string text = Constants.ipaChart[chara.chara];
-            barXLabel.text = text;
+            barXLabel.text = Constants.ipaChart[chara.chara];
 
             // 将每个ipa的 / 存起来，用于点击ipa（xy轴）时使用
             barXipas.Add(chara.chara);
@@ -911,8 +910,8 @@ public class CoreEngine : MonoBehaviour {
     public void DeleteExamData() {
         string dirPath = Application.streamingAssetsPath + "/Listening";
         if (Directory.Exists(dirPath)) {
-            DirectoryInfo direction = new DirectoryInfo(dirPath);
-            FileInfo[] files = direction.GetFiles("*", SearchOption.AllDirectories);
+            DirectoryInfo directory = new DirectoryInfo(dirPath);
+            FileInfo[] files = directory.GetFiles("*", SearchOption.AllDirectories);
             if (files.Length != 0) {
                 for (int i = 0; i < files.Length; i++) {
                     if (files[i].Name.EndsWith(".wav")) {
