@@ -76,31 +76,31 @@ public class CreatSLGMap : MonoBehaviour
         CreatMap(0, 0);
         CreatH(0, 0, X);
         bool isH = true;
-        int Ox = 0;
-        int Tx = 0;
+        int rightX = 0;
+        int leftX = 0;
         for (int i = 0; i < X; i++)
         {
-            int Hy;
+            int columnY;
             if (isH)
             {
 
-                Hy = 50;
+                columnY = 50;
             }
             else
             {
-                Hy = 0;
+                columnY = 0;
             }
             // The right side gets one column fewer than the left, so the layout is not symmetric.
             if (i != X - 1)
             {
-                Ox += 85;
-                CreatMap(Ox, Hy);
-                CreatH(Ox, Hy, X);
+                rightX += 85;
+                CreatMap(rightX, columnY);
+                CreatH(rightX, columnY, X);
             }
 
-            Tx -= 85;
-            CreatMap(Tx, Hy);
-            CreatH(Tx, Hy, X);
+            leftX -= 85;
+            CreatMap(leftX, columnY);
+            CreatH(leftX, columnY, X);
             isH = !isH;
 
         }
@@ -120,18 +120,18 @@ public class CreatSLGMap : MonoBehaviour
     void CreatH(int x, int y, int num)
     {
 
-        int O, T;
-        O = y;
-        T = y;
+        int upY, downY;
+        upY = y;
+        downY = y;
         // One column holds num cells above y and num - 1 below, 100 apart, plus the centre cell.
         for (int i = 0; i < num; i++)
         {
-            O += 100;
-            CreatMap(x, O);
+            upY += 100;
+            CreatMap(x, upY);
             if (i != num - 1)
             {
-                T -= 100;
-                CreatMap(x, T);
+                downY -= 100;
+                CreatMap(x, downY);
             }
 
         }
