@@ -27,7 +27,7 @@ public class UnityUISingletonDontDes<T> : MonoBehaviour where T : Component{
                 }
             }
 
-            return UnityUISingletonDontDes<T>._instance;
+            return _instance;
         }
     }
     public virtual void Awake()
