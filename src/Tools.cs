@@ -79,9 +79,8 @@ public class Tools
     {
         // Colon, question mark, apostrophe and double quote become spaces, then "/" and "..."
         // become "-". Example: "Where's it?" gives "Where s it ".
-        string x = Regex.Replace(pStr, @"[:?'" + "\"]", " ");
-        string v = Regex.Replace(x, "[/]", "-").Replace("...", "-");
-        return v;
+        string spaced = Regex.Replace(pStr, @"[:?'" + "\"]", " ");
+        return Regex.Replace(spaced, "[/]", "-").Replace("...", "-");
     }
 
     //题目替换去符号
@@ -94,10 +93,9 @@ public class Tools
 
     public static string RemoveSymbol_WordChecker(string pStr)
     {
-        string x = Regex.Replace(pStr, @"[:?'" + "\"]", " ");
+        string spaced = Regex.Replace(pStr, @"[:?'" + "\"]", " ");
         // Same as RemoveAudioSymbol, except the single "…" character is also turned into "-".
-        string v = Regex.Replace(x, "[/…]", "-").Replace("...", "-");
-        return v;
+        return Regex.Replace(spaced, "[/…]", "-").Replace("...", "-");
     }
 
     public static void SetWordScoreBar(BarChart wordBarChart, int score)
@@ -179,22 +177,22 @@ public class Tools
     //范围乱序
     public static List<int> CreateRandom(int number, int min, int max)
     {
-        List<int> lt = new List<int>();
+        List<int> values = new List<int>();
         // Range is max-exclusive, so number must not exceed max - min, or this loop never ends.
         // Example: (3, 0, 5) gives three distinct values from 0 to 4.
-        while (lt.Count < number)
+        while (values.Count < number)
         {
-            int a = UnityEngine.Random.Range(min, max);
-            if (!lt.Contains(a))
+            int value = UnityEngine.Random.Range(min, max);
+            if (!values.Contains(value))
             {
-                lt.Add(a);
+                values.Add(value);
             }
             else
             {
                 continue;
             }
         }
-        return lt;
+        return values;
     }
 
     // 获取所读内容最大录音间隔时间
