@@ -16,21 +16,21 @@ public class PKRankData : MonoBehaviour
     /// </summary>
     public static IEnumerator SaveSelfRank(string gameID, int score, int startTime, int timeSpent, int results, PKSelfReportData reports,string textbook = "1", Action<bool> action = null)
     {
-        WWWForm finalF = new WWWForm();
-        finalF.AddField("account", Data.loginData.data.account);
-        finalF.AddField("nickname", Data.loginData.data.username);
-        finalF.AddField("avatar", Data.loginData.data.avatar);
-        finalF.AddField("gameID", gameID);
-        finalF.AddField("textbook", textbook);
-        finalF.AddField("score", score);
-        finalF.AddField("timeSpent", timeSpent);
-        finalF.AddField("startTime", startTime);
-        finalF.AddField("results", results);
+        WWWForm form = new WWWForm();
+        form.AddField("account", Data.loginData.data.account);
+        form.AddField("nickname", Data.loginData.data.username);
+        form.AddField("avatar", Data.loginData.data.avatar);
+        form.AddField("gameID", gameID);
+        form.AddField("textbook", textbook);
+        form.AddField("score", score);
+        form.AddField("timeSpent", timeSpent);
+        form.AddField("startTime", startTime);
+        form.AddField("results", results);
         // Reports are sent as a JSON string inside one form field.
-        finalF.AddField("reports", JsonUtility.ToJson(reports));
+        form.AddField("reports", JsonUtility.ToJson(reports));
 
 
-        WWW www = new WWW(Constants.SavePKSelfURL, finalF);
+        WWW www = new WWW(Constants.SavePKSelfURL, form);
 
         yield return www;
         if (www.error == null)
@@ -59,22 +59,22 @@ public class PKRankData : MonoBehaviour
     public static IEnumerator SaveTeamRank(string gameID, string RoomID, PKTeamSaveData member, string Team_name, int score, int startTime, int timeSpent, int results, PKSelfReportData reports, string textbook = "1", Action<bool> action = null)
     {
         Debug.Log("开始上传成绩！");
-        WWWForm finalF = new WWWForm();
-        finalF.AddField("account", Data.loginData.data.account);
-        finalF.AddField("gameID", gameID);
-        finalF.AddField("idRooms", RoomID);
+        WWWForm form = new WWWForm();
+        form.AddField("account", Data.loginData.data.account);
+        form.AddField("gameID", gameID);
+        form.AddField("idRooms", RoomID);
         // Team members are serialized with JsonUtility, so PKTeamSaveData field names set the JSON
         // keys.
-        finalF.AddField("member", JsonUtility.ToJson(member));
-        finalF.AddField("team_name", Team_name);
-        finalF.AddField("textbook", textbook);
-        finalF.AddField("totalScore", score);
-        finalF.AddField("timeSpent", timeSpent);
-        finalF.AddField("startTime", startTime);
-        finalF.AddField("results", results);
-        finalF.AddField("reports", JsonUtility.ToJson(reports));
+        form.AddField("member", JsonUtility.ToJson(member));
+        form.AddField("team_name", Team_name);
+        form.AddField("textbook", textbook);
+        form.AddField("totalScore", score);
+        form.AddField("timeSpent", timeSpent);
+        form.AddField("startTime", startTime);
+        form.AddField("results", results);
+        form.AddField("reports", JsonUtility.ToJson(reports));
 
-        WWW www = new WWW(Constants.SavePKTeamURL, finalF);
+        WWW www = new WWW(Constants.SavePKTeamURL, form);
 
         yield return www;
         if (www.error == null)
@@ -101,22 +101,22 @@ public class PKRankData : MonoBehaviour
     public static IEnumerator GetRank(string gameID, PKRankType type, Action action = null)
     {
         Debug.Log("gameID:" + gameID);
-        WWWForm finalF = new WWWForm();
-        finalF.AddField("account", Data.loginData.data.account);
-        finalF.AddField("gameID", gameID);
+        WWWForm form = new WWWForm();
+        form.AddField("account", Data.loginData.data.account);
+        form.AddField("gameID", gameID);
 
         WWW www = null;
         // Unknown types fall back to the solo ranking URL.
         switch (type)
         {
             case PKRankType.Self:
-                www = new WWW(Constants.GetPKSelfURL, finalF);
+                www = new WWW(Constants.GetPKSelfURL, form);
                 break;
             case PKRankType.Team:
-                www = new WWW(Constants.GetPKTeamURL, finalF);
+                www = new WWW(Constants.GetPKTeamURL, form);
                 break;
             default:
-                www = new WWW(Constants.GetPKSelfURL, finalF);
+                www = new WWW(Constants.GetPKSelfURL, form);
                 break;
         }
         yield return www;
@@ -158,10 +158,10 @@ public class PKRankData : MonoBehaviour
     public static IEnumerator GetAllRank(Action action = null)
     {
 
-        WWWForm finalF = new WWWForm();
-        finalF.AddField("account", Data.loginData.data.account);
+        WWWForm form = new WWWForm();
+        form.AddField("account", Data.loginData.data.account);
 
-        WWW www = new WWW(Constants.GetPKSelfAllURL, finalF);
+        WWW www = new WWW(Constants.GetPKSelfAllURL, form);
 
         yield return www;
         if (www.error == null)
